@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Screens.SubGames.TournamentIntro.Business;
+using Screens.SubGames.TournamentIntro.VO;
+
+/// <summary>
+/// Simple full-screen window; its only button hides it.
+/// </summary>
+public class TournamentUnlockScreen : FullScreenWindow
+{
+    public static TournamentUnlockScreen instance;
+
+    public override void Awake()
+    {
+        base.Awake();
+        instance = this;
+    }
+
+    public override void Start()
+    {
+        base.Start();
+
+        DoneLoading();
+    }
+
+    // Should be the "close" button.
+    public void PlayOnButtonPressed()
+    {
+        Hide();
+    }
+}
