@@ -1,0 +1,76 @@
+// The start: plays the Unity player's part. It names the scenes' root objects (Scenes.cs), loads scene 0,
+// runs frames on the simulated clock and reads the player's commands from standard input, one a line:
+//   run <seconds>   runs frames for that much game time
+//   key <KeyCode>   presses and releases a key
+//   tap <object>    taps an active object, by name or path
+//   screen          prints the active objects and the texts they show
+//   quit
+// Options: --data <folder> (the game's files; default ./run/data).
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string data = Path.Combine(Directory.GetCurrentDirectory(), "run", "data");
+		for (int i = 0; i + 1 < args.Length; i++)
+			if (args[i] == "--data")
+				data = Path.GetFullPath(args[i + 1]);
+		Directory.CreateDirectory(data);
+		Application.persistentDataPath = data;
+
+		Scenes.Register();
+		Player.LoadScene(0);
+
+		string line;
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+				continue;
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "run":
+					if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+						Player.Run(seconds);
+					else
+						Console.WriteLine("usage: run <seconds>");
+					break;
+				case "key":
+					if (Enum.TryParse(arg, true, out KeyCode key))
+					{
+						Input.Press(key);
+						Player.Run(2 * Player.FrameTime);
+					}
+					else
+						Console.WriteLine("unknown key: " + arg);
+					break;
+				case "tap":
+					GameObject go = Player.FindActive(arg);
+					if (go == null)
+						Console.WriteLine("no active object: " + arg);
+					else
+					{
+						if (!Player.Tap(go))
+							Console.WriteLine("nothing on " + arg + " takes a tap");
+						Player.Frame();
+					}
+					break;
+				case "screen":
+					Console.Write(Player.DescribeScreen());
+					break;
+				case "quit":
+					return 0;
+				default:
+					Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object> | screen | quit");
+					break;
+			}
+			Console.Out.Flush();
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,30 @@
+// Stands in for Unity's Bounds.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>An axis-aligned box from its center and its full size.</summary>
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 size;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			this.center = center;
+			this.size = size;
+		}
+
+		/// <summary>Half the size.</summary>
+		public Vector3 extents
+		{
+			get { return size * 0.5f; }
+			set { size = value * 2f; }
+		}
+
+		public override string ToString()
+		{
+			return "Center: " + center + ", Extents: " + extents;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Stands in for Unity's Keyframe.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>One key of an AnimationCurve: a value at a time, with the slopes that arrive and leave.</summary>
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+
+		public Keyframe(float time, float value)
+		{
+			this.time = time;
+			this.value = value;
+			inTangent = 0f;
+			outTangent = 0f;
+		}
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+		}
+	}
+}

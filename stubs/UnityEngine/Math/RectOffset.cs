@@ -1,0 +1,32 @@
+// Stands in for Unity's RectOffset.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>Padding on the four sides of a rectangle, in whole units.</summary>
+	[Serializable]
+	public class RectOffset
+	{
+		public int left;
+		public int right;
+		public int top;
+		public int bottom;
+
+		public RectOffset()
+		{
+		}
+
+		public RectOffset(int left, int right, int top, int bottom)
+		{
+			this.left = left;
+			this.right = right;
+			this.top = top;
+			this.bottom = bottom;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", left, right, top, bottom);
+		}
+	}
+}
