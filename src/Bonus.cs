@@ -1,12 +1,8 @@
-using Com.HitItRich.FC;
 using Facebook.Unity;
-using Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using UIV2;
-using UIV2.AssetManagement;
 using UnityEngine;
 using UnityEngine.UI;
 

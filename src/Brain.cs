@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using FC.Core;
-using FC.Serialization;
 
 public class Brain : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 
-using com.ootii.Messages;
 
 using UnityEngine;
 using UnityEngine.UI;

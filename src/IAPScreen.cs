@@ -8,7 +8,6 @@ using DG.Tweening;
 
 using UnityEngine.UI;
 
-using com.ootii.Messages;
 
 public class IAPReplacementData
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SlotResources;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ZENLANIX.AssetBundles;
 
 public class PromoInfo : ValidatingMessage {
 	public string _coinStoreName;

@@ -2,11 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FC.Data;
 using JsonFx.Json;
 using System.Linq;
 using FC;
-using GameLoadingSystem;
 using Debug = FC.Debug;
 
 public class PromoManager : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JsonFx.Json;
 
 using UnityEngine;
-using Vectrosity;
 
 [JsonSerializationMode(JsonSerializationModes.JsonFx)]
 public class SlotMachineThemeConfig : MonoBehaviour

@@ -1,4 +1,3 @@
-using SlotResources;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Screens.SubGames.TournamentIntro.Business;
-using Screens.SubGames.TournamentIntro.VO;
 
 /// <summary>
 /// Simple full-screen window; its only button hides it.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using System.Text;
-using I2.Loc;
 
 public class TuningData : EncryptedMessage
 {

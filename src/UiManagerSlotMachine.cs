@@ -4,23 +4,14 @@ using System.Collections;
 using System.Collections.Generic;
 
 #region Imports
-using DisplayLabel = WOW.Shared.Util.DisplayLabel;
-using LocMan = WOW.Shared.Util.LocMan;
-using FC.SerializableTypes;
-using FC.Serialization;
-using CodeStage.AntiCheat.ObscuredTypes;
 #endregion
 
 using UnityEngine.EventSystems;
 
 #if USE_PROTOBUF
-using ProtoBuf;
 #endif
 
-using KeyChain;
 using UnityEngine.UI;
-using Photon.Infrastructure;
-using Tournament.Model;
 
 public class UiManagerSlotMachine : MonoBehaviour
 {

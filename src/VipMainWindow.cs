@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using WOW.Shared.Util;
-using Kongregate;
 using System.Collections.Generic;
 
 using System.Collections;
