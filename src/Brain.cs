@@ -813,11 +813,22 @@ public class Brain : MonoBehaviour
 /// </summary>
 public class UnityRandom : System.Random
 {
+	// The generator the shuffle bags draw from; seeded like this one.
+	public NPack.MersenneTwister _rand;
+
 	public UnityRandom() : base()
 	{
+		_rand = new NPack.MersenneTwister();
 	}
 
 	public UnityRandom(int Seed) : base(Seed)
 	{
+		_rand = new NPack.MersenneTwister(Seed);
+	}
+
+	/// <summary>A whole number from min to max, both included (callers pass count - 1 as max).</summary>
+	public int Range(int min, int max)
+	{
+		return _rand.Next(min, max + 1);
 	}
 }

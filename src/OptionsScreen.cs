@@ -266,7 +266,7 @@ public class OptionsScreen : FullScreenWindow
 	{
 		// The tournament layout is used only when the player can play a tournament and no
 		// progressive tournament is running.
-		UiManager.instance.ShowPaytable((TournamentDataManager.instance.CanPlayInTournament() && !TournamentDataManager.instance.ProgressiveTournamentActive()) ? PaytablePage.Layout.Tournament : PaytablePage.Layout.MainGame, 0, false);
+		UiManager.instance.ShowPaytable((TournamentDataManager.instance.CanPlayInTournament() && !TournamentDataManager.instance.ProgressiveTournamentActive()) ? PaytablePage.Layout.Tournament : PaytablePage.Layout.None, 0, false);
 		CloseButtonOnClick();
 	}
 	

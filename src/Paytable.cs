@@ -349,7 +349,7 @@ public class Paytable : FullScreenWindow
         {
             // The ways count is fixed by reel shape: 243 for a 5x3 machine, 1024 for any other
             // configuration.
-            int numPaylines = (_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config5x3) ? 243 : 1024;
+            int numPaylines = (_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config3x5) ? 243 : 1024;
             captionDetails = string.Format("This game plays {0} ways.", numPaylines);
         }
         page.SetCaption(_defaultCaptionText, captionDetails);
@@ -439,7 +439,7 @@ public class Paytable : FullScreenWindow
             PaytablePage page = CreatePage();
             page.SetData(this, PaytablePage.Layout.Paylines1024, FormatWaysToPayText(_waysToPayText));
             
-            int numPaylines = (_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config5x3) ? 243 : 1024;
+            int numPaylines = (_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config3x5) ? 243 : 1024;
             page.SetCaption(string.Format("{0} WAYS TO WIN", numPaylines), string.Empty);
         }
         else
@@ -726,7 +726,7 @@ public class Paytable : FullScreenWindow
     {
         if(_slotMachine._themeConfig._use1024Paylines)
         {
-            if(_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config5x3)
+            if(_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config3x5)
             {
                 // This number text exists only for ways-to-pay machines with 5x3 or 4x5 reels;
                 // anything else gives an empty string, as GetBaseBet does.
@@ -745,7 +745,7 @@ public class Paytable : FullScreenWindow
     {
         if(_slotMachine._themeConfig._use1024Paylines)
         {
-            if(_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config5x3)
+            if(_slotMachine._themeConfig._reelConfigId == SlotReelModel.ReelConfigId.Config3x5)
             {
                 return 30.ToString();
             }

@@ -44,7 +44,7 @@ public class PaytablePayline : MonoBehaviour {
         var columnCount = 3;
         
         switch (config) {
-            case SlotReelModel.ReelConfigId.Config5x3:
+            case SlotReelModel.ReelConfigId.Config3x5:
                 columnCount = 3;
             break;
             case SlotReelModel.ReelConfigId.Config4x5:

@@ -365,7 +365,7 @@ public class SlotMachine : MonoBehaviour
 		ZENLANIX.Debug.Log("Positioning reels and symbols: " + _themeConfig._name);
 		if (!_themeConfig._useCustomIconsSize)
 		{
-			if (_model._reelConfigId == SlotReelModel.ReelConfigId.Config5x3)
+			if (_model._reelConfigId == SlotReelModel.ReelConfigId.Config3x5)
 			{
 				_symbolWidth = _DEFAULT_SYMBOL_WIDTH;
 				_symbolHeight = _DEFAULT_SYMBOL_HEIGHT;
@@ -1584,7 +1584,7 @@ public class SlotMachine : MonoBehaviour
 						startOffset = new Vector3(-95, 58, 0);
 					}
 					if (TournamentDataManager.instance.GuamStyleTournamentPoints() && _model._isFreeSpinning)
-						SpewManager.instance.SpewTournamentPoints(winAmount, 0.3f, fromTargetTransform: _spewCoinsTransform, toTargetTransfrom: CreditBalance.instanceFreeSpin._coinTarget, creditBalance: credits, iconString: "<sprite=0>");
+						SpewManager.instance.SpewTournamentPoints(winAmount, 0.3f, start: _spewCoinsTransform, end: CreditBalance.instanceFreeSpin._coinTarget, creditBalance: credits, preText: "<sprite=0>");
 					else if (GameSettings.instance._isClassic)
 						SpewManager.instance.LoopCoinAudio(animationTime);
 					else if (!lastFreeSpinWin)
@@ -1666,7 +1666,7 @@ public class SlotMachine : MonoBehaviour
 					if (GameSettings.instance._isClassic)
 						countUpTime = CreditBalance.AnimationTimeForWinAmountSpew(fsPayout);
 
-					CreditBalance.instanceTotalCredits.AddCredits(fsPayout, false, false, CreditBalanceModel.Giver.Normal, animTime: countUpTime);
+					CreditBalance.instanceTotalCredits.AddCredits(fsPayout, false, false, CreditBalanceModel.Giver.Normal, timeOverride: countUpTime);
 
 					if (GameSettings.instance._isClassic)
 					{
@@ -1680,7 +1680,7 @@ public class SlotMachine : MonoBehaviour
 					// The summary moves the payout from the free-spin balance into total credits.
 					// Adding the negative amount empties the free-spin counter as total credits
 					// count up.
-					CreditBalance.instanceFreeSpin.AddCredits(-fsPayout, false, false, CreditBalanceModel.Giver.Normal, animTime: CreditBalance.AnimationTimeForWinAmountCountUp(fsPayout));
+					CreditBalance.instanceFreeSpin.AddCredits(-fsPayout, false, false, CreditBalanceModel.Giver.Normal, timeOverride: CreditBalance.AnimationTimeForWinAmountCountUp(fsPayout));
 				}
 				else
 				{
@@ -1690,8 +1690,8 @@ public class SlotMachine : MonoBehaviour
 					// actually holds, not the model's payout.
 					fsPayout = temp._actualCredits;
 					TournamentDataManager.instance.AddPointsToModel(fsPayout, false);
-					SpewManager.instance.SpewTournamentPoints(fsPayout, .6f, CreditBalance.instanceFreeSpin._coinTarget, isTablet: GameLoadingManager._tabletSlotMachine);
-					CreditBalance.instanceFreeSpin.AddCredits(-fsPayout, false, false, CreditBalanceModel.Giver.Normal, iconString: "<sprite=0>");
+					SpewManager.instance.SpewTournamentPoints(fsPayout, .6f, CreditBalance.instanceFreeSpin._coinTarget, oppositeCurve: GameLoadingManager._tabletSlotMachine);
+					CreditBalance.instanceFreeSpin.AddCredits(-fsPayout, false, false, CreditBalanceModel.Giver.Normal, preText: "<sprite=0>");
 				}
 
 				SpinResultSummary summary = new SpinResultSummary(fsPayout);
@@ -2024,7 +2024,7 @@ public class SlotMachine : MonoBehaviour
 
 			// The starting free-spin balance is shown with a sprite icon in this tournament mode.
 			if (TournamentDataManager.instance.GuamStyleTournamentPoints())
-				CreditBalance.instanceFreeSpin.AddCredits(_model._freeSpinPayout, false, false, CreditBalanceModel.Giver.Normal, iconString: "<sprite=0>");
+				CreditBalance.instanceFreeSpin.AddCredits(_model._freeSpinPayout, false, false, CreditBalanceModel.Giver.Normal, preText: "<sprite=0>");
 			else
 				CreditBalance.instanceFreeSpin.AddCredits(_model._freeSpinPayout, false, false, CreditBalanceModel.Giver.Normal);
 
@@ -2544,9 +2544,9 @@ public class SlotMachine : MonoBehaviour
 		{
 			double points = TournamentDataManagerModel.GetNormalPointsForBet(_model._lastBetAmount);
 			if (_model._isFreeSpinning && _totalFreeSpins != 0)
-				SpewManager.instance.SpewTournamentPoints(points, 0.1f, fromTargetTransform: _spewCoinsTransform, toTargetTransfrom: CreditBalance.instanceFreeSpin._coinTarget, creditBalance: CreditBalance.instanceFreeSpin, iconString: "<sprite=0>");
+				SpewManager.instance.SpewTournamentPoints(points, 0.1f, start: _spewCoinsTransform, end: CreditBalance.instanceFreeSpin._coinTarget, creditBalance: CreditBalance.instanceFreeSpin, preText: "<sprite=0>");
 			else
-				SpewManager.instance.SpewTournamentPoints(points, 0.1f, _spewCoinsTransform, isTablet: !GameLoadingManager._tabletSlotMachine);
+				SpewManager.instance.SpewTournamentPoints(points, 0.1f, _spewCoinsTransform, oppositeCurve: !GameLoadingManager._tabletSlotMachine);
 		}
 	}
     #endregion Spining Routine

@@ -732,7 +732,7 @@ public class SpewManager : MonoBehaviour, iWindow
         if (coinsDiff > 0.0)
         {
             CreditBalance targetCreditBalance = creditBalance ?? CreditBalance.instanceTotalCredits;
-            targetCreditBalance.AddCredits(coinsDiff, popText: true, doAnimation: false);
+            targetCreditBalance.AddCredits(coinsDiff, immediately: true, playCoinSounds: false);
             lastCoinHitCb(coinsDiff);
         }
         onCoinSpewDone?.Invoke();
@@ -845,16 +845,16 @@ public class SpewManager : MonoBehaviour, iWindow
             {
                 if (creditBalance == null)
                 {
-                    CreditBalance.instanceTotalCredits.AddCredits(credits, popText: true, doAnimation: false);
+                    CreditBalance.instanceTotalCredits.AddCredits(credits, immediately: true, playCoinSounds: false);
                 }
                 else
                 {
-                    creditBalance.AddCredits(credits, popText: true, doAnimation: false, CreditBalanceModel.Giver.Normal, preText);
+                    creditBalance.AddCredits(credits, immediately: true, playCoinSounds: false, CreditBalanceModel.Giver.Normal, preText);
                 }
             }
             else if (creditBalance != null)
             {
-                creditBalance.AddCredits(credits, popText: true, doAnimation: false, CreditBalanceModel.Giver.Normal, preText);
+                creditBalance.AddCredits(credits, immediately: true, playCoinSounds: false, CreditBalanceModel.Giver.Normal, preText);
             }
         }
         if (onCoinHit != null && credits > 0.0)
@@ -949,11 +949,11 @@ public class SpewManager : MonoBehaviour, iWindow
     {
         if (status)
         {
-            UiManager.instance.SetBlackStatus(status: true, canCloseByClickingBlack: true, 1f, 0f, 0.8f);
+            UiManager.instance.SetBlackStatus(status: true, animated: true, 1f, 0f, 0.8f);
         }
         else
         {
-            UiManager.instance.SetBlackStatus(status: false, canCloseByClickingBlack: true, 1f, 0f, 0.8f);
+            UiManager.instance.SetBlackStatus(status: false, animated: true, 1f, 0f, 0.8f);
         }
     }
 

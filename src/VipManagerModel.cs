@@ -321,7 +321,7 @@ public class VipManagerModel
 		AddPointsNoMult(points, source, actionTime, setPurchaseDate);
 	}
 
-	public void AddPointsNoMult(float points, TrackingEventSub2 source, DateTime actionTime, bool setPurchaseDate)
+	public void AddPointsNoMult(float points, TrackingEventSub2 source, DateTime actionTime, bool setPurchaseDate = false)
 	{
 		int previousLevel = GetCurrentLevel();
 
