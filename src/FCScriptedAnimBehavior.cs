@@ -48,7 +48,7 @@ public class FCScriptedAnimBehavior : MonoBehaviour {
 		// A zero offset finishes at once without waiting a frame.
 		if ( anim._position != Vector3.zero ) {
 			Vector3 startPos, endPos;
-			if ( anim._coordinatesType == FCScriptAnimCoordSystem.World ) {
+			if ( anim._coordinatesType == FCScriptAnimCoordinatesType.World ) {
 				startPos = anim._t.position;
 				endPos = startPos + anim._position;
 			} else {
@@ -63,7 +63,7 @@ public class FCScriptedAnimBehavior : MonoBehaviour {
 				// and the last at 1 or just past it.
 				t = time / anim._time;
 				time += Time.deltaTime;
-				if ( anim._coordinatesType == FCScriptAnimCoordSystem.World ) {
+				if ( anim._coordinatesType == FCScriptAnimCoordinatesType.World ) {
 					anim._t.position = Vector3.Lerp (startPos, endPos, anim._curve.Evaluate(t));
 				} else {
 					anim._t.localPosition = Vector3.Lerp (startPos, endPos, anim._curve.Evaluate(t));
