@@ -614,7 +614,7 @@ public class SpewManager : MonoBehaviour, iWindow
     {
         if (_starsAudioSource != null)
         {
-            AudioPlayer.instance.FadeAudioSource(_starsAudioSource, 0.2f, 0f, 0f, kill: false);
+            AudioPlayer.instance.FadeAudioSource(_starsAudioSource, 0.2f, 0f, 0f, killOnComplete: false);
             _starsAudioSource = null;
         }
     }
