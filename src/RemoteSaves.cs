@@ -921,7 +921,7 @@ public class RemoteSaves : UnityEngine.MonoBehaviour
 		// The Facebook type is always sent when a social network id is given. The server may then
 		// answer with that account's existing save in pdJson.
 		if (socialNetworkId.IsNotEmpty()) {
-			pd.snType = (int)SocialNetworkType.FACEBOOK;
+			pd.snType = (int)SocialNetworkType.Facebook;
 			pd.snId = socialNetworkId;
 		}
 		FC.Debug.Log("requesting new guid. " + pd.ToString() );

@@ -164,6 +164,7 @@ namespace UnityEngine
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
+		public static bool autorotateToPortrait { get; set; }
 	}
 
 	public static class SystemInfo
