@@ -338,7 +338,7 @@ public class OptionsScreen : FullScreenWindow
 		int pointsNeededToUp  = (pointsForNextLvl - currentPoints); 
 
 		DateTime time = model._now;
-		model.AddPointsNoMult(pointsNeededToUp, active: false, time: time);
+		model.AddPointsNoMult(pointsNeededToUp, TrackingEventSub2.options, time);
 	}
 	
 	public void BuyCoinPack()
@@ -984,7 +984,7 @@ public class OptionsScreen : FullScreenWindow
 			AudioPlayer.instance.PlaySoundEffect(AudioPlayer.instance._globalAudio._uiButtonClick, 0, 1, null, null, 0, 1, 0, null, AudioPlayer.SoundGroup.Important);
 			
 			// Splash music is started here because it did not begin while sound was off.
-			if(UiManager.instance.GetCurrentGameState() == UiState.Splash)
+			if(UiManager.instance._state == UiState.Splash)
 			{
 				UiManager.instance.PlayFirstMusic();
 			}

@@ -627,10 +627,10 @@ public class SlotMachineSpinResolverModel {
                 // The main symbol is the first group member, in group order, that appears on the
                 // line. A line of only wilds has none and is skipped.
                 for (int i = 0; i < group._symbols.Count; i++) {
-                    SymbolValue symbol = group._symbols[i];
+                    SymbolValue candidate = group._symbols[i];
                     for (int j = 0; j < symbols.Length; j++) {
-                        if (symbols[j] == symbol) {
-                            mainSymbol = symbol;
+                        if (symbols[j] == candidate) {
+                            mainSymbol = candidate;
                             break;
                         }
                     }

@@ -330,7 +330,7 @@ public class TreasurePrize : FCMonoBehaviour
 			// The target is taken before the model adds keys, because the Model step below runs
 			// after this.
 			int newValue = Brain.instance._keyManager._keys + keysAdded;
-			KeyManagerUI.instance.AnimateKeys(fromPosition, toPosition, keysAdded, onArriveCb: () => { KeyManagerUI.instance.SetKeys(newValue); });
+			KeyManagerUI.instance.AnimateKeys(fromPosition, toPosition, keysAdded, onComplete: () => { KeyManagerUI.instance.SetKeys(newValue); });
 		}
 
 		if ((syncType & SyncType.Model) != 0)

@@ -7,10 +7,19 @@ using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using UnityEngine;
 using DG.Tweening;
-using Vectrosity;
 
 public class UiManager : MonoBehaviour
 {
+	/// <summary>
+	/// What the player is in, as other systems ask it: the lobby, a slot machine, or play in general.
+	/// </summary>
+	public enum GameState
+	{
+		Lobby,
+		SlotMachine,
+		Gameplay
+	}
+
 	#region Instance
 	public static UiManager instance;
 	#endregion
@@ -1227,7 +1236,7 @@ public class UiManager : MonoBehaviour
 		UnloadAssets(1f);
 	}
 
-	public Coroutine UnloadAssets(float delay, bool ignoreTimer = true)
+	public Coroutine UnloadAssets(float delay = 0f, bool ignoreTimer = true)
 	{
 		// Unity overloads == so a destroyed component compares equal to null. This stops
 		// StartCoroutine from running on a destroyed manager.
@@ -2370,7 +2379,7 @@ public class UiManager : MonoBehaviour
 		}
 	}
 
-	public void ShowReviewScreen(bool popUpReview, float delay = 0f)
+	public void ShowReviewScreen(bool popUpReview = true, float delay = 0f)
 	{
 		if (popUpReview) {
 			if (delay == 0f) {
