@@ -1288,9 +1288,9 @@ public class SymbolCollectionManagerModel
         {
             return config._weightsShuffleBags[reelId].Next();
         }
-        // Without weights every stop from 0 to the strip length is drawn through the brain's
+        // Without weights every stop of the strip is drawn, evenly, through the brain's
         // secure random source.
-        return (int)_brain._secureRnd.Range(0, config.SymbolsCount(reelId));
+        return (int)_brain._secureRnd.Range(0, config.SymbolsCount(reelId) - 1);
     }
 
     public void SetOrderedReelPos(int reelId, int spinTime)

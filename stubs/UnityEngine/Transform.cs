@@ -210,11 +210,13 @@ namespace UnityEngine
 		}
 
 		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition)
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 d = worldPosition - position;
 			if (d != Vector3.zero)
-				rotation = Quaternion.LookRotation(d);
+				rotation = Quaternion.LookRotation(d, worldUp);
 		}
 
 		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }

@@ -20,9 +20,13 @@ namespace UnityEngine.StandIn
 		static readonly List<(Object obj, double at)> s_destroyQueue = new List<(Object, double)>();
 		static readonly Dictionary<int, Action> s_scenes = new Dictionary<int, Action>();
 		static readonly List<AsyncOperation> s_pending = new List<AsyncOperation>();
+		static readonly List<Action> s_nextFrame = new List<Action>();
 
-		/// <summary>Called once a frame after Update (2D trigger checks and the like).</summary>
+		/// <summary>Called once a frame after Update (2D trigger checks, tweens).</summary>
 		internal static event Action AfterUpdate;
+
+		/// <summary>Called when the player is reset, for plug-ins that keep per-frame state.</summary>
+		internal static event Action Resetting;
 
 		public static int LoadedScene { get; private set; } = -1;
 
@@ -68,6 +72,34 @@ namespace UnityEngine.StandIn
 		}
 
 		internal static void DestroyNow(Object obj) { Lifecycle.Destroy(obj); }
+
+		/// <summary>Runs the action on the main thread in the next frame, after Update: how a plug-in's answers arrive.</summary>
+		public static void RunNextFrame(Action action)
+		{
+			lock (s_nextFrame)
+				s_nextFrame.Add(action);
+		}
+
+		static void RunQueued()
+		{
+			Action[] now;
+			lock (s_nextFrame)
+			{
+				now = s_nextFrame.ToArray();
+				s_nextFrame.Clear();
+			}
+			foreach (Action action in now)
+			{
+				try
+				{
+					action();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
 		#endregion
 
 		#region Scenes
@@ -133,6 +165,7 @@ namespace UnityEngine.StandIn
 				if (b._started && b.isActiveAndEnabled && !b._destroyed)
 					Call(b, "Update");
 			AfterUpdate?.Invoke();
+			RunQueued();
 			Scheduler.Resume(false);
 			foreach (Behaviour b in s_live.ToArray())
 				if (b._started && b.isActiveAndEnabled && !b._destroyed)
@@ -230,6 +263,7 @@ namespace UnityEngine.StandIn
 		/// <summary>Forgets every object and timer: a fresh player (tests start from here).</summary>
 		public static void Reset()
 		{
+			Resetting?.Invoke();
 			foreach (GameObject root in Roots())
 				Lifecycle.Destroy(root);
 			s_roots.Clear();
@@ -238,6 +272,8 @@ namespace UnityEngine.StandIn
 			s_destroyQueue.Clear();
 			s_scenes.Clear();
 			s_pending.Clear();
+			lock (s_nextFrame)
+				s_nextFrame.Clear();
 			Scheduler.Clear();
 			Time.Reset();
 			Input.Reset();

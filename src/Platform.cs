@@ -1,0 +1,7 @@
+/// <summary>
+/// The platform a save was written on (PersistedData.platform).
+/// </summary>
+public enum Platform
+{
+	MOBILE,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A promo handed to Brain.RunSetPromoWaitForBilling, which waits for billing before setting it.
+/// No code reads its contents.
+/// </summary>
+public class PromoResponse
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Values of a tracking event's fourth detail (sent as text).
+/// </summary>
+public enum TrackingEventSub4
+{
+	client,
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Spine runtime's SkeletonAnimation component: plays its named animation (AnimationName,
+// looping or not) on track 0 when it is enabled, moved on each frame by the simulated clock times timeScale.
+// It keeps its tint and draws nothing.
+using Spine;
+using UnityEngine;
+
+public class SkeletonAnimation : MonoBehaviour
+{
+	/// <summary>The animation played when the component is enabled (none when empty).</summary>
+	public string AnimationName;
+
+	/// <summary>Whether that animation loops.</summary>
+	public bool loop;
+
+	/// <summary>How fast the animations play (0 freezes them).</summary>
+	public float timeScale = 1f;
+
+	/// <summary>When true, vertexColor tints the whole skeleton.</summary>
+	public bool overrideVertexColor;
+
+	public Color vertexColor = Color.white;
+
+	[System.NonSerialized] AnimationState _state;
+
+	/// <summary>The animation state (made in Awake).</summary>
+	public AnimationState state { get { return _state; } }
+
+	void Awake()
+	{
+		_state = new AnimationState();
+	}
+
+	void OnEnable()
+	{
+		if (!string.IsNullOrEmpty(AnimationName))
+			_state.SetAnimation(0, AnimationName, loop);
+	}
+
+	void Update()
+	{
+		_state.Update(Time.deltaTime * timeScale);
+	}
+}
