@@ -64,6 +64,10 @@ public class GameLoadingManager : MonoBehaviour
 		AsynchronousLoadingManager.ManageSingleton();
 		new FCHelpshift();
 
+		// The save before Brain.Init, which reads its log; load listeners added later run at once.
+		DataPersister.instance.Start();
+		brain._credits = new CreditBalanceModel();
+
 		// IAP, VIP, level-up and tournaments; sets the art resolution before any view loads.
 		brain.Init();
 
@@ -74,6 +78,7 @@ public class GameLoadingManager : MonoBehaviour
 		AddManager<PromoManager>("PromoManager");
 		AddManager<FreeGiftManager>("FreeGiftManager");
 		AddManager<DownloadManager>("DownloadManager");
+		AddManager<DailyHourlyGiftController>("DailyHourlyGiftController");
 		#endregion
 
 		#region views
@@ -104,9 +109,6 @@ public class GameLoadingManager : MonoBehaviour
 			FC.Debug.LogError("GameLoadingManager: no TreasurePrizeDefinitions in the loaded views");
 		}
 		#endregion
-
-		// Loading the save runs every load listener registered so far (later ones run at once).
-		DataPersister.instance.Start();
 
 		_loaded = true;
 		FC.Debug.Log(string.Format("GameLoadingManager: loaded: time({0:N2}) frame({1})", Time.time, Time.frameCount));

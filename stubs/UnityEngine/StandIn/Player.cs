@@ -140,6 +140,10 @@ namespace UnityEngine.StandIn
 			Lifecycle.Activated(go);
 			return go;
 		}
+
+		/// <summary>Builds a scene's roots from a scene file (see PrefabLoader.LoadScene).</summary>
+		public static void LoadSceneFile(string file) { PrefabLoader.LoadScene(file); }
+
 		#endregion
 
 		#region Frames

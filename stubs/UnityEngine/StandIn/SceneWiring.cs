@@ -4,9 +4,10 @@
 // - an array or list: an empty one; an AnimationCurve: a straight line from (0,0) to (1,1);
 // - an asset (Sprite, Texture, Material, AudioClip, Font, Shader, ...): a blank placeholder;
 // - a GameObject, Transform or component: a child object named after the field carrying that
-//   component (a field named "...Prefab" gets an inactive template instead).
-// It stops at cycles (a component type already being wired further up), at a depth of 6, and never
-// makes a second copy of a singleton (a type with a static "instance" of its own type).
+//   component (a field named "...Prefab" gets a template instead: a prefab, out of the scene).
+// A field the file sets to null stays null (a reference the game sets at run time). It stops at cycles
+// (a component type already being wired further up), at a depth of 6, and never makes a second copy of a
+// singleton (a type with a static "instance" of its own type).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,9 @@ namespace UnityEngine.StandIn
 		const int MaxDepth = 6;
 
 		public static void Fill(GameObject root) { Fill(root, new Stack<Type>()); }
+
+		/// <summary>An asset (a ScriptableObject) is wired the same way, without child objects.</summary>
+		public static void FillAsset(Object asset) { FillObject(asset, null, new Stack<Type>()); }
 
 		static void Fill(GameObject root, Stack<Type> wiring)
 		{
@@ -35,7 +39,7 @@ namespace UnityEngine.StandIn
 				return;
 			wiring.Push(target.GetType());
 			foreach (FieldInfo f in SerializedFields.Of(target.GetType()))
-				if (IsUnset(f.GetValue(target)))
+				if (IsUnset(f.GetValue(target)) && !PrefabLoader.IsExplicitNull(target, f))
 				{
 					object value = Make(f.FieldType, f.Name, owner, wiring);
 					if (value != null)
@@ -62,8 +66,8 @@ namespace UnityEngine.StandIn
 				FillObject(value, owner, wiring);
 				return value;
 			}
-			if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform)
-				|| (typeof(Component).IsAssignableFrom(type) && CanMake(type, wiring)))
+			if (owner != null && (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform)
+				|| (typeof(Component).IsAssignableFrom(type) && CanMake(type, wiring))))
 			{
 				GameObject child = MakeChild(type, fieldName, owner, wiring);
 				if (type == typeof(GameObject))
@@ -89,13 +93,12 @@ namespace UnityEngine.StandIn
 		{
 			bool template = fieldName.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase);
 			var child = new GameObject(fieldName, false);
+			// A template stays out of the scene (as a prefab asset does), so nothing in it wakes until it is instantiated.
 			if (!template)
 			{
 				child.transform._parent = owner.transform;
 				owner.transform._children.Add(child.transform);
 			}
-			else
-				child._activeSelf = false;
 			if (typeof(Component).IsAssignableFrom(type) && child.GetComponent(type) == null)
 				child.AddComponent(type);
 			wiring.Push(type);
