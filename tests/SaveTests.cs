@@ -1,0 +1,34 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The save file written by DataPersister with its hash, and read back at the next start.</summary>
+[Collection("Player")]
+public class SaveTests
+{
+	[Fact]
+	public void SaveIsReadBackOnlyWhileItsHashHolds()
+	{
+		RuleWorld.Boot();
+		// The save is written only once the UI exists; the UI's own Awake needs the whole lobby, so an
+		// un-awoken one stands in its place.
+		GameObject ui = new GameObject("UiManager");
+		ui.SetActive(false);
+		UiManager.instance = ui.AddComponent<UiManager>();
+		PersistedData pd = DataPersister.instance._data;
+		pd.guid = "guid-1";
+		pd.numCoins = 12345;
+		DataPersister.instance.WriteData();
+
+		new DataPersister().Start();
+		Assert.Equal("guid-1", DataPersister.instance._data.guid);
+		Assert.Equal(12345, DataPersister.instance._data.numCoins);
+
+		string file = Path.Combine(Application.persistentDataPath, "Save_0.exe");
+		File.WriteAllText(file, File.ReadAllText(file).Replace("12345", "99999"));
+		new DataPersister().Start();
+		// refused: a new player's save instead
+		Assert.Equal("", DataPersister.instance._data.guid);
+		Assert.Equal(GameSettings.instance.startCoins, DataPersister.instance._data.numCoins);
+	}
+}
