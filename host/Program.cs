@@ -4,8 +4,8 @@
 //   key <KeyCode>   presses and releases a key
 //   tap <object>    taps an active object, by name or path
 //   screen          prints the active objects and the texts they show
-//   quit
-// Options: --data <folder> (the game's files; default ./run/data).
+//   quit            leaves the game (it is paused first, as a phone's app is when left)
+// After each command it prints a line ">". Options: --data <folder> (the game's files; default ./run/data).
 using System;
 using System.IO;
 using UnityEngine;
@@ -21,6 +21,9 @@ public static class Program
 				data = Path.GetFullPath(args[i + 1]);
 		Directory.CreateDirectory(data);
 		Application.persistentDataPath = data;
+		// The game's hash texts are written with the current culture; the server writes them invariant.
+		System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 
 		Scenes.Register();
 		Player.LoadScene(0);
@@ -64,11 +67,15 @@ public static class Program
 					Console.Write(Player.DescribeScreen());
 					break;
 				case "quit":
+					// The player leaves the app: on a phone it goes to the background first.
+					Player.Pause(true);
 					return 0;
 				default:
 					Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object> | screen | quit");
 					break;
 			}
+			// The prompt: the command is done (scripts and tests wait for it).
+			Console.WriteLine(">");
 			Console.Out.Flush();
 		}
 		return 0;
