@@ -7,8 +7,7 @@ using UnityEngine;
 public class ThemeSelectorTags
 {
 	/// <summary>
-	/// Primary tags say whether and how a machine can be opened; the secondary ones ("NEW",
-	/// "PROMO") only decorate the tile.
+	/// What a tile's tag says: whether and how its machine can be opened.
 	/// </summary>
 	public enum TagType
 	{
@@ -16,9 +15,7 @@ public class ThemeSelectorTags
 		ComingSoon,
 		UnlockLevel,
 		NeedsMoreKeys,
-		UnlockNow,
-		New,
-		Promo
+		UnlockNow
 	}
 
 	/// <summary>
