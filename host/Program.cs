@@ -3,6 +3,7 @@
 //   run <seconds>   runs frames for that much game time
 //   key <KeyCode>   presses and releases a key
 //   tap <object>    taps an active object, by name or path
+//   hold <object> <seconds>  holds a finger on it for that much game time, then lifts it
 //   screen          prints the active objects and the texts they show
 //   quit            leaves the game (it is paused first, as a phone's app is when left)
 // After each command it prints a line ">". Options: --data <folder> (the game's files; default ./run/data).
@@ -63,6 +64,19 @@ public static class Program
 						Player.Frame();
 					}
 					break;
+				case "hold":
+					string[] holdArgs = arg.Split(' ');
+					GameObject held = holdArgs.Length >= 2 ? Player.FindActive(string.Join(" ", holdArgs, 0, holdArgs.Length - 1)) : null;
+					if (held == null || !float.TryParse(holdArgs[holdArgs.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float holdTime))
+						Console.WriteLine("usage: hold <object> <seconds> (an active object)");
+					else
+					{
+						Player.PointerDown(held);
+						Player.Run(holdTime);
+						Player.PointerUp(held);
+						Player.Frame();
+					}
+					break;
 				case "screen":
 					Console.Write(Player.DescribeScreen());
 					break;
@@ -71,7 +85,7 @@ public static class Program
 					Player.Pause(true);
 					return 0;
 				default:
-					Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object> | screen | quit");
+					Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object> | hold <object> <seconds> | screen | quit");
 					break;
 			}
 			// The prompt: the command is done (scripts and tests wait for it).

@@ -51,16 +51,19 @@ public class DownloadRequest
 	}
 
 	/// <summary>
-	/// Registers a requester (once per group and source); it waits to hear the next success or error.
+	/// Registers a requester (once per source and requester: a requester asking again with a new group
+	/// of the same callbacks replaces its old group); it waits to hear the next success or error.
 	/// </summary>
 	public void AddCallbacks(DownloadRequestSource source, DownloadRequestCallbackGroup callbacks)
 	{
-		Registration registration = _registrations.Find(r => r._source == source && r._callbacks == callbacks);
+		Registration registration = _registrations.Find(r => r._source == source && (r._callbacks == callbacks
+			|| (callbacks._successCb != null && Equals(r._callbacks._successCb, callbacks._successCb))));
 		if (registration == null)
 		{
-			registration = new Registration { _source = source, _callbacks = callbacks };
+			registration = new Registration { _source = source };
 			_registrations.Add(registration);
 		}
+		registration._callbacks = callbacks;
 		registration._waiting = true;
 	}
 

@@ -356,8 +356,10 @@ public void OnPress1Button()
 {
 if (_onOneButtonPressed != null)
 {
-_onOneButtonPressed();
+// Cleared before the call: the callback may hide this dialog, and Hide runs a pending callback.
+Action onOneButtonPressed = _onOneButtonPressed;
 _onOneButtonPressed = null;
+onOneButtonPressed();
 }
 
 _readyToClose = true;

@@ -31,6 +31,9 @@ public class GameLoadingManager : MonoBehaviour
 	/// <summary>Every numbered payline the machines can pick from.</summary>
 	public TextAsset _globalPaylineFile;
 
+	/// <summary>The age gate a new player passes before playing.</summary>
+	private const string AGE_GATE_PREFAB = "ui/dialogs/age-gate";
+
 	private void Awake()
 	{
 		instance = this;
@@ -119,6 +122,13 @@ public class GameLoadingManager : MonoBehaviour
 		if (LoadingBackgroundController._instance != null)
 		{
 			LoadingBackgroundController._instance.FadeBackground();
+		}
+
+		// A new save's log starts with the age gate unseen; it shows at every launch until the
+		// player passes it (a failed player sees the lock's timer again).
+		if (!DataPersister.instance._log.seenAgeGateScreen)
+		{
+			uiManager.AsyncInstantiate(AGE_GATE_PREFAB);
 		}
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The gift inbox: one row per unclaimed gift of FreeGiftManager, with what it gives. Tapping a row
-/// claims its gift: it leaves the inbox, its prize is given, it is marked claimed (reported to the
+/// claims its gift: it leaves the inbox, its treasure prize is given, it is marked claimed (reported to the
 /// server) and the game is saved. The list follows the manager's updates while the window is open.
 /// </summary>
 public class GiftBoxWindow : FullScreenWindow
@@ -125,7 +125,10 @@ public class GiftBoxWindow : FullScreenWindow
 
 		FC.Debug.Log("GiftBoxWindow.ClaimGift: " + gift);
 		FreeGiftManager.instance.ClaimFreeGift(gift);
-		TreasurePrize.GivePrize(Brain.instance, (TreasurePrizeType)gift.prizeId, gift.quantity);
+		// Given as a treasure prize, so the balances on screen follow (coin spew, stars, keys).
+		TreasurePrize prize = TreasurePrizeDefinitions.instance._prizeDict[(TreasurePrizeType)gift.prizeId];
+		prize._quantity = gift.quantity;
+		prize.GivePrize(null, SyncType.ModelView);
 		gift.ClaimGiftComplete(true);
 		DataPersister.instance.SaveData(true);
 

@@ -189,6 +189,8 @@ public abstract class PaylineController : MonoBehaviour
 			for (int i = 0; i < lines.Count; i++)
 			{
 				ShowLine(lines[i], pass == 0 && i == 0 && !showAllFirst, i);
+				// The info bar tells what the line shown pays.
+				InformationMessages.instance.ShowPayline(lines[i]._paylineResult);
 				int pulses = Mathf.Max(_NUM_PULSES, 1);
 				float pulseTime = SlotMachine._paylineAnimTime / pulses;
 				for (int p = 0; p < pulses; p++)

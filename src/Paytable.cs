@@ -77,9 +77,9 @@ public class Paytable : FullScreenWindow
     {
         base.BeforeShow();
         
-        if(_slotMachine == null)
+        if(_slotMachine == null || _slotMachine._themeConfig == null)
         {
-            FC.Debug.LogError("SlotMachine is null.");
+            FC.Debug.LogError("No slot machine loaded.");
             return;
         }
         

@@ -374,6 +374,8 @@ public class SlotMachineModel
 	
 	public void TryForceWins()
 	{
+		// A forced win asked for (the admin commands) shapes this spin's board.
+		ActivateOverridedForcedWin();
 	}
 	
 	/** Request new symbol collection at the start of every spin so server can try to force symbols for the spin **/

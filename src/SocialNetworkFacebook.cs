@@ -112,6 +112,9 @@ public static class SocialNetworkFacebook
 		FC.Debug.Log("SocialNetworkFacebook: logged in as " + userId);
 		if (DataPersister.instance._FacebookUserId != userId)
 		{
+			// A newly linked id may already hold a game on the server; that game is then offered
+			// beside this one in the cloud-sync compare dialog.
+			UiManager._facebookConnectedCloudSync = 2;
 			DataPersister.instance._FacebookUserId = userId;
 		}
 		FB.API("/me?fields=first_name", HttpMethod.GET, OnGotProfile);

@@ -193,6 +193,9 @@ public class UiManager : MonoBehaviour
 	private IEnumerator WaitForLoaded()
 	{
 		SetUiButtonStatus(false);
+		// The views loaded with this manager (the machine) have their first frame before the lobby
+		// turns the machine off.
+		yield return null;
 		ShowLobby(true);
 		// Each loop pass yields two frames before checking again.
 		while (!Brain.FullyLoaded) {
@@ -1481,6 +1484,8 @@ public class UiManager : MonoBehaviour
 			if (NewVersionAvailableDialog.instance != null && NewVersionAvailableDialog.instance.Shown()) {
 				return;
 			}
+
+			AsyncInstantiate<NewVersionAvailableDialog>("ui/dialogs/new-version", dialog => dialog._required = required);
 		}
 	}
 

@@ -7,6 +7,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
+// Each test runs a game and a server in real time: one at a time, so their timings don't crowd each other.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The game as the player starts it: the game-server stand-in and the host, each in its own process
 /// (as host/start.sh starts them), with their own data folders. A test types the player's commands

@@ -1,5 +1,5 @@
 // Stand-in for the social sign-in SDK (Facebook.Unity.FB): Init completes; a login is cancelled (nobody
-// signs in) unless a test sets TestUserId; graph calls fail, as there is no social network to reach.
+// signs in) unless a test sets TestUserId (or SOCIAL_TEST_USER_ID); graph calls fail, as there is no social network to reach.
 // Every answer comes one frame later on the main thread.
 using System.Collections.Generic;
 using System.Linq;
@@ -10,9 +10,10 @@ namespace Facebook.Unity
 	{
 		/// <summary>
 		/// Test switch: null (the default) makes every login answer "cancelled". A test sets a user id,
-		/// and the next login signs that user in. Tests set it back.
+		/// and the next login signs that user in. Tests set it back. A test that runs the game in its
+		/// own process sets it there with the environment variable SOCIAL_TEST_USER_ID.
 		/// </summary>
-		public static string TestUserId = null;
+		public static string TestUserId = System.Environment.GetEnvironmentVariable("SOCIAL_TEST_USER_ID");
 
 		public static bool IsInitialized { get; private set; }
 

@@ -1,5 +1,6 @@
 // Stands in for the game's server: the leaderboard (tournament) routes. /leaderboard/List answers the
-// running tournaments of the data folder's tournaments.json with the player's score and rank;
+// running tournaments of the data folder's tournaments.json with the player's score and rank (a
+// progressive one with its jackpot pool);
 // /PostScore and /PostProgressiveScore record the player's score and answer the ranks; /PostScoreFinal
 // answers the player's result, with the prizes of the payout table once the tournament has ended;
 // /PayoutWithKey answers the payout table; /Results answers the ranks around the player.
@@ -91,7 +92,7 @@ namespace GameServer
 			{
 				if (t.startTime == null)
 				{
-					t.startTime = DateTime.UtcNow.AddSeconds(t.startInSeconds);
+					t.startTime = Now.AddSeconds(t.startInSeconds);
 					pinned = true;
 				}
 				if (t.endTime == null)
@@ -176,13 +177,13 @@ namespace GameServer
 			}
 			players.TryGetValue(score.g, out ScoreEntry entry);
 			previousBet = entry != null ? entry.b : 0;
-			if (!IsRunning(t, DateTime.UtcNow))
+			if (!IsRunning(t, Now))
 			{
 				return;
 			}
 			if (entry == null || entry.s != score.s)
 			{
-				entry = new ScoreEntry { s = score.s, t = DateTime.UtcNow };
+				entry = new ScoreEntry { s = score.s, t = Now };
 				players[score.g] = entry;
 			}
 			entry.b = score.b;
@@ -310,7 +311,7 @@ namespace GameServer
 		{
 			var results = new Dictionary<string, TournamentUserScore>();
 			Dictionary<string, Dictionary<string, ScoreEntry>> scores = LoadScores();
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Now;
 			foreach (TournamentEntry t in LoadTournaments())
 			{
 				if (now < End(t) || !scores.TryGetValue(t.key, out Dictionary<string, ScoreEntry> players) || !players.ContainsKey(guid))
@@ -354,14 +355,22 @@ namespace GameServer
 		private Answer ListTournaments(Request r)
 		{
 			PostData pd = ReadPostData(r);
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Now;
 			Dictionary<string, Dictionary<string, ScoreEntry>> scores = LoadScores();
+			Dictionary<string, ProgressiveState> states = Load(PROGRESSIVE_FILE, () => new Dictionary<string, ProgressiveState>());
 			var list = new List<Tournament>();
 			foreach (TournamentEntry t in LoadTournaments())
 			{
 				if (IsRunning(t, now))
 				{
-					list.Add(TournamentFor(t, pd.guid, Ranked(scores, t.key), now, pd.rid));
+					Tournament m = TournamentFor(t, pd.guid, Ranked(scores, t.key), now, pd.rid);
+					if (states.TryGetValue(t.key, out ProgressiveState state))
+					{
+						// a progressive tournament's pool is the jackpot, grown by the bets since its last win
+						m.prizePool = t.prizePool + (ulong)state.pool;
+						m.SetHash();
+					}
+					list.Add(m);
 				}
 			}
 			return Answer.Json(list, list.Count + " running for level " + pd.snType);
@@ -393,7 +402,7 @@ namespace GameServer
 			}
 			response.p = t.prizePool;
 			response.c = (ulong)ranked.Count;
-			response.e = Math.Max(0, (End(t) - DateTime.UtcNow).TotalSeconds);
+			response.e = Math.Max(0, (End(t) - Now).TotalSeconds);
 			response.k = t.key;
 			return Answer.Json(response, score.g + " score " + score.s + " in " + t.key);
 		}
@@ -413,7 +422,7 @@ namespace GameServer
 			}
 			TournamentEntry t = FindTournament(score.k);
 			RecordScore(t, score, out double previousBet);
-			DateTime now = DateTime.UtcNow;
+			DateTime now = Now;
 
 			Dictionary<string, ProgressiveState> states = Load(PROGRESSIVE_FILE, () => new Dictionary<string, ProgressiveState>());
 			if (!states.TryGetValue(t.key, out ProgressiveState state))
@@ -473,7 +482,7 @@ namespace GameServer
 			}
 			TournamentEntry t = FindTournament(score.k);
 			RecordScore(t, score, out _);
-			TournamentUserScore result = UserScore(t, score.g, Ranked(LoadScores(), t.key), LoadClaims(), DateTime.UtcNow, score.rid);
+			TournamentUserScore result = UserScore(t, score.g, Ranked(LoadScores(), t.key), LoadClaims(), Now, score.rid);
 			return Answer.Json(result, score.g + " rank " + result.rank + (result.final ? " final, prize " + result.coinPrize + "/" + result.xpPrize : " not final"));
 		}
 

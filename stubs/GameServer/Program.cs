@@ -92,6 +92,20 @@ namespace GameServer
 		public string DataFolder { get { return _data; } }
 
 		/// <summary>
+		/// The server's clock: the machine's UTC time, moved on by the seconds in the data folder's
+		/// clock.txt when there is one (an admin or a test sets the server's time that way).
+		/// </summary>
+		public DateTime Now
+		{
+			get
+			{
+				string file = Path.Combine(_data, "clock.txt");
+				double seconds = File.Exists(file) ? double.Parse(File.ReadAllText(file).Trim(), System.Globalization.CultureInfo.InvariantCulture) : 0;
+				return DateTime.UtcNow.AddSeconds(seconds);
+			}
+		}
+
+		/// <summary>
 		/// Fills the data folder with the shipped files it does not have yet, then listens on
 		/// http://127.0.0.1:port/.
 		/// </summary>
@@ -323,7 +337,7 @@ namespace GameServer
 		/// <summary>Adds one JSON line to a log file of the data folder.</summary>
 		private void AppendLine(string name, Dictionary<string, object> entry)
 		{
-			entry["time"] = DateTime.UtcNow;
+			entry["time"] = Now;
 			File.AppendAllText(DataPath(name), JsonWriter.Serialize(entry) + "\n");
 		}
 

@@ -62,14 +62,14 @@ namespace GameServer
 		}
 
 		/// <summary>A signed guid answer, dated now (the game dates a new player from it).</summary>
-		private static GuidResponse SignedGuidResponse(string guid, bool hasData, string deviceId, string pdJson)
+		private GuidResponse SignedGuidResponse(string guid, bool hasData, string deviceId, string pdJson)
 		{
 			var response = new GuidResponse();
 			response.guid = guid;
 			response.hasData = hasData;
 			response.deviceId = deviceId;
 			response.pdJson = pdJson;
-			response.date = DateTime.UtcNow;
+			response.date = Now;
 			response.SetHash();
 			return response;
 		}

@@ -1,7 +1,7 @@
 // Stands in for the game's server: the tuning routes. /tuning/data answers the tuning data file that ships
 // with the server (data folder: tuning.json, the TuningData fields), stamped for the asking device with
 // the server time and a new random seed, signed and encrypted the game's way; /tuning/time answers the
-// server's time; /tuning/registerGuid registers a guid to the asking device; /tuning/<name>.txt serves
+// server's time (the machine's clock moved on by clock.txt, see Server.Now); /tuning/registerGuid registers a guid to the asking device; /tuning/<name>.txt serves
 // a dynamic tuning file (data folder: tuning/<name>.txt), encrypted the way the game decrypts it.
 using System;
 using System.IO;
@@ -28,7 +28,7 @@ namespace GameServer
 
 			TuningData tuning = JsonReader.Deserialize<TuningData>(File.ReadAllText(DataPath(TUNING_FILE)));
 			tuning.deviceId = pd.deviceId;
-			tuning.serverTime = DateTime.UtcNow;
+			tuning.serverTime = Now;
 			tuning.rng = _random.Next(1, int.MaxValue);
 			tuning.rid = pd.rid;
 			tuning.SetHash();
@@ -40,7 +40,7 @@ namespace GameServer
 		{
 			PostData pd = ReadPostData(r);
 			var time = new ServerTime();
-			time.dt = DateTime.UtcNow;
+			time.dt = Now;
 			time.d = pd.deviceId;
 			time.rid = pd.rid;
 			time.SetHash();

@@ -1,6 +1,7 @@
 // Stand-in for the device plug-in (EtceteraAndroid, global as the game names it): the device's
 // review prompt, alerts and e-mail/SMS composers. It logs what it was asked and lets the game go on;
-// nobody answers the prompts, so no button events follow.
+// nobody answers the prompts, so no button events follow. Opening the store's review page sends the
+// game to the background, as the store app comes up, and the player comes straight back.
 using UnityEngine;
 
 public static class EtceteraAndroid
@@ -34,5 +35,10 @@ public static class EtceteraAndroid
 	public static void openReviewPageInPlayStore(bool flag)
 	{
 		Debug.Log(string.Format("EtceteraAndroid.openReviewPageInPlayStore: flag({0})", flag));
+		UnityEngine.StandIn.Player.RunNextFrame(() =>
+		{
+			UnityEngine.StandIn.Player.Pause(true);
+			UnityEngine.StandIn.Player.Pause(false);
+		});
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for the store billing plug-in (Prime31.GoogleIAB): a store that takes no payment. Billing is
 // reported supported; an inventory query answers with the products asked about and the purchases
-// still owned; a purchase fails as not paid, unless a test sets TestPurchaseSucceeds. Every answer
-// comes through GoogleIABManager's events one frame later.
+// still owned; a purchase fails as not paid, unless a test sets TestPurchaseSucceeds (in the game's own
+// process, or for a started game through the environment variable GAME_TEST_PURCHASE_SUCCEEDS=1). Every
+// answer comes through GoogleIABManager's events one frame later.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,9 +21,10 @@ namespace Prime31
 
 		/// <summary>
 		/// Test switch: false (the default) makes every purchase fail as not paid. Only a test sets it
-		/// to true, and then a purchase succeeds and is owned until consumed. Tests set it back.
+		/// to true, and then a purchase succeeds and is owned until consumed. Tests set it back. A test
+		/// that starts the game as a process sets GAME_TEST_PURCHASE_SUCCEEDS=1 in its environment.
 		/// </summary>
-		public static bool TestPurchaseSucceeds = false;
+		public static bool TestPurchaseSucceeds = Environment.GetEnvironmentVariable("GAME_TEST_PURCHASE_SUCCEEDS") == "1";
 
 		// Bought and not yet consumed, by product id.
 		static readonly Dictionary<string, GooglePurchase> s_owned = new Dictionary<string, GooglePurchase>();

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.WWW: real HTTP with one HttpClient, on a background task. isDone turns true
-// when the response is in (a coroutine that yields the WWW waits until then). While a request is out,
-// each frame that asks about it waits up to one frame of real time for the answer, so the simulated
-// clock does not run ahead of the network (a local answer arrives within a frame or two, as in Unity).
+// when the response is in, never in the frame the request was made (a coroutine that yields the WWW
+// waits until then). While a request is out, each later frame that asks about it waits up to one frame
+// of real time for the answer, so the simulated clock does not run ahead of the network (a local answer arrives within a frame or two, as in Unity).
 //
 // THE HOST MAP (WWW.HostMap) is the one setting that says where requests go: nothing ever goes to the
 // host the code names. Every host ending in ".example", every IP-address host and "localhost" (the
@@ -60,6 +60,8 @@ namespace UnityEngine
 		readonly Task _task;
 		volatile bool _done;
 		int _waitedFrame = -1;
+		// As in Unity, a request is never done in the frame it is made.
+		readonly int _madeFrame = Time.frameCount;
 		byte[] _bytes = new byte[0];
 		string _error;
 		long _received, _expected;
@@ -181,11 +183,13 @@ namespace UnityEngine
 		#endregion
 
 		#region Result
-		/// <summary>True once the response (or the failure) is in; a pending request holds the frame up to a frame's length of real time.</summary>
+		/// <summary>True once the response (or the failure) is in, from the frame after the request was made; a pending request holds the frame up to a frame's length of real time.</summary>
 		public bool isDone
 		{
 			get
 			{
+				if (Time.frameCount == _madeFrame)
+					return false;
 				if (!_done && _waitedFrame != Time.frameCount)
 				{
 					_waitedFrame = Time.frameCount;

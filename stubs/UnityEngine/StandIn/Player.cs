@@ -221,12 +221,28 @@ namespace UnityEngine.StandIn
 		/// <summary>A tap on the object: pointer down, up and click reach the nearest handlers, as Unity's event system sends them.</summary>
 		public static bool Tap(GameObject go)
 		{
-			var data = new PointerEventData(EventSystem.current) { position = Vector2.zero, pointerPress = go };
-			bool handled = false;
-			handled |= ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown((PointerEventData)d)) != null;
-			handled |= ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp((PointerEventData)d)) != null;
+			bool handled = PointerDown(go);
+			return PointerUp(go) | handled;
+		}
+
+		/// <summary>A finger comes down on the object (and stays until PointerUp: a hold).</summary>
+		public static bool PointerDown(GameObject go)
+		{
+			return ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, Pointer(go), (h, d) => h.OnPointerDown((PointerEventData)d)) != null;
+		}
+
+		/// <summary>The finger lifts off the object: pointer up, then the click.</summary>
+		public static bool PointerUp(GameObject go)
+		{
+			PointerEventData data = Pointer(go);
+			bool handled = ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp((PointerEventData)d)) != null;
 			handled |= ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick((PointerEventData)d)) != null;
 			return handled;
+		}
+
+		static PointerEventData Pointer(GameObject go)
+		{
+			return new PointerEventData(EventSystem.current) { position = Vector2.zero, pointerPress = go };
 		}
 		#endregion
 

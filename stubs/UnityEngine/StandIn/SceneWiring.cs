@@ -1,6 +1,7 @@
 // Part of the Unity stand-in: the one place that wires what a scene or prefab file would have wired.
 // When the stand-in builds a scene object or a prefab, each serialized field still unset gets:
-// - a [Serializable] plain class: a new instance (its own fields wired the same way);
+// - a [Serializable] plain class: a new instance (its own fields wired the same way; one the file gave,
+//   alone or in an array or list, gets its unset fields wired too);
 // - an array or list: an empty one; an AnimationCurve: a straight line from (0,0) to (1,1);
 // - an asset (Sprite, Texture, Material, AudioClip, Font, Shader, ...): a blank placeholder;
 // - a GameObject, Transform or component: a child object named after the field carrying that
@@ -39,13 +40,31 @@ namespace UnityEngine.StandIn
 				return;
 			wiring.Push(target.GetType());
 			foreach (FieldInfo f in SerializedFields.Of(target.GetType()))
-				if (IsUnset(f.GetValue(target)) && !PrefabLoader.IsExplicitNull(target, f))
+			{
+				object current = f.GetValue(target);
+				if (IsUnset(current) && !PrefabLoader.IsExplicitNull(target, f))
 				{
 					object value = Make(f.FieldType, f.Name, owner, wiring);
 					if (value != null)
 						f.SetValue(target, value);
 				}
+				else
+					FillNested(current, owner, wiring);
+			}
 			wiring.Pop();
+		}
+
+		/// <summary>Plain objects the file gave (alone or in an array or list) get their own unset fields wired too.</summary>
+		static void FillNested(object value, GameObject owner, Stack<Type> wiring)
+		{
+			if (value is IList items && !(value is Object))
+			{
+				foreach (object item in items)
+					FillNested(item, owner, wiring);
+			}
+			else if (value != null && !(value is Object) && !value.GetType().IsValueType && SerializedFields.IsPlainSerializable(value.GetType())
+				&& !wiring.Contains(value.GetType()))
+				FillObject(value, owner, wiring);
 		}
 
 		static bool IsUnset(object value) { return value == null || (value is Object o && o == null); }
