@@ -304,7 +304,10 @@ public class RewardTests
 			game.Do("run 2");
 			game.Do("tap vegaslights");
 			UntilShown(game, "XPaysY");
-			game.Do("tap Spin");
+			// the spin button takes taps once the machine has come in
+			string spun = "";
+			for (int i = 0; i < 10 && !spun.Contains("Spinning slot machine for"); i++)
+				spun = game.Do("tap Spin") + game.Do("run 1");
 			UntilShown(game, "Level Up Animation(Clone)");
 			game.Do("run 4");
 			game.Do("tap Chest1");
