@@ -9,8 +9,8 @@ using Xunit;
 /// <summary>
 /// Timed rewards, gifts and promos as a player meets them from the start: the hourly bonus, the daily
 /// gift and its window, the free-gift inbox, the treasure prizes the gifts and the level-up chest give,
-/// the promos the server serves and the machine's info bar. Server time is the server's real clock, so
-/// the hourly bonus test waits for it (15 minutes).
+/// the promos the server serves and the machine's info bar. Server time is the server's clock, which a
+/// test moves on with its clock.txt (seconds ahead of the real clock).
 /// </summary>
 public class RewardTests
 {
@@ -220,6 +220,19 @@ public class RewardTests
 			screen = game.Do("screen");
 			Assert.DoesNotContain("DailyBonus(Clone)", screen);
 			Assert.Equal("105,000", Coins(screen));
+
+			// the next server day: a returning player's extra, the base times the tuning's multiplier less one
+			game.Quit();
+			File.WriteAllText(Path.Combine(game.Folder, "server", "clock.txt"), "86400");
+			game.StartHost();
+			UntilShown(game, "DailyBonus(Clone)");
+			game.Do("run 3");
+			screen = game.Do("screen");
+			Assert.Equal("5,000", Shown(screen, "DailyBonus(Clone)/PlayedYesterdayBar/ReturnAmount"));
+			Assert.Equal("10,000", Shown(screen, "DailyBonus(Clone)/TotalBar/TotalAmount"));
+			game.Do("tap DailyBonus(Clone)/Collect");
+			game.Do("run 4");
+			Assert.Equal("115,000", Coins(game.Do("screen")));
 		}
 	}
 
@@ -396,6 +409,32 @@ public class RewardTests
 			Assert.Contains("Promo play button pressed! Playing machine vegaslights", log);
 			UntilLogged(game, "SlotMachine.LoadSlotMachine: done! vegaslights", log);
 			Assert.Equal("Playing 20 lines - Good Luck!", Shown(UntilShown(game, "XPaysY"), "SlotMachine/UI/XPaysY"));
+		}
+	}
+
+	[Fact]
+	public void ThemeUnlockPromoOpensALockedMachineWhileItRuns()
+	{
+		using (var game = new GameBoot())
+		{
+			FirstStart(game);
+			game.Quit();
+			const string bundle = "promos-2/1/goldrush-unlock/goldrush-unlock.2x.android.0.unity3d";
+			ServerFile(game, "bundles/" + bundle, "{\"assets\":[\"promos/goldrush-unlock\"]}");
+			ServerFile(game, "promos.json", "[{\"_id\":\"goldrush-unlock\",\"_segmentName\":\"everyone\",\"_url\":\"" + bundle + "\","
+				+ "\"_triggerTime\":60,\"_retriggerTime\":1440,\"_showTime\":5,\"_priority\":1,\"_vipLevel\":\"All\",\"guids\":[\"" + Guid(game) + "\"]}]");
+
+			game.StartHost();
+			UntilShown(game, "GoldrushUnlock(Clone)");
+			UntilShown(game, "DailyBonus(Clone)");
+			game.Do("tap DailyBonus(Clone)/Collect");
+			game.Do("run 4");
+			// the machine needs 3 keys, the player has 1: the promo opens it all the same, and unlocks nothing for good
+			string log = game.Do("tap goldrush") + game.Do("run 3");
+			Assert.Contains("newTheme=goldrush", log);
+			Assert.DoesNotContain("KeyManagerWindow(Clone)", game.Do("screen"));
+			game.Quit();
+			Assert.DoesNotContain("goldrush", Save(game).GetProperty("unlockedMachines").EnumerateArray().Select(e => e.GetString()));
 		}
 	}
 }

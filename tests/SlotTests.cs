@@ -417,10 +417,14 @@ public class SlotTests
 	}
 
 	[Fact]
-	public void ABigWinShowsItsBanner()
+	public void ABigWinShowsItsBannerAndThenAsksForAReview()
 	{
 		using (var game = Boot())
 		{
+			game.Quit();
+			// a player at the level the tuning asks before a review is asked for (incentReviewMinLevel)
+			EditSave(game, pd => pd.xpLevel = 10);
+			game.StartHost();
 			Enter(game, "vegaslights");
 			// the tuning forces a big win (4 bets or more) within 15 spins
 			for (int i = 0; i < 20; i++)
@@ -432,11 +436,12 @@ public class SlotTests
 					continue;
 				Assert.Matches("\"(BIG|HUGE|MEGA) WIN!\"", banner);
 				double win = Number(Text(banner, "Credits"));
-				Assert.True(win >= 4 * 100);
+				Assert.True(win >= 4 * 200);
 				Spin(game, "run 0");
 				game.Do("run 35");
 				if (!log.Contains("FREE Spinning"))
 					Assert.Equal(BalanceAfterBet(log) + win, Coins(game));
+				Assert.Contains("Text \"Are you having fun?\"", game.Do("screen"));
 				return;
 			}
 			Assert.Fail("no big win in 20 spins");

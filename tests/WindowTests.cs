@@ -362,6 +362,20 @@ public class PaidStoreWindowTests
 			Assert.Equal(1000, save.GetProperty("vipPoints").GetDouble());
 			Assert.Equal(1, save.GetProperty("numPurchases").GetDouble());
 			Assert.Equal(6, save.GetProperty("keyCount").GetDouble());
+
+			// the next start asks a VIP to sync by signing in; the daily gift from the top bar then pays the
+			// base with the VIP extra: the tier's multiplier (Gold, 3x) on the base
+			game.StartHost();
+			for (int i = 0; i < 30 && !game.Do("screen").Contains("VipPopUp(Clone)"); i++)
+			{
+				game.Do("run 1");
+				System.Threading.Thread.Sleep(100);
+			}
+			game.Do("tap VipPopUpClose");
+			game.Do("run 2");
+			log = game.Do("tap TopBar/DailyGift/Collect") + game.Do("run 4");
+			Assert.Contains("GetGift - opening chest!", log);
+			Assert.Contains("_textBox \"3,615,000\"", game.Do("screen"));
 		}
 	}
 }
