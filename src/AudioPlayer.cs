@@ -53,10 +53,10 @@ public class AudioPlayer : MonoBehaviour
 
 	#region Playing
 	/// <summary>
-	/// Plays a sound after delay seconds at volume (times the clip's own volume), from startTime
-	/// seconds into the clip, at pitch, fading in over fadeInTime seconds. It plays on source if one
-	/// is given, else on a free pooled source. onStart gets the source when it starts (at once when
-	/// there is no delay), onFinish when it stops (unless a fade killed it).
+	/// Plays a sound after delay seconds at volume (times the clip's own volume) and pitch, on a free
+	/// pooled source. onStart gets the source when it starts (at once when there is no delay),
+	/// onFinish when it stops (unless a fade killed it). startTime, fadeInTime and source are not
+	/// used: every caller passes 0, 0 and null.
 	/// </summary>
 	public void PlaySoundEffect(FCSoundClip clip, float delay = 0f, float volume = 1f,
 		Action<AudioSource> onStart = null, Action<AudioSource> onFinish = null,
@@ -68,7 +68,7 @@ public class AudioPlayer : MonoBehaviour
 			return;
 		}
 
-		StartCoroutine(PlaySoundEffectCor(clip, delay, volume, onStart, onFinish, startTime, pitch, fadeInTime, source, priority));
+		StartCoroutine(PlaySoundEffectCor(clip, delay, volume, onStart, onFinish, pitch, priority));
 	}
 
 	/// <summary>
@@ -89,35 +89,23 @@ public class AudioPlayer : MonoBehaviour
 	}
 
 	private IEnumerator PlaySoundEffectCor(FCSoundClip clip, float delay, float volume,
-		Action<AudioSource> onStart, Action<AudioSource> onFinish,
-		float startTime, float pitch, float fadeInTime, AudioSource source, SoundGroup group)
+		Action<AudioSource> onStart, Action<AudioSource> onFinish, float pitch, SoundGroup group)
 	{
 		if (delay > 0f)
 		{
 			yield return new WaitForSeconds(delay);
 		}
 
-		AudioSource src = source != null ? source : GetFreeSource();
+		// a free source is neither fading nor killed
+		AudioSource src = GetFreeSource();
 		_inUse.Add(src);
-		_killed.Remove(src);
-		StopFade(src);
 		SetSourceGroup(src, group);
 
-		float targetVolume = Mathf.Clamp01(volume * clip._volume);
 		src.clip = clip._audioClip;
 		src.loop = clip._loop;
 		src.pitch = pitch;
-		src.volume = fadeInTime > 0f ? 0f : targetVolume;
+		src.volume = Mathf.Clamp01(volume * clip._volume);
 		src.Play();
-		if (startTime > 0f)
-		{
-			src.time = startTime;
-		}
-
-		if (fadeInTime > 0f)
-		{
-			StartFade(src, FadeCor(src, fadeInTime, 0f, 0f, targetVolume, false, false));
-		}
 
 		if (onStart != null)
 		{
@@ -140,9 +128,9 @@ public class AudioPlayer : MonoBehaviour
 
 	#region Fading
 	/// <summary>
-	/// After delay seconds, fades the source to silence over duration seconds and stops it. A
-	/// non-zero forcedCurentVolumeDecibells first sets its volume to that level (0 keeps the current
-	/// volume). killOnComplete also drops the finish callback of the sound that played on it.
+	/// After delay seconds, fades the source from its current volume to silence over duration seconds
+	/// and stops it. forcedCurentVolumeDecibells is not used: every caller passes 0. killOnComplete
+	/// also drops the finish callback of the sound that played on it.
 	/// </summary>
 	public void FadeAudioSource(AudioSource src, float duration, float forcedCurentVolumeDecibells, float delay, bool killOnComplete)
 	{
@@ -152,8 +140,7 @@ public class AudioPlayer : MonoBehaviour
 		}
 
 		StopFade(src);
-		float startVolume = forcedCurentVolumeDecibells != 0f ? Mathf.Clamp01(Mathf.Pow(10f, forcedCurentVolumeDecibells / 20f)) : src.volume;
-		StartFade(src, FadeCor(src, duration, delay, startVolume, 0f, true, killOnComplete));
+		StartFade(src, FadeCor(src, duration, delay, src.volume, killOnComplete));
 	}
 
 	/// <summary>
@@ -170,7 +157,7 @@ public class AudioPlayer : MonoBehaviour
 		}
 	}
 
-	private IEnumerator FadeCor(AudioSource src, float duration, float delay, float from, float to, bool stopAtEnd, bool kill)
+	private IEnumerator FadeCor(AudioSource src, float duration, float delay, float from, bool kill)
 	{
 		if (delay > 0f)
 		{
@@ -180,7 +167,7 @@ public class AudioPlayer : MonoBehaviour
 		float t = 0f;
 		while (t < duration && src != null)
 		{
-			src.volume = Mathf.Lerp(from, to, t / duration);
+			src.volume = Mathf.Lerp(from, 0f, t / duration);
 			yield return null;
 			t += Time.deltaTime;
 		}
@@ -191,15 +178,12 @@ public class AudioPlayer : MonoBehaviour
 			yield break;
 		}
 
-		src.volume = to;
-		if (stopAtEnd)
+		src.volume = 0f;
+		if (kill && _inUse.Contains(src))
 		{
-			if (kill && _inUse.Contains(src))
-			{
-				_killed.Add(src);
-			}
-			src.Stop();
+			_killed.Add(src);
 		}
+		src.Stop();
 	}
 
 	private void StopFade(AudioSource src)

@@ -237,8 +237,8 @@ public class BigWinText : MonoBehaviour, IPointerClickHandler
 	#region Hiding
 
 	/// <summary>
-	/// Takes the banner down. Animated, it is cut short and hides as after a tap; otherwise it is
-	/// removed at once and the flow is released.
+	/// Takes the banner down: it is removed at once and the flow is released. animated is not used:
+	/// every caller passes false.
 	/// </summary>
 	public void HideBigWinMessage(bool animated)
 	{
@@ -248,11 +248,6 @@ public class BigWinText : MonoBehaviour, IPointerClickHandler
 		}
 
 		_interrupted = true;
-		if (animated)
-		{
-			return;
-		}
-
 		if (_showCor != null)
 		{
 			StopCoroutine(_showCor);

@@ -23,7 +23,7 @@ public class ExpManager : MonoBehaviour
 	public TextBoxProxy _levelText;
 
 	/// <summary>The XP the bar shows, towards _nextExpAmountView.</summary>
-	[NonSerialized] public double _expAmountView;
+	private double _expAmountView;
 	/// <summary>The XP the bar's level needs.</summary>
 	[NonSerialized] public double _nextExpAmountView;
 	/// <summary>How full the bar is, 0 to 1.</summary>
@@ -124,22 +124,15 @@ public class ExpManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the bar to the model's XP and level (full while a level-up is still to come), and ends a
-	/// level-up.
+	/// Sets the bar to the model's XP and level, and ends a level-up. isItJackpot is not used: every
+	/// caller passes false.
 	/// </summary>
 	public void ResetBar(bool isItJackpot)
 	{
 		_isLevelingUp = false;
 		_levelView = _model._expLevel;
 		UpdateLevelText();
-		if (isItJackpot)
-		{
-			SetView(_model._nextExpAmount, _model._nextExpAmount);
-		}
-		else
-		{
-			SetView(_model._expAmount, _model._nextExpAmount);
-		}
+		SetView(_model._expAmount, _model._nextExpAmount);
 	}
 	#endregion
 

@@ -102,12 +102,12 @@ public static class ExtensionMethods
 	#region AppendSpecial
 	public static StringBuilder AppendSpecial(this StringBuilder sb, DateTime date)
 	{
-		return sb.Append(date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+		return sb.Append(ValueText(date));
 	}
 
 	public static StringBuilder AppendSpecial(this StringBuilder sb, float value)
 	{
-		return sb.Append(value.ToString("r", CultureInfo.InvariantCulture));
+		return sb.Append(ValueText(value));
 	}
 
 	/// <summary>Items in order, each followed by a comma; a null collection writes nothing.</summary>
@@ -119,7 +119,7 @@ public static class ExtensionMethods
 		}
 		foreach (T item in items)
 		{
-			AppendValue(sb, item);
+			sb.Append(ValueText(item));
 			sb.Append(',');
 		}
 		return sb;
@@ -162,15 +162,10 @@ public static class ExtensionMethods
 		{
 			sb.Append(kv.Key);
 			sb.Append(':');
-			AppendValue(sb, kv.Value);
+			sb.Append(ValueText(kv.Value));
 			sb.Append(',');
 		}
 		return sb;
-	}
-
-	private static void AppendValue(StringBuilder sb, object value)
-	{
-		sb.Append(ValueText(value));
 	}
 
 	private static string ValueText(object value)

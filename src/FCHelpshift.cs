@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
 
 /// <summary>
@@ -39,30 +38,25 @@ public class FCHelpshift
 	/// <summary>The player's ids and state, filed with each support request.</summary>
 	private string MetadataText(string info1, string info2)
 	{
-		Dictionary<string, object> meta = new Dictionary<string, object>();
-		meta["deviceId"] = HelperMethods.DeviceId;
-		meta["version"] = AppVersion.fullVersion;
-		meta["os"] = HelperMethods.OperatingSystem;
+		StringBuilder text = new StringBuilder();
+		text.AppendFormat("deviceId={0} ", HelperMethods.DeviceId);
+		text.AppendFormat("version={0} ", AppVersion.fullVersion);
+		text.AppendFormat("os={0} ", HelperMethods.OperatingSystem);
 		if (DataPersister.instance != null && DataPersister.instance._data != null)
 		{
 			PersistedData pd = DataPersister.instance._data;
-			meta["guid"] = pd.guid;
-			meta["fbUserId"] = pd.fbUserId;
-			meta["level"] = pd.xpLevel;
-			meta["coins"] = pd.numCoins;
+			text.AppendFormat("guid={0} ", pd.guid);
+			text.AppendFormat("fbUserId={0} ", pd.fbUserId);
+			text.AppendFormat("level={0} ", pd.xpLevel);
+			text.AppendFormat("coins={0} ", pd.numCoins);
 		}
 		if (info1 != null)
 		{
-			meta["info1"] = info1;
+			text.AppendFormat("info1={0} ", info1);
 		}
 		if (info2 != null)
 		{
-			meta["info2"] = info2;
-		}
-		StringBuilder text = new StringBuilder();
-		foreach (KeyValuePair<string, object> kv in meta)
-		{
-			text.AppendFormat("{0}={1} ", kv.Key, kv.Value);
+			text.AppendFormat("info2={0} ", info2);
 		}
 		return text.ToString().TrimEnd();
 	}

@@ -19,30 +19,13 @@ public class FCWWW
 	private const string TIMEOUT_ERROR = "timeout";
 
 	/// <summary>
-	/// Runs the request (a GET when form is null, else a POST of the form, with the extra headers
-	/// if any) and fills result when it ends. noProgressTimeout: seconds without any progress
-	/// before giving up; totalTimeout: seconds for the whole request.
+	/// Runs the request (a GET when form is null, else a POST of the form) and fills result when it
+	/// ends. headers is not used: every caller passes null. noProgressTimeout: seconds without any
+	/// progress before giving up; totalTimeout: seconds for the whole request.
 	/// </summary>
 	public IEnumerator Post(FCWWWResult result, string url, WWWForm form, Dictionary<string, string> headers, float noProgressTimeout, float totalTimeout)
 	{
-		WWW www;
-		if (form == null)
-		{
-			www = headers == null ? new WWW(url) : new WWW(url, null, headers);
-		}
-		else if (headers == null)
-		{
-			www = new WWW(url, form);
-		}
-		else
-		{
-			Dictionary<string, string> allHeaders = new Dictionary<string, string>(form.headers);
-			foreach (KeyValuePair<string, string> header in headers)
-			{
-				allHeaders[header.Key] = header.Value;
-			}
-			www = new WWW(url, form.data, allHeaders);
-		}
+		WWW www = form == null ? new WWW(url) : new WWW(url, form);
 		result.www = www;
 		result.error = null;
 		result.text = null;

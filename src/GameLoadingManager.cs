@@ -139,24 +139,23 @@ public class GameLoadingManager : MonoBehaviour
 	}
 
 	/// <summary>A copy of the prefab of that name from Resources, active.</summary>
-	private static GameObject LoadView(string prefabName)
+	private static void LoadView(string prefabName)
 	{
 		GameObject prefab = Resources.Load(prefabName) as GameObject;
 		if (prefab == null)
 		{
 			FC.Debug.LogError("GameLoadingManager: no prefab named '" + prefabName + "' in Resources");
-			return null;
+			return;
 		}
 		GameObject view = Instantiate(prefab);
 		view.name = prefab.name;
 		view.SetActive(true);
-		return view;
 	}
 
-	private static T AddManager<T>(string name) where T : Component
+	private static void AddManager<T>(string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		DontDestroyOnLoad(go);
-		return go.AddComponent<T>();
+		go.AddComponent<T>();
 	}
 }

@@ -72,20 +72,14 @@ public class GiftBoxWindow : FullScreenWindow
 		row.gameObject.SetActive(true);
 		_rows.Add(row.gameObject);
 
-		// A row template without a label of its own gets one.
-		TextBoxProxy label = row.GetComponentInChildren<TextBoxProxy>();
-		if (label == null)
-		{
-			label = row.gameObject.AddComponent<TextBoxProxy>();
-		}
-		label.text = DescribeGift(gift);
+		row.GetComponentInChildren<TextBoxProxy>().text = DescribeGift(gift);
 
 		row.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => ClaimGift(gift));
 	}
 
 	private static string DescribeGift(FreeGifts gift)
 	{
-		string prize = string.Format("{0:N0} {1}", gift.quantity, PrizeName((TreasurePrizeType)gift.prizeId));
+		string prize = string.Format("{0:N0} {1}", gift.quantity, TreasurePrize.GetNameForPrize((TreasurePrizeType)gift.prizeId, gift.quantity));
 		string from = string.IsNullOrEmpty(gift.senderFirstName) ? string.Empty : " from " + gift.senderFirstName;
 		if (string.IsNullOrEmpty(gift.giftDescription))
 		{
@@ -94,31 +88,12 @@ public class GiftBoxWindow : FullScreenWindow
 		return gift.giftDescription + from + ": " + prize;
 	}
 
-	private static string PrizeName(TreasurePrizeType type)
-	{
-		switch (type)
-		{
-			case TreasurePrizeType.CoinVariableAmount:
-				return "Coins";
-			case TreasurePrizeType.ExperienceVariableAmount:
-				return "XP";
-			case TreasurePrizeType.VIPPoints:
-				return "VIP Points";
-			case TreasurePrizeType.MaxBet:
-				return "Max Bet";
-			case TreasurePrizeType.Key:
-				return "Keys";
-			default:
-				return type.ToString();
-		}
-	}
-
 	/// <summary>
 	/// Gives a gift's prize once: a gift already claimed or no longer claimable is left alone.
 	/// </summary>
 	public void ClaimGift(FreeGifts gift)
 	{
-		if (gift.claimed || !FreeGiftManager.instance.IsGiftClaimable(gift, true))
+		if (!FreeGiftManager.instance.IsGiftClaimable(gift, true))
 		{
 			return;
 		}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Text;
 using JsonFx.Json;
 using UnityEngine;
@@ -140,26 +139,10 @@ public static class HelperMethods
 		return (date.ToUniversalTime() - UNIX_EPOCH).TotalSeconds;
 	}
 
-	/// <summary>Runs the action after delay seconds of game time (on the next frame for 0).</summary>
+	/// <summary>Runs the action after delay seconds of game time, on Brain's coroutine.</summary>
 	public static void CallAfterDelay(Action action, float delay)
 	{
-		Brain.instance.StartCoroutine(CallAfterDelayCor(action, delay));
-	}
-
-	private static IEnumerator CallAfterDelayCor(Action action, float delay)
-	{
-		if (delay > 0f)
-		{
-			yield return new WaitForSeconds(delay);
-		}
-		else
-		{
-			yield return null;
-		}
-		if (action != null)
-		{
-			action();
-		}
+		Brain.instance.StartCoroutine(Brain.instance.CallWithDelay(action, delay));
 	}
 	#endregion
 
@@ -183,16 +166,10 @@ public static class HelperMethods
 		ChangeLayer(go, LayerMask.NameToLayer(layerName), true);
 	}
 
-	/// <summary>Shuffles the array in place (Fisher-Yates).</summary>
+	/// <summary>Shuffles the array in place (Fisher-Yates) with Brain's generator.</summary>
 	public static void Shuffle<T>(T[] array)
 	{
-		for (int i = array.Length - 1; i > 0; i--)
-		{
-			int j = UnityEngine.Random.Range(0, i + 1);
-			T tmp = array[i];
-			array[i] = array[j];
-			array[j] = tmp;
-		}
+		array.Shuffle(Brain.instance._rnd);
 	}
 	#endregion
 

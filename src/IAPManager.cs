@@ -96,7 +96,6 @@ public class IAPManager
 	private event Action<string> _onPurchaseComplete;
 	private event Action<string> _onPurchaseError;
 	private event Action _onRefreshPurchaseData;
-	private Action _pendingRefreshCbs;
 
 	// the store's records of the unconsumed purchases, by sku
 	private readonly Dictionary<string, GooglePurchase> _ownedPurchases = new Dictionary<string, GooglePurchase>();
@@ -368,13 +367,6 @@ public class IAPManager
 		{
 			_onRefreshPurchaseData();
 		}
-
-		Action pending = _pendingRefreshCbs;
-		_pendingRefreshCbs = null;
-		if (pending != null)
-		{
-			pending();
-		}
 	}
 	#endregion
 
@@ -394,15 +386,11 @@ public class IAPManager
 
 	/// <summary>
 	/// Asks the store for its prices and the purchases not yet consumed (at most once a minute
-	/// unless forced); cb and the windows' refresh callbacks run when it answers.
+	/// unless forced); the windows' refresh callbacks run when it answers. cb is not acted on
+	/// (callers pass none).
 	/// </summary>
 	public void RefreshPurchaseData(Action cb = null, bool force = false)
 	{
-		if (cb != null)
-		{
-			_pendingRefreshCbs += cb;
-		}
-
 		if (!_billingSupported || _queryingInventory)
 		{
 			return;
@@ -591,11 +579,7 @@ public class IAPManager
 		FC.Debug.Log("IAPManager: purchase verified: " + sku);
 
 		PersistedData pd = DataPersister.instance._data;
-		if (pd.owedSkus == null)
-		{
-			pd.owedSkus = new HashSet<string>();
-		}
-		pd.owedSkus.Add(sku);
+		AddOwedSku(sku);
 		pd.numPurchasesVerified++;
 		pd.lifetimeUsdSpendVerified += GetUsdPriceForSku(sku);
 		DataPersister.instance.SaveData(true);
@@ -695,30 +679,26 @@ public class IAPManager
 
 	/// <summary>
 	/// A purchase went through but the window that made it is gone: the player is told the coins
-	/// are kept for them. saveAsOwed keeps the sku owed in the save; showRetry offers to look for
-	/// it at the store again.
+	/// are kept for them, and the sku is saved as owed. saveAsOwed and showRetry are not acted on
+	/// (callers pass true and false).
 	/// </summary>
 	public void ShowPendingSkuDialog(string sku, bool saveAsOwed, bool showRetry)
 	{
-		if (saveAsOwed)
-		{
-			PersistedData pd = DataPersister.instance._data;
-			if (pd.owedSkus == null)
-			{
-				pd.owedSkus = new HashSet<string>();
-			}
-			pd.owedSkus.Add(sku);
-			DataPersister.instance.SaveData(true);
-		}
+		AddOwedSku(sku);
+		DataPersister.instance.SaveData(true);
 
-		if (showRetry)
+		Brain.instance.ShowGenericInfoMessage("Your purchase went through. The coins are kept for you and are added the next time you open the coin store.");
+	}
+
+	/// <summary>Marks the sku paid for and checked, coins not given yet (not saved here).</summary>
+	private void AddOwedSku(string sku)
+	{
+		PersistedData pd = DataPersister.instance._data;
+		if (pd.owedSkus == null)
 		{
-			Brain.instance.ShowGenericErrorMessage("Your purchase is still waiting at the store.", () => RefreshPurchaseData(null, true));
+			pd.owedSkus = new HashSet<string>();
 		}
-		else
-		{
-			Brain.instance.ShowGenericInfoMessage("Your purchase went through. The coins are kept for you and are added the next time you open the coin store.");
-		}
+		pd.owedSkus.Add(sku);
 	}
 	#endregion
 

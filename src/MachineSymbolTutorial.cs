@@ -31,16 +31,11 @@ public class MachineSymbolTutorial : FullScreenWindow
 	{
 		_page = page;
 		SymbolValue value = _symbols[page];
-		foreach (Symbol symbol in UiManager.instance._themeConfig._symbols)
-		{
-			if (symbol._value == value)
-			{
-				_title.text = symbol._name.ToUpper();
-				_body.text = symbol._desc;
-				break;
-			}
-		}
-		_symbolImage.sprite = SlotMachine.instance._symbolCollectionManager._model.GetSpriteIdForSymbolId(value)._sprite;
+		SymbolCollectionManagerModel model = SlotMachine.instance._symbolCollectionManager._model;
+		Symbol symbol = model.GetSymbolForSymbolId(value);
+		_title.text = symbol._name.ToUpper();
+		_body.text = symbol._desc;
+		_symbolImage.sprite = model.GetSpriteIdForSymbolId(value)._sprite;
 	}
 
 	public void NextButtonPressed()

@@ -56,29 +56,13 @@ public class OptionPickScreen : MonoBehaviour, iWindow
 	/// </summary>
 	public void Hide()
 	{
-		if (BeginHide())
-		{
-			StartCoroutine(HideCor());
-		}
-	}
-
-	public void HideImmediately()
-	{
-		if (BeginHide())
-		{
-			Close();
-		}
-	}
-
-	private bool BeginHide()
-	{
 		if (_hidden)
 		{
-			return false;
+			return;
 		}
 		_hidden = true;
 		_isRunning = false;
-		return true;
+		StartCoroutine(HideCor());
 	}
 
 	private IEnumerator HideCor()

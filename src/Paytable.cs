@@ -77,9 +77,9 @@ public class Paytable : FullScreenWindow
     {
         base.BeforeShow();
         
-        if(_slotMachine == null || _slotMachine._themeConfig == null)
+        if(_slotMachine == null)
         {
-            FC.Debug.LogError("No slot machine loaded.");
+            FC.Debug.LogError("SlotMachine is null.");
             return;
         }
         

@@ -144,8 +144,8 @@ public class PaytablePage : MonoBehaviour {
 
                 break;
             case SymbolValue.Hi_Bonus:
-                // None is grouped with Pachinko, so a theme with no bonus type still gets the
-                // Pachinko text.
+                // OldBonus (0, an unset type) is grouped with Pachinko, so a theme with no bonus
+                // type still gets the Pachinko text.
                 if (sm._themeConfig._bonusGameType == SlotMachineBonusGameType.Pachinko || sm._themeConfig._bonusGameType == SlotMachineBonusGameType.OldBonus) {
                     val += string.Format("3+ {0} awards the PACHINKO BONUS.\nLand each PACHINKO BALL in a BASKET to WIN the corresponding PRIZE!\nWatch out for pegs and other objects which may throw your Pachinko Ball off course.", symbol._name.ToUpper());
                 }

@@ -6,15 +6,8 @@ using UnityEngine;
 /// </summary>
 public class ReelMask : MonoBehaviour
 {
-	[System.NonSerialized]
-	public float _width;
-	[System.NonSerialized]
-	public float _height;
-
 	public void SetSize(float width, float height)
 	{
-		_width = width;
-		_height = height;
 		transform.localScale = new Vector3(width, height, 1f);
 	}
 }

@@ -3,8 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps an object at a place given relative to the screen: a point as a fraction of the screen
 /// size (0,0 bottom left to 1,1 top right) plus an offset in units (_position, whose z is the
-/// depth). UpdateValues places it; it is placed again every frame so a change of the offset or the
-/// screen shows at once.
+/// depth). UpdateValues places it.
 /// </summary>
 public class RelativePosition : MonoBehaviour
 {
@@ -14,10 +13,5 @@ public class RelativePosition : MonoBehaviour
 	public void UpdateValues()
 	{
 		transform.position = new Vector3(Screen.width * _screenPoint.x, Screen.height * _screenPoint.y, 0f) + _position;
-	}
-
-	void LateUpdate()
-	{
-		UpdateValues();
 	}
 }

@@ -93,7 +93,6 @@ public class SlotReelDistance : MonoBehaviour
 	public event Action<int, SlotReelSymbol, SymbolSpriteData> OnCycleSymbol;
 
 	const float CYCLE_TOLERANCE = 0.0001f;
-	const float KEEP_SPINNING_TIME = 3600f;
 
 	SlotReelSymbol[] _holders = new SlotReelSymbol[0];
 	// Data of the symbols that left at the bottom (and the top), so moving back shows them again.
@@ -286,7 +285,7 @@ public class SlotReelDistance : MonoBehaviour
 	#region Spin
 	/// <summary>
 	/// Spins the reel for time seconds, bringing in symbolsToPass symbols (the last of them the final
-	/// board). With keepSpinning the reel spins on at full speed after that time until StopSpin.
+	/// board). keepSpinning is not acted on: the only caller passes false, so the reel always lands.
 	/// </summary>
 	public void Spin(float time, int symbolsToPass, bool keepSpinning)
 	{
@@ -316,16 +315,7 @@ public class SlotReelDistance : MonoBehaviour
 			breathTime = 0f;
 		}
 
-		if (keepSpinning)
-		{
-			float speed = symbolsToPass / Mathf.Max(time, 0.01f);
-			float from = _plan.Count > 0 ? _plan[0]._distance(1f) : start;
-			_plan.Add(new Segment { _duration = KEEP_SPINNING_TIME, _distance = u => from + speed * KEEP_SPINNING_TIME * u });
-		}
-		else
-		{
-			AddTravel(landing, Mathf.Max(time - breathTime, 0.05f), false);
-		}
+		AddTravel(landing, Mathf.Max(time - breathTime, 0.05f), false);
 
 		StartPlan(State.Spinning);
 		PlayThemeSound(_machine._themeConfig._reelStart);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,8 +8,6 @@ using UnityEngine;
 public class SymbolAnimationSkinOverrides : MonoBehaviour
 {
 	public static SymbolAnimationSkinOverrides instance;
-
-	private Dictionary<SymbolValue, string> _skins = new Dictionary<SymbolValue, string>();
 
 	private void Awake()
 	{
@@ -27,7 +24,6 @@ public class SymbolAnimationSkinOverrides : MonoBehaviour
 
 	public void SetSkin(SymbolValue symbol, string skin)
 	{
-		_skins[symbol] = skin;
 		FC.Debug.LogFormat("SymbolAnimationSkinOverrides: {0} uses skin {1}", symbol, skin);
 	}
 }

@@ -12,7 +12,8 @@ public static class SymbolPoolManager
 	static Dictionary<SymbolAnimation, SymbolAnimation> _prefabOf = new Dictionary<SymbolAnimation, SymbolAnimation>();
 
 	/// <summary>
-	/// Makes an empty pool for every custom art prefab of the theme's symbols.
+	/// Starts afresh for a theme: the old pools go, and each prefab gets its pool the first time
+	/// it is asked for.
 	/// </summary>
 	public static void CreatePools(SlotMachineThemeConfig themeConfig)
 	{
@@ -20,24 +21,6 @@ public static class SymbolPoolManager
 		_root = new GameObject("symbol pools");
 		_root.SetActive(false);
 		Object.DontDestroyOnLoad(_root);
-
-		foreach (Symbol symbol in themeConfig._symbols)
-		{
-			if (!symbol._useCustomAnimationForSprite)
-			{
-				continue;
-			}
-			AddPool(symbol._symbolAnimation);
-			AddPool(symbol._symbolStatic);
-			AddPool(symbol._expandingSymbolAnimation);
-			if (symbol._dynamicHeightStaticSymbols != null)
-			{
-				foreach (SymbolAnimation anim in symbol._dynamicHeightStaticSymbols)
-				{
-					AddPool(anim);
-				}
-			}
-		}
 	}
 
 	/// <summary>

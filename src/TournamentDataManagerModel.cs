@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -15,8 +14,6 @@ public class TournamentDataManagerModel
 	private const int NUM_GUEST_PICTURES = 12;
 	private const string GUEST_PICTURES_PATH = "GuestPictures/";
 
-	private static Dictionary<string, Sprite> _guestSprites = new Dictionary<string, Sprite>();
-
 	public string name;
 	public Tournament _data;
 	public LeaderboardRank[] _leaderboardRanks;
@@ -31,8 +28,8 @@ public class TournamentDataManagerModel
 	public TournamentPayoutLevel[] _payouts;
 
 	/// <summary>
-	/// Stores the ranks for the ranking screen. Guests get their guest name and picture, as the
-	/// in-game strip gives them.
+	/// Stores the ranks for the ranking screen. Guests get their guest name, as the in-game strip
+	/// gives them.
 	/// </summary>
 	public void GotTournamentRanks(LeaderboardRank[] ranks)
 	{
@@ -40,10 +37,6 @@ public class TournamentDataManagerModel
 		{
 			foreach (LeaderboardRank rank in ranks)
 			{
-				if (string.IsNullOrEmpty(rank.f))
-				{
-					rank.guestPicture = GetGuestPictureName(rank.g);
-				}
 				if (string.IsNullOrEmpty(rank.n))
 				{
 					rank.n = GetGuestName(rank.g);
@@ -89,15 +82,7 @@ public class TournamentDataManagerModel
 	/// </summary>
 	private static int GuidNumber(string guid)
 	{
-		int number = 0;
-		if (!string.IsNullOrEmpty(guid))
-		{
-			foreach (char c in guid)
-			{
-				number = (number * 31 + c) & 0x7fffffff;
-			}
-		}
-		return number;
+		return (int)(SimpleHash.GetHashCode(HelperMethods.GetBytesUtf8(guid ?? "")) & 0x7fffffff);
 	}
 
 	public static string GetGuestPictureName(string guid)
@@ -111,18 +96,11 @@ public class TournamentDataManagerModel
 	}
 
 	/// <summary>
-	/// The guest's picture from Resources (loaded once per picture); null when it is missing.
+	/// The guest's picture from Resources; null when it is missing.
 	/// </summary>
 	public static Sprite GetGuestSprite(string guid)
 	{
-		string pictureName = GetGuestPictureName(guid);
-		Sprite sprite;
-		if (!_guestSprites.TryGetValue(pictureName, out sprite))
-		{
-			sprite = Resources.Load<Sprite>(GUEST_PICTURES_PATH + pictureName);
-			_guestSprites[pictureName] = sprite;
-		}
-		return sprite;
+		return Resources.Load<Sprite>(GUEST_PICTURES_PATH + GetGuestPictureName(guid));
 	}
 
 	/// <summary>
@@ -134,8 +112,7 @@ public class TournamentDataManagerModel
 	}
 
 	/// <summary>
-	/// A rank with its English ending: 1st, 2nd, 3rd, 4th, 11th, 21st. Without the number, only
-	/// the ending.
+	/// A rank with its English ending: 1st, 2nd, 3rd, 4th, 11th, 21st.
 	/// </summary>
 	public static string GetEndedRank(long rank, bool withNumber)
 	{
@@ -156,7 +133,7 @@ public class TournamentDataManagerModel
 					break;
 			}
 		}
-		return withNumber ? rank.ToString("N0") + ending : ending;
+		return rank.ToString("N0") + ending;
 	}
 
 	#endregion

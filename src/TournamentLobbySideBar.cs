@@ -37,15 +37,7 @@ public class TournamentLobbySideBar : MonoBehaviour
 
 	public void ShowCollapsed(bool animated)
 	{
-		if (animated)
-		{
-			SlideTo(_collapsedPosition, EaseType.EaseOutCubic);
-		}
-		else
-		{
-			KillSlide();
-			transform.localPosition = _collapsedPosition;
-		}
+		SlideTo(_collapsedPosition, EaseType.EaseOutCubic);
 	}
 
 	private void SlideTo(Vector3 target, EaseType ease)

@@ -108,7 +108,7 @@ public class WildsMultiplier : CustomMechanics
 			return 0;
 		}
 
-		int key = cell._reel * board.GetLength(1) + cell._position;
+		int key = CellKey(board, cell);
 		int multiplier;
 		if (!_cellMultipliers.TryGetValue(key, out multiplier))
 		{
@@ -116,6 +116,11 @@ public class WildsMultiplier : CustomMechanics
 			_cellMultipliers[key] = multiplier;
 		}
 		return multiplier;
+	}
+
+	private static int CellKey(SymbolSpriteData[,] board, SymbolPosition cell)
+	{
+		return cell._reel * board.GetLength(1) + cell._position;
 	}
 
 	protected virtual int DrawMultiplier()
@@ -164,9 +169,9 @@ public class WildsMultiplier : CustomMechanics
 			}
 			foreach (SymbolPosition cell in GetMatchedCells(result))
 			{
-				int key = cell._reel * board.GetLength(1) + cell._position;
+				int key = CellKey(board, cell);
 				int multiplier;
-				if (_cellMultipliers.TryGetValue(key, out multiplier) && board[cell._reel, cell._position]._symbolValue == SymbolValue.Hi_Wild && seen.Add(key))
+				if (_cellMultipliers.TryGetValue(key, out multiplier) && seen.Add(key))
 				{
 					_wilds.Add(new Wild { _reel = cell._reel, _row = cell._position, _multiplier = multiplier });
 				}

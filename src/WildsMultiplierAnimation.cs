@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The "xN" badge of a wild multiplier win. AnimateX shows the multiplier, popping it in over
-/// _popTime; unless asked to stay, it shrinks away again after _showTime.
+/// _popTime, and shrinks it away again after _showTime.
 /// </summary>
 public class WildsMultiplierAnimation : MonoBehaviour
 {
@@ -24,19 +24,14 @@ public class WildsMultiplierAnimation : MonoBehaviour
 	{
 		_text.text = "x" + multiplier.ToString();
 		StopAllCoroutines();
-		StartCoroutine(AnimateCor(stay));
+		StartCoroutine(AnimateCor());
 	}
 
-	private IEnumerator AnimateCor(bool stay)
+	private IEnumerator AnimateCor()
 	{
 		// Grows past its size to 1.2 and settles back, then holds.
 		yield return StartCoroutine(ScaleCor(0f, 1.2f, _popTime * 0.7f));
 		yield return StartCoroutine(ScaleCor(1.2f, 1f, _popTime * 0.3f));
-		if (stay)
-		{
-			yield break;
-		}
-
 		yield return new WaitForSeconds(_showTime);
 		yield return StartCoroutine(ScaleCor(1f, 0f, _popTime));
 		gameObject.SetActive(false);

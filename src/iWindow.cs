@@ -9,8 +9,6 @@ public interface iWindow
 {
 	void Hide();
 
-	void HideImmediately();
-
 	void AddOnCloseCallback(Action cb);
 
 	bool CanCloseFromBlackClick();

@@ -21,10 +21,6 @@ public class tk2dFcButtonWrapper : MonoBehaviour
 	/// </summary>
 	public bool Enabled
 	{
-		get
-		{
-			return enabled;
-		}
 		set
 		{
 			FindButton();
@@ -45,10 +41,6 @@ public class tk2dFcButtonWrapper : MonoBehaviour
 	/// </summary>
 	public bool Interactable
 	{
-		get
-		{
-			return _interactable;
-		}
 		set
 		{
 			FindButton();

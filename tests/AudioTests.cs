@@ -3,7 +3,6 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>The sound groups that the options' music and sound switches turn off and on.</summary>
-[Collection("Player")]
 public class AudioTests
 {
 	[Fact]

@@ -3,7 +3,6 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Bets offered per level and levels gained from XP, from the tuning the server sends.</summary>
-[Collection("Player")]
 public class BetAndXpTests
 {
 	[Fact]

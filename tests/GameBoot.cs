@@ -5,7 +5,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
+using Xunit;
 
 // Each test runs a game and a server in real time: one at a time, so their timings don't crowd each other.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -108,6 +111,113 @@ sealed class GameBoot : IDisposable
 		// The server says so once it listens.
 		listening.Wait(TimeSpan.FromSeconds(30));
 		return p;
+	}
+
+	/// <summary>The screen line of the object at the path (its parents' lines above it).</summary>
+	public static int Line(string[] lines, string path)
+	{
+		string[] names = path.Split('/');
+		int at = 0;
+		for (int n = 0; n < names.Length; n++)
+		{
+			string indent = new string(' ', 2 * n);
+			at = Array.FindIndex(lines, at, l => l.StartsWith(indent + names[n]) && !l.StartsWith(indent + " ")
+				&& (l.Length == indent.Length + names[n].Length || l[indent.Length + names[n].Length] == ' '));
+			Assert.True(at >= 0, path + " is not on the screen");
+		}
+		return at;
+	}
+
+	/// <summary>The text an object shows on the screen ("" when it shows none).</summary>
+	public static string Shown(string screen, string path)
+	{
+		string[] lines = screen.Split('\n');
+		Match m = Regex.Match(lines[Line(lines, path)], "\"(.*)\"$");
+		return m.Success ? m.Groups[1].Value : "";
+	}
+
+	/// <summary>The text of the first object of that name on the screen (at any depth), or null.</summary>
+	public static string Text(string screen, string name)
+	{
+		Match m = Regex.Match(screen, "^\\s*" + Regex.Escape(name) + " \"(.*)\"$", RegexOptions.Multiline);
+		return m.Success ? m.Groups[1].Value : null;
+	}
+
+	/// <summary>A new player first says their age; 18 lets them in.</summary>
+	public static void PassAgeGate(GameBoot game)
+	{
+		if (game.Do("screen").Contains("AgeGateScreen"))
+		{
+			game.Do("tap AgeDown");
+			game.Do("tap AgeConfirm");
+			game.Do("run 2");
+		}
+	}
+
+	/// <summary>Runs the game a second at a time until the condition holds (at most that many real seconds).</summary>
+	public static void Until(GameBoot game, Func<bool> condition, int seconds = 30)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), "the game did not get there");
+			game.Do("run 1");
+			Thread.Sleep(100);
+		}
+	}
+
+	/// <summary>Runs the game until the screen shows the text, and returns the screen.</summary>
+	public static string UntilShown(GameBoot game, string text, int seconds = 30)
+	{
+		string screen = null;
+		Until(game, () => (screen = game.Do("screen")).Contains(text), seconds);
+		return screen;
+	}
+
+	/// <summary>Runs the game until its log has the text (at most that many real seconds); returns the log.</summary>
+	public static string UntilLogged(GameBoot game, string text, string log = "", int seconds = 30)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!log.Contains(text))
+		{
+			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), "the game did not log " + text);
+			log += game.Do("run 1");
+			Thread.Sleep(100);
+		}
+		return log;
+	}
+
+	/// <summary>The save log: which save file the game loads next (fileId), and the settings kept beside the saves.</summary>
+	public static JsonElement SaveLog(GameBoot game)
+	{
+		return JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "Save_Log.exe"))).RootElement;
+	}
+
+	/// <summary>The save file the game loads next (the one Save_Log's fileId names).</summary>
+	public static string SaveFile(GameBoot game)
+	{
+		return Path.Combine(game.Data, "Save_" + SaveLog(game).GetProperty("fileId").GetInt32() + ".exe");
+	}
+
+	/// <summary>The save the game loads next (Save_Log's fileId), as JSON.</summary>
+	public static JsonElement Save(GameBoot game)
+	{
+		return JsonDocument.Parse(File.ReadAllText(SaveFile(game))).RootElement;
+	}
+
+	/// <summary>A file's path in the server stand-in's data folder.</summary>
+	public static string ServerPath(GameBoot game, string relative)
+	{
+		return Path.Combine(game.Folder, "server", relative);
+	}
+
+	/// <summary>Drops a file into the server's data folder, whole at once (the server may be reading it).</summary>
+	public static void ServerFile(GameBoot game, string relative, string text)
+	{
+		string path = ServerPath(game, relative);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllText(path + ".tmp", text);
+		File.Move(path + ".tmp", path, true);
 	}
 
 	static int FreePort()

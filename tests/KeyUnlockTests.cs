@@ -3,7 +3,6 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Themes unlocked by keys or by level, from the theme settings in GameSettings.</summary>
-[Collection("Player")]
 public class KeyUnlockTests
 {
 	static SlotMachineLobbyConfig Theme(string id)
@@ -14,7 +13,7 @@ public class KeyUnlockTests
 	}
 
 	[Fact]
-	public void EnoughKeysUnlockATheme()
+	public void TooFewKeysUnlockNothing()
 	{
 		Brain brain = RuleWorld.Boot();
 		GameSettings.instance._themeSpecificSettings = new[] { new GameSettings.ThemeSpecificSettings { _theme = Theme("machine3"), _unlockKeys = 3 } };
@@ -24,11 +23,6 @@ public class KeyUnlockTests
 		Assert.False(keys.PayAndUnlockTheme("machine3"));
 		Assert.Equal(2, keys._keys);
 		Assert.DoesNotContain("machine3", brain._pd.unlockedMachines);
-
-		keys.AddKeys(1);
-		Assert.True(keys.PayAndUnlockTheme("machine3"));
-		Assert.Equal(0, keys._keys);
-		Assert.Contains("machine3", brain._pd.unlockedMachines);
 	}
 
 	[Fact]

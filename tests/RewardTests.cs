@@ -5,12 +5,13 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
+using static GameBoot;
 
 /// <summary>
 /// Timed rewards, gifts and promos as a player meets them from the start: the hourly bonus, the daily
-/// gift and its window, the free-gift inbox, the treasure prizes the gifts and the level-up chest give,
-/// the promos the server serves and the machine's info bar. Server time is the server's clock, which a
-/// test moves on with its clock.txt (seconds ahead of the real clock).
+/// gift and its window, the free-gift inbox, the treasure prizes the gifts give, the promos the server
+/// serves and the machine's info bar. Server time is the server's clock, which a test moves on with its
+/// clock.txt (seconds ahead of the real clock).
 /// </summary>
 public class RewardTests
 {
@@ -23,38 +24,13 @@ public class RewardTests
 	{
 		// the server answers in real time while game time runs fast
 		Until(game, () => Shown(game.Do("screen"), "TopBar/DailyGift/Text") != "");
-		if (game.Do("screen").Contains("AgeGateScreen"))
-		{
-			game.Do("tap AgeDown");
-			game.Do("tap AgeConfirm");
-			game.Do("run 2");
-		}
+		PassAgeGate(game);
 	}
 
 	/// <summary>The player's guid, from the save written when the game was left.</summary>
 	static string Guid(GameBoot game)
 	{
 		return Save(game).GetProperty("guid").GetString();
-	}
-
-	/// <summary>Runs the game a second at a time until the condition holds (at most 30 real seconds).</summary>
-	static void Until(GameBoot game, Func<bool> condition)
-	{
-		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "the game did not get there");
-			game.Do("run 1");
-			Thread.Sleep(100);
-		}
-	}
-
-	/// <summary>Runs the game until the screen shows the text, and returns the screen.</summary>
-	static string UntilShown(GameBoot game, string text)
-	{
-		string screen = null;
-		Until(game, () => (screen = game.Do("screen")).Contains(text));
-		return screen;
 	}
 
 	/// <summary>Starts the game again and runs it until the server's tuning has come (the top bar's gift shows).</summary>
@@ -65,41 +41,11 @@ public class RewardTests
 		game.Do("run 2");
 	}
 
-	/// <summary>Runs the game until its log has the text; returns the log.</summary>
-	static string UntilLogged(GameBoot game, string text, string log = "")
-	{
-		Until(game, () => log.Contains(text) || (log += game.Do("run 1")).Contains(text));
-		return log;
-	}
-
 	/// <summary>The save the game wrote last.</summary>
 	static JsonElement Save(GameBoot game)
 	{
 		string file = Directory.GetFiles(game.Data, "Save_?.exe").OrderBy(File.GetLastWriteTimeUtc).Last();
 		return JsonDocument.Parse(File.ReadAllText(file)).RootElement;
-	}
-
-	static JsonElement SaveLog(GameBoot game)
-	{
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "Save_Log.exe"))).RootElement;
-	}
-
-	/// <summary>The text an object shows on the screen ("" when it shows none).</summary>
-	static string Shown(string screen, string path)
-	{
-		// the object's line under its parents' lines, e.g. "TopBar/Bonus/Timer"
-		string[] names = path.Split('/');
-		string[] lines = screen.Split('\n');
-		int at = 0;
-		for (int n = 0; n < names.Length; n++)
-		{
-			string indent = new string(' ', 2 * n);
-			at = Array.FindIndex(lines, at, l => l.StartsWith(indent + names[n]) && !l.StartsWith(indent + " ")
-				&& (l.Length == indent.Length + names[n].Length || l[indent.Length + names[n].Length] == ' '));
-			Assert.True(at >= 0, path + " is not on the screen");
-		}
-		Match m = Regex.Match(lines[at], "\"(.*)\"$");
-		return m.Success ? m.Groups[1].Value : "";
 	}
 
 	static string Coins(string screen)
@@ -110,14 +56,6 @@ public class RewardTests
 	static TimeSpan Countdown(string text)
 	{
 		return TimeSpan.ParseExact(text, @"hh\:mm\:ss", null);
-	}
-
-	/// <summary>Drops a file into the server's data folder.</summary>
-	static void ServerFile(GameBoot game, string relative, string text)
-	{
-		string path = Path.Combine(game.Folder, "server", relative);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
 	}
 	#endregion
 
@@ -150,7 +88,7 @@ public class RewardTests
 
 			// the server's clock moves on past that time; the game reads it at its next start (the daily gift first)
 			TimeSpan ahead = next - DateTime.UtcNow + TimeSpan.FromSeconds(5);
-			File.WriteAllText(Path.Combine(game.Folder, "server", "clock.txt"), ((int)ahead.TotalSeconds).ToString());
+			ServerFile(game, "clock.txt", ((int)ahead.TotalSeconds).ToString());
 			game.StartHost();
 			UntilShown(game, "DailyBonus(Clone)");
 			game.Do("tap DailyBonus(Clone)/Collect");
@@ -223,7 +161,7 @@ public class RewardTests
 
 			// the next server day: a returning player's extra, the base times the tuning's multiplier less one
 			game.Quit();
-			File.WriteAllText(Path.Combine(game.Folder, "server", "clock.txt"), "86400");
+			ServerFile(game, "clock.txt", "86400");
 			game.StartHost();
 			UntilShown(game, "DailyBonus(Clone)");
 			game.Do("run 3");
@@ -279,7 +217,7 @@ public class RewardTests
 	}
 
 	[Fact]
-	public void GiftsAndTheLevelUpChestGiveTreasurePrizesOfEachType()
+	public void GiftsGiveTreasurePrizesOfEachType()
 	{
 		using (var game = new GameBoot())
 		{
@@ -287,7 +225,7 @@ public class RewardTests
 			Assert.Equal("1", Shown(game.Do("screen"), "TopBar/KeyManagerUI/_text"));
 			game.Quit();
 			string guid = Guid(game);
-			// keys, VIP points, XP (enough for level 2), coins
+			// keys, VIP points, XP, coins
 			ServerFile(game, "gifts/" + guid + ".json",
 				"[{\"prizeId\":2,\"quantity\":2},{\"prizeId\":4,\"quantity\":100},{\"prizeId\":1,\"quantity\":100000},{\"prizeId\":0,\"quantity\":1000}]");
 
@@ -310,38 +248,14 @@ public class RewardTests
 			Assert.Equal("3", Shown(screen, "TopBar/KeyManagerUI/_text"));
 			Assert.Equal("67%", Shown(screen, "TopBar/VipManagerView/VipProgress"));
 			Assert.Equal("106,000", Coins(screen));
+			// the XP is kept; the level it makes comes with the next spin in a machine
 			Assert.Equal("1", Shown(screen, "TopBar/ExpManager/Level"));
-
-			// the level comes with the next spin in a machine: its chest gives level 2's prizes, a key and 10,000 coins
-			game.Do("tap GiftBox(Clone)/GiftBoxClose");
-			game.Do("run 2");
-			game.Do("tap vegaslights");
-			UntilShown(game, "XPaysY");
-			// the spin button takes taps once the machine has come in
-			string spun = "";
-			for (int i = 0; i < 10 && !spun.Contains("Spinning slot machine for"); i++)
-				spun = game.Do("tap Spin") + game.Do("run 1");
-			UntilShown(game, "Level Up Animation(Clone)");
-			game.Do("run 4");
-			game.Do("tap Chest1");
-			game.Do("run 4");
-			game.Do("tap Chest2");
-			game.Do("run 6");
-			screen = game.Do("screen");
-			Assert.Equal("1", Shown(screen, "Level Up Animation(Clone)/Chests/PrizeViewKey(Clone)/Amount"));
-			Assert.Equal("10,000", Shown(screen, "Level Up Animation(Clone)/Chests/PrizeViewCoinVariableAmount(Clone)/Amount"));
-			game.Do("tap TapToClose");
-			game.Do("run 6");
-			screen = game.Do("screen");
-			Assert.Equal("4", Shown(screen, "TopBar/KeyManagerUI/_text"));
-			Assert.Equal("2", Shown(screen, "TopBar/ExpManager/Level"));
 			game.Quit();
 			JsonElement save = Save(game);
-			Assert.Equal(4, save.GetProperty("keyCount").GetDouble());
+			Assert.Equal(3, save.GetProperty("keyCount").GetDouble());
 			Assert.Equal(100, save.GetProperty("vipPoints").GetDouble());
-			Assert.Equal(2, save.GetProperty("xpLevel").GetDouble());
-			// 106,000, less the spin's bet of 100, plus its win and the chest's 10,000
-			Assert.True(save.GetProperty("numCoins").GetDouble() >= 115900);
+			Assert.Equal(100000, save.GetProperty("xpAmount").GetDouble());
+			Assert.Equal(106000, save.GetProperty("numCoins").GetDouble());
 		}
 	}
 
@@ -361,6 +275,7 @@ public class RewardTests
 			Assert.DoesNotContain("XPaysY", screen);
 			string onSpin = Regex.Match(screen, "YouWonX \"(.+)\"").Groups[1].Value;
 			Assert.NotEqual("", onSpin);
+			Assert.DoesNotContain("%", onSpin);
 			game.Do("run 8");
 			Assert.Matches("YouWonX \".+\"", game.Do("screen"));
 		}

@@ -3,7 +3,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The save file written by DataPersister with its hash, and read back at the next start.</summary>
-[Collection("Player")]
 public class SaveTests
 {
 	[Fact]

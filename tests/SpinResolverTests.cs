@@ -6,7 +6,6 @@ using Xunit;
 /// the resolver and the spin summary, as a lines game's spin does (GetSpinResults calls
 /// ProcessSpinResult; then GetSpinResultSummary).
 /// </summary>
-[Collection("Player")]
 public class SpinResolverTests
 {
 	// Two paylines (middle row, top row); A and K pay from the left; W, S and B are on the strips.

@@ -3,8 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
+using static GameBoot;
 
 /// <summary>
 /// Tournaments as a player meets them from the start, against the server stand-in's leaderboard
@@ -23,9 +23,7 @@ public class TournamentTests
 	static string FirstStart(GameBoot game)
 	{
 		UntilShown(game, "AgeGateScreen");
-		game.Do("tap AgeDown");
-		game.Do("tap AgeConfirm");
-		game.Do("run 2");
+		PassAgeGate(game);
 		game.Quit();
 		return Save(game).GetProperty("guid").GetString();
 	}
@@ -40,38 +38,6 @@ public class TournamentTests
 			game.Do("tap DailyBonus(Clone)/Collect");
 			game.Do("run 4");
 		}
-	}
-
-	/// <summary>Runs the game a second at a time until the condition holds (at most that many real seconds).</summary>
-	static void Until(GameBoot game, Func<bool> condition, int seconds = 30)
-	{
-		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), "the game did not get there");
-			game.Do("run 1");
-			Thread.Sleep(100);
-		}
-	}
-
-	static string UntilShown(GameBoot game, string text, int seconds = 30)
-	{
-		string screen = null;
-		Until(game, () => (screen = game.Do("screen")).Contains(text), seconds);
-		return screen;
-	}
-
-	/// <summary>Runs the game until its log has the text (at most that many real seconds); returns the log.</summary>
-	static string UntilLogged(GameBoot game, string text, string log = "", int seconds = 30)
-	{
-		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!log.Contains(text))
-		{
-			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), "the game did not log " + text);
-			log += game.Do("run 1");
-			Thread.Sleep(100);
-		}
-		return log;
 	}
 
 	/// <summary>
@@ -111,40 +77,10 @@ public class TournamentTests
 		return log;
 	}
 
-	/// <summary>The save the game loads next (Save_Log's fileId).</summary>
-	static JsonElement Save(GameBoot game)
-	{
-		int fileId = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "Save_Log.exe"))).RootElement.GetProperty("fileId").GetInt32();
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "Save_" + fileId + ".exe"))).RootElement;
-	}
-
 	/// <summary>The player's score as the server holds it.</summary>
 	static double ServerScore(GameBoot game, string key, string guid)
 	{
 		return JsonDocument.Parse(ServerText(game, "scores.json")).RootElement.GetProperty(key).GetProperty(guid).GetProperty("s").GetDouble();
-	}
-
-	/// <summary>The screen line of the object at the path (its parents' lines above it).</summary>
-	static int Line(string[] lines, string path)
-	{
-		string[] names = path.Split('/');
-		int at = 0;
-		for (int n = 0; n < names.Length; n++)
-		{
-			string indent = new string(' ', 2 * n);
-			at = Array.FindIndex(lines, at, l => l.StartsWith(indent + names[n]) && !l.StartsWith(indent + " ")
-				&& (l.Length == indent.Length + names[n].Length || l[indent.Length + names[n].Length] == ' '));
-			Assert.True(at >= 0, path + " is not on the screen");
-		}
-		return at;
-	}
-
-	/// <summary>The text an object shows on the screen ("" when it shows none).</summary>
-	static string Shown(string screen, string path)
-	{
-		string[] lines = screen.Split('\n');
-		Match m = Regex.Match(lines[Line(lines, path)], "\"(.*)\"$");
-		return m.Success ? m.Groups[1].Value : "";
 	}
 
 	/// <summary>The texts of the objects of that name anywhere under the path, in screen order.</summary>
@@ -163,17 +99,9 @@ public class TournamentTests
 		return texts.ToArray();
 	}
 
-	static void ServerFile(GameBoot game, string name, object value)
-	{
-		string path = Path.Combine(game.Folder, "server", name);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path + ".tmp", JsonSerializer.Serialize(value));
-		File.Move(path + ".tmp", path, true);
-	}
-
 	static string ServerText(GameBoot game, string name)
 	{
-		string path = Path.Combine(game.Folder, "server", name);
+		string path = ServerPath(game, name);
 		return File.Exists(path) ? File.ReadAllText(path) : "";
 	}
 
@@ -205,7 +133,7 @@ public class TournamentTests
 			players["other-" + i] = new { s = best - i * step, b = 100.0, t = DateTime.UtcNow.AddMinutes(-30) };
 		if (playerGuid != null)
 			players[playerGuid] = new { s = playerScore, b = 500.0, t = DateTime.UtcNow.AddMinutes(-20) };
-		ServerFile(game, "scores.json", new System.Collections.Generic.Dictionary<string, object> { [key] = players });
+		ServerFile(game, "scores.json", JsonSerializer.Serialize(new System.Collections.Generic.Dictionary<string, object> { [key] = players }));
 	}
 	#endregion
 
@@ -219,7 +147,7 @@ public class TournamentTests
 			Assert.DoesNotContain("LobbyJackpotCounter", game.Do("screen"));
 
 			// the list is asked for again every 15 seconds: a tournament added meanwhile comes in
-			ServerFile(game, "tournaments.json", new[] { Tournament("pj-vegaslights-1", 1200, 50000) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("pj-vegaslights-1", 1200, 50000) }));
 			string screen = UntilShown(game, "LobbyJackpotCounter(Clone)");
 			Assert.Equal("Bet 1 or above to win jackpot", Shown(screen, LOBBY_CARD + "/Description"));
 			Assert.DoesNotContain("LobbyJackpotCounter", screen.Substring(screen.IndexOf("      GoldenDragons")));
@@ -233,7 +161,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("pj-vegaslights-1", 1200, 50000) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("pj-vegaslights-1", 1200, 50000) }));
 			Start(game);
 			string screen = UntilShown(game, "LobbyJackpotCounter(Clone)");
 			// 50,000: five digits and the dollar sign above them
@@ -241,7 +169,7 @@ public class TournamentTests
 			Assert.DoesNotContain("Digit6", screen);
 
 			// the pool grows to millions: the counter rolls up past a million (seven digits, "$" above them)
-			ServerFile(game, "tournaments.json", new[] { Tournament("pj-vegaslights-1", 1200, 5000000) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("pj-vegaslights-1", 1200, 5000000) }));
 			screen = UntilShown(game, "Digit7 \"$\"", 60);
 			Assert.NotEqual("$", Shown(screen, LOBBY_CARD + "/Digits/Digit5"));
 			Assert.NotEqual("$", Shown(screen, LOBBY_CARD + "/Digits/Digit6"));
@@ -254,7 +182,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			string guid = FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", 1200) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", 1200) }));
 			Start(game);
 
 			string log = game.Do("tap vegaslights") + game.Do("run 5");
@@ -275,7 +203,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			string guid = FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", 1200) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", 1200) }));
 			OtherScores(game, "t-vegaslights-1", 6, 60, 10);
 			Start(game);
 			game.Do("tap vegaslights");
@@ -304,7 +232,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			string guid = FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", 60) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", 60) }));
 			OtherScores(game, "t-vegaslights-1", 3, 100000, 1000);
 			Start(game);
 			game.Do("tap vegaslights");
@@ -334,7 +262,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", 50) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", 50) }));
 			Start(game);
 			game.Do("tap vegaslights");
 			game.Do("run 5");
@@ -357,7 +285,7 @@ public class TournamentTests
 		{
 			string guid = FirstStart(game);
 			// ended a minute ago: the player is 10th of 13
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", -60, 100000, 0, -3600) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", -60, 100000, 0, -3600) }));
 			OtherScores(game, "t-vegaslights-1", 12, 9000, 500, guid, 5000);
 			Start(game);
 
@@ -386,7 +314,7 @@ public class TournamentTests
 		using (var game = new GameBoot())
 		{
 			string guid = FirstStart(game);
-			ServerFile(game, "tournaments.json", new[] { Tournament("t-vegaslights-1", -60, 100000, 0, -3600) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", -60, 100000, 0, -3600) }));
 			OtherScores(game, "t-vegaslights-1", 12, 9000, 500, guid, 5000);
 			Start(game);
 			UntilShown(game, "Rank \"RANK");
@@ -410,7 +338,7 @@ public class TournamentTests
 		{
 			string guid = FirstStart(game);
 			// the jackpot of 50,000 is won when a bet's share takes it to 50,001
-			ServerFile(game, "tournaments.json", new[] { Tournament("pj-vegaslights-1", 1200, 50000, 50001) });
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("pj-vegaslights-1", 1200, 50000, 50001) }));
 			Start(game);
 			game.Do("tap vegaslights");
 			string screen = UntilShown(game, "SlotsJackpotCounter(Clone)");

@@ -3,7 +3,6 @@ using System.Linq;
 using Xunit;
 
 /// <summary>Tuning data fields applied by the managers that read them when the tuning arrives.</summary>
-[Collection("Player")]
 public class TuningTests
 {
 	static TuningData VipTiers(int count)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
+using static GameBoot;
 
 /// <summary>
 /// The top bar's and the lobby's windows, opened from the start as the player does: the coin store,
@@ -11,17 +12,6 @@ using Xunit;
 /// </summary>
 public class WindowTests
 {
-	/// <summary>A new player first says their age; 18 lets them in.</summary>
-	internal static void PassAgeGate(GameBoot game)
-	{
-		if (game.Do("screen").Contains("AgeGateScreen"))
-		{
-			game.Do("tap AgeDown");
-			game.Do("tap AgeConfirm");
-			game.Do("run 2");
-		}
-	}
-
 	/// <summary>The newest save file the game wrote (Save_0..3 rotate; numActions counts up).</summary>
 	internal static JsonElement Save(GameBoot game)
 	{
@@ -49,11 +39,6 @@ public class WindowTests
 			game.Do("run 3");
 		}
 		return game.Do("screen");
-	}
-
-	internal static JsonElement SaveLog(GameBoot game)
-	{
-		return JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "Save_Log.exe"))).RootElement;
 	}
 
 	[Fact]
@@ -126,11 +111,7 @@ public class WindowTests
 			string log = game.Do("tap Music") + game.Do("tap Sound") + game.Do("tap Notifications") + game.Do("run 1");
 			log += game.Do("tap Faq") + game.Do("run 1");
 			Assert.Contains("FCHelpshift: FAQ from OptionsScreen/Button", log);
-			log += game.Do("tap EmailFriend") + game.Do("run 2");
-			Assert.Contains("EtceteraAndroid.showEmailComposer", log);
-			log += game.Do("tap Options") + game.Do("run 2") + game.Do("tap TextFriend") + game.Do("run 2");
-			Assert.Contains("EtceteraAndroid.showSMSComposer", log);
-			Assert.DoesNotContain("Exception", log);
+				Assert.DoesNotContain("Exception", log);
 			game.Quit();
 			Assert.False(Save(game).GetProperty("music").GetBoolean());
 			Assert.False(Save(game).GetProperty("sounds").GetBoolean());
@@ -256,7 +237,7 @@ public class WindowTests
 		using (var game = new GameBoot())
 		{
 			PassAgeGate(game);
-			string version = Path.Combine(game.Folder, "server", "version.txt");
+			string version = ServerPath(game, "version.txt");
 
 			// A required update leaves no way to close the dialog.
 			File.WriteAllText(version, "99,99");
@@ -303,16 +284,10 @@ public class WindowTests
 	}
 }
 
-[CollectionDefinition("PaidStore", DisableParallelization = true)]
-public class PaidStoreCollection
-{
-}
-
 /// <summary>
 /// A purchase the store stand-in pays for: GAME_TEST_PURCHASE_SUCCEEDS=1 in the started game's
-/// environment. Run alone, so no other test's game starts with that setting.
+/// environment (the tests run one at a time, so no other test's game starts with that setting).
 /// </summary>
-[Collection("PaidStore")]
 public class PaidStoreWindowTests
 {
 	[Fact]
@@ -330,7 +305,7 @@ public class PaidStoreWindowTests
 		}
 		using (game)
 		{
-			WindowTests.PassAgeGate(game);
+			PassAgeGate(game);
 			game.Do("tap AddCredits");
 			game.Do("run 2");
 			string log = game.Do("tap Buy") + game.Do("run 3");

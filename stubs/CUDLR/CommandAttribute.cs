@@ -8,14 +8,12 @@ namespace CUDLR
 	public sealed class CommandAttribute : Attribute
 	{
 		internal readonly string m_command;
-		internal readonly string m_help;
-		internal readonly bool m_runOnMainThread;
 
+		/// <summary>The help text and runOnMainThread go unused: there is no command list, and every command
+		/// runs on the main thread.</summary>
 		public CommandAttribute(string command, string help, bool runOnMainThread = true)
 		{
 			m_command = command;
-			m_help = help;
-			m_runOnMainThread = runOnMainThread;
 		}
 	}
 }

@@ -12,20 +12,10 @@ namespace CUDLR
 	public static class Console
 	{
 		static readonly List<string> s_lines = new List<string>();
-		static Dictionary<string, KeyValuePair<CommandAttribute, MethodInfo>> s_commands;
+		static Dictionary<string, MethodInfo> s_commands;
 
-		/// <summary>Adds a line to the console's log and prints it.</summary>
+		/// <summary>Adds a line to the console's log (not to the game's log, which printed its lines already).</summary>
 		public static void Log(string line)
-		{
-			Add(line);
-			lock (UnityEngine.Debug.Out)
-			{
-				UnityEngine.Debug.Out.WriteLine(line);
-			}
-		}
-
-		/// <summary>Adds a line to the console's log only (a line the game's log printed already).</summary>
-		internal static void Add(string line)
 		{
 			lock (s_lines)
 			{
@@ -61,7 +51,7 @@ namespace CUDLR
 		/// <summary>Finds the [Command] methods of every loaded assembly that can use the attribute.</summary>
 		internal static void RegisterCommands()
 		{
-			var found = new Dictionary<string, KeyValuePair<CommandAttribute, MethodInfo>>(StringComparer.OrdinalIgnoreCase);
+			var found = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
 			Assembly own = typeof(CommandAttribute).Assembly;
 			string ownName = own.GetName().Name;
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
@@ -98,7 +88,7 @@ namespace CUDLR
 							}
 							else
 							{
-								found[name] = new KeyValuePair<CommandAttribute, MethodInfo>(attr, m);
+								found[name] = m;
 							}
 						}
 					}
@@ -107,34 +97,20 @@ namespace CUDLR
 			s_commands = found;
 		}
 
-		/// <summary>Each command and its help, one a line, in name order.</summary>
-		internal static string CommandList()
-		{
-			var sb = new StringBuilder();
-			foreach (var kvp in s_commands.OrderBy(k => k.Key, StringComparer.Ordinal))
-			{
-				sb.Append(kvp.Value.Key.m_command).Append(" : ").Append(kvp.Value.Key.m_help).Append('\n');
-			}
-			return sb.ToString();
-		}
-
 		/// <summary>Finds the command the line names (the longest run of leading words that is a
 		/// command's name); the other words are its arguments. False when no command matches.</summary>
-		internal static bool Find(string line, out CommandAttribute attr, out MethodInfo method, out string[] args)
+		static bool Find(string line, out MethodInfo method, out string[] args)
 		{
 			string[] words = (line ?? "").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int n = words.Length; n > 0; n--)
 			{
 				string name = string.Join(" ", words, 0, n);
-				if (s_commands.TryGetValue(name, out KeyValuePair<CommandAttribute, MethodInfo> entry))
+				if (s_commands.TryGetValue(name, out method))
 				{
-					attr = entry.Key;
-					method = entry.Value;
 					args = words.Skip(n).ToArray();
 					return true;
 				}
 			}
-			attr = null;
 			method = null;
 			args = null;
 			return false;
@@ -144,7 +120,7 @@ namespace CUDLR
 		internal static string Run(string line)
 		{
 			int first = LineCount;
-			if (!Find(line, out CommandAttribute attr, out MethodInfo method, out string[] args))
+			if (!Find(line, out MethodInfo method, out string[] args))
 			{
 				Log("Command not found: " + line);
 			}

@@ -1,12 +1,9 @@
 // Stand-in for the CUDLR remote console's server (CUDLR.Server): a component that, once added, listens
-// on http://127.0.0.1:Port/ and answers /console/run?command=... (or a POST form field "command") with
-// the log lines the command wrote, /console/out with the whole log, /console/commands with the command
-// list. Commands run on the main thread, from this component's Update.
+// on http://127.0.0.1:Port/ and answers /console/run?command=... with the log lines the command wrote.
+// Commands run on the main thread, from this component's Update.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -33,7 +30,7 @@ namespace CUDLR
 		{
 			public string Line;
 			public string Output;
-			public bool Taken;
+			public bool Taken;   // by Update, or given up by its request
 			public readonly ManualResetEventSlim Done = new ManualResetEventSlim(false);
 		}
 
@@ -108,6 +105,11 @@ namespace CUDLR
 						return;
 					}
 					p = _queue.Dequeue();
+					if (p.Taken)
+					{
+						// Given up by its request (it waited too long); nobody wants its output.
+						continue;
+					}
 					p.Taken = true;
 				}
 				p.Output = Console.Run(p.Line);
@@ -117,7 +119,7 @@ namespace CUDLR
 
 		static void OnLog(string condition, string stackTrace, LogType type)
 		{
-			Console.Add(type == LogType.Log ? condition : type + ": " + condition);
+			Console.Log(type == LogType.Log ? condition : type + ": " + condition);
 		}
 
 		void Listen(HttpListener listener)
@@ -146,14 +148,8 @@ namespace CUDLR
 				switch (context.Request.Url.AbsolutePath.TrimEnd('/'))
 				{
 					case "/console/run":
-						string line = CommandOf(context.Request);
-						body = line == null ? "No command given.\n" : RunCommand(line);
-						break;
-					case "/console/out":
-						body = Console.LinesFrom(0);
-						break;
-					case "/console/commands":
-						body = Console.CommandList();
+						string line = context.Request.QueryString["command"];
+						body = string.IsNullOrWhiteSpace(line) ? "No command given.\n" : RunCommand(line.Trim());
 						break;
 					default:
 						status = 404;
@@ -181,39 +177,9 @@ namespace CUDLR
 			}
 		}
 
-		/// <summary>The command from the query string, else from a POSTed form.</summary>
-		static string CommandOf(HttpListenerRequest request)
-		{
-			string line = request.QueryString["command"];
-			if (line == null && request.HasEntityBody)
-			{
-				string form;
-				using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
-				{
-					form = reader.ReadToEnd();
-				}
-				foreach (string pair in form.Split('&'))
-				{
-					int eq = pair.IndexOf('=');
-					string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
-					if (key == "command")
-					{
-						line = WebUtility.UrlDecode(eq < 0 ? "" : pair.Substring(eq + 1));
-						break;
-					}
-				}
-			}
-			return string.IsNullOrWhiteSpace(line) ? null : line.Trim();
-		}
-
-		/// <summary>Runs the command on the main thread (or here, when its attribute says so) and
-		/// returns the lines it logged.</summary>
+		/// <summary>Runs the command on the main thread and returns the lines it logged.</summary>
 		string RunCommand(string line)
 		{
-			if (Console.Find(line, out CommandAttribute attr, out MethodInfo method, out string[] args) && !attr.m_runOnMainThread)
-			{
-				return Console.Run(line);
-			}
 			var p = new Pending { Line = line };
 			lock (_queue)
 			{
@@ -227,20 +193,8 @@ namespace CUDLR
 			{
 				if (!p.Taken)
 				{
-					// Still queued: take it back, so it doesn't run later with nobody waiting.
-					var rest = new Queue<Pending>();
-					foreach (Pending q in _queue)
-					{
-						if (q != p)
-						{
-							rest.Enqueue(q);
-						}
-					}
-					_queue.Clear();
-					foreach (Pending q in rest)
-					{
-						_queue.Enqueue(q);
-					}
+					// Still queued: Update drops it, so it doesn't run later with nobody waiting.
+					p.Taken = true;
 					return "Not run: the game ran no frame within " + (MainThreadWaitMs / 1000) + " s.\n";
 				}
 			}

@@ -25,13 +25,11 @@ namespace DG.Tweening
 			TweenRunner.Add(this);
 		}
 
-		/// <summary>Stops the tween for good; with complete true it first jumps to the end and fires OnComplete.</summary>
-		public void Kill(bool complete = false)
+		/// <summary>Stops the tween for good, where it is, without OnComplete.</summary>
+		public void Kill()
 		{
 			if (_killed)
 				return;
-			if (complete && !_complete)
-				GoTo(_delay + _duration);
 			_killed = true;
 			TweenRunner.Remove(this);
 		}

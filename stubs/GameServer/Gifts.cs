@@ -78,7 +78,7 @@ namespace GameServer
 			response.freeGifts = new List<FreeGifts>();
 			foreach (FreeGifts gift in LoadGifts(pd.guid))
 			{
-				if (!gift.claimed && !IsClaimed(claims, pd.guid, gift.giftGuid))
+				if (!IsClaimed(claims, pd.guid, gift.giftGuid))
 				{
 					response.freeGifts.Add(gift);
 				}
@@ -121,14 +121,6 @@ namespace GameServer
 			{
 				claimed.Add(pd.giftGuid);
 				Save(CLAIMS_FILE, claims);
-			}
-
-			List<FreeGifts> gifts = LoadGifts(pd.guid);
-			FreeGifts gift = gifts.Find(g => g.giftGuid == pd.giftGuid);
-			if (gift != null && !gift.claimed)
-			{
-				gift.claimed = true;
-				Save(GiftFile(pd.guid), gifts);
 			}
 
 			string amount = string.IsNullOrEmpty(pd.json) ? "" : " amount " + pd.json;

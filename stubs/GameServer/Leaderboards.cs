@@ -3,7 +3,7 @@
 // progressive one with its jackpot pool);
 // /PostScore and /PostProgressiveScore record the player's score and answer the ranks; /PostScoreFinal
 // answers the player's result, with the prizes of the payout table once the tournament has ended;
-// /PayoutWithKey answers the payout table; /Results answers the ranks around the player.
+// /Results answers the ranks around the player.
 // tournaments.json: a JSON list of tournaments (see TournamentEntry); a tournament without startTime /
 // endTime gets them from startInSeconds (from when the server first reads it) and durationMinutes, and
 // they are written back. scores.json: key -> guid -> the player's score, total bet and when it was
@@ -55,13 +55,11 @@ namespace GameServer
 		public DateTime t;
 	}
 
-	/// <summary>A progressive jackpot: what bets added to the pool, and its last win.</summary>
+	/// <summary>A progressive jackpot: what bets added to the pool, and how many times it was won.</summary>
 	public class ProgressiveState
 	{
 		public double pool;
 		public int wins;
-		public string winnerGuid;
-		public ulong winAmount;
 	}
 
 	public partial class Server
@@ -208,7 +206,6 @@ namespace GameServer
 			TournamentPayoutLevel level = PayoutFor(payouts, rank);
 			var r = new LeaderboardRank();
 			r.g = player.Key;
-			r.n = "Guest";
 			r.f = SocialIdOf(player.Key, socialIds);
 			r.s = player.Value.s;
 			r.r = rank;
@@ -449,8 +446,6 @@ namespace GameServer
 				gift.giftSource = "progressive";
 				response.g = gift;
 				response.s = PROGRESSIVE_GIFT_SECONDS;
-				state.winnerGuid = score.g;
-				state.winAmount = pool;
 				state.pool = 0;
 				note += ", won by " + score.g;
 				pool = t.prizePool;
@@ -460,12 +455,6 @@ namespace GameServer
 			response.p = pool;
 			response.t = End(t);
 			response.e = now >= End(t);
-			response.w = state.winAmount;
-			if (state.winnerGuid != null)
-			{
-				response.n = "Guest";
-				response.f = SocialIdOf(state.winnerGuid, LoadMap(SOCIAL_IDS_FILE));
-			}
 			response.SetHash();
 			return Answer.Json(response, note);
 		}
@@ -484,13 +473,6 @@ namespace GameServer
 			RecordScore(t, score, out _);
 			TournamentUserScore result = UserScore(t, score.g, Ranked(LoadScores(), t.key), LoadClaims(), Now, score.rid);
 			return Answer.Json(result, score.g + " rank " + result.rank + (result.final ? " final, prize " + result.coinPrize + "/" + result.xpPrize : " not final"));
-		}
-
-		/// <summary>The tournament's payout table (?key=).</summary>
-		private Answer PayoutWithKey(Request r)
-		{
-			TournamentEntry t = FindTournament(r.QueryValue("key"));
-			return Answer.Json(Payouts(t), t.key);
 		}
 
 		/// <summary>The ranks around the player (?tournamentKey, playerGuid, ranksAbove, ranksBelow).</summary>

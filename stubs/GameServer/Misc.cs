@@ -1,18 +1,13 @@
 // Stands in for the game's server: the other routes. Tracking and logs (/utd/event2, /utd/user,
 // /logs/postLog: one JSON line each in tracking.jsonl, users.jsonl, logs.jsonl), the receipt check (/rv/a;
-// receipts.json holds the order ids already seen), win notifications (/winNotification/WinNotifs, from
-// winNotifs.json), friend invites (/friend/saveFriendInvites, /friend/inviteCount into invites.json; the
-// invite link /friendInvite/invite into inviteClicks.jsonl), the store link, the version file
-// (/version-android2-<n>.txt: "required,optional" from version.txt, else the game's own version twice)
-// and the theme and promo bundles (GET bundles-2/... and promos-2/... from the data folder's bundles/,
-// then the bundles shipped with the server).
+// receipts.json holds the order ids already seen), the version file (/version-android2-<n>.txt:
+// "required,optional" from version.txt, else the game's own version twice) and the theme and promo
+// bundles (GET bundles-2/... and promos-2/... from the data folder's bundles/).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using JsonFx.Json;
 
 namespace GameServer
 {
@@ -22,9 +17,6 @@ namespace GameServer
 		private const string USERS_FILE = "users.jsonl";
 		private const string LOGS_FILE = "logs.jsonl";
 		private const string RECEIPTS_FILE = "receipts.json";
-		private const string WIN_NOTIFS_FILE = "winNotifs.json";
-		private const string INVITES_FILE = "invites.json";
-		private const string INVITE_CLICKS_FILE = "inviteClicks.jsonl";
 		private const string VERSION_FILE = "version.txt";
 		private const string BUNDLES_FOLDER = "bundles";
 
@@ -112,111 +104,7 @@ namespace GameServer
 		}
 		#endregion
 
-		#region win notifications
-		/// <summary>
-		/// The notifications of winNotifs.json (a JSON list of objects; one with a "time" is sent only when
-		/// newer than the player's newest, snId), as a signed GuidResponse whose pdJson is the list.
-		/// </summary>
-		private Answer WinNotifications(Request r)
-		{
-			PostData pd = ReadPostData(r);
-			if (IsLockedElsewhere(pd.guid, pd.deviceId))
-			{
-				var locked = new GuidResponse();
-				locked.guid = GUID_ON_OTHER_DEVICE;
-				return Answer.Json(locked, pd.guid + " is registered to another device");
-			}
-			DateTime newest;
-			if (!DateTime.TryParse(pd.snId, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out newest))
-			{
-				newest = DateTime.MinValue;
-			}
-			var notifs = new List<Dictionary<string, object>>();
-			foreach (Dictionary<string, object> notif in Load(WIN_NOTIFS_FILE, () => new List<Dictionary<string, object>>()))
-			{
-				DateTime time;
-				if (!notif.TryGetValue("time", out object t) || t == null
-					|| !DateTime.TryParse(t.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out time)
-					|| time > newest)
-				{
-					notifs.Add(notif);
-				}
-			}
-			return Answer.Json(SignedGuidResponse(pd.guid, notifs.Count > 0, pd.deviceId, JsonWriter.Serialize(notifs)), notifs.Count + " notifications, tier " + pd.snType);
-		}
-		#endregion
-
-		#region friends
-		private Dictionary<string, List<object>> LoadInvites()
-		{
-			return Load(INVITES_FILE, () => new Dictionary<string, List<object>>());
-		}
-
-		/// <summary>Adds the invited friends (json, a list) to the player's; "0".</summary>
-		private Answer SaveFriendInvites(Request r)
-		{
-			PostData pd = ReadPostData(r);
-			SafeName(pd.guid);
-			List<object> invited = HelperMethods.ParseJson<List<object>>(pd.json);
-			if (invited == null)
-			{
-				throw new Rejected(400, "json is not a list");
-			}
-			Dictionary<string, List<object>> invites = LoadInvites();
-			if (!invites.TryGetValue(pd.guid, out List<object> list))
-			{
-				list = new List<object>();
-				invites[pd.guid] = list;
-			}
-			list.AddRange(invited);
-			Save(INVITES_FILE, invites);
-			return Answer.Text("0", pd.guid + " invited " + invited.Count);
-		}
-
-		/// <summary>How many friends the player has invited, as a signed FriendCount.</summary>
-		private Answer FriendInviteCount(Request r)
-		{
-			PostData pd = ReadPostData(r);
-			var count = new FriendCount();
-			count.cnt = LoadInvites().TryGetValue(pd.guid, out List<object> list) ? list.Count : 0;
-			count.deviceId = pd.deviceId;
-			count.SetHash();
-			return Answer.Json(count, pd.guid + " invited " + count.cnt);
-		}
-
-		/// <summary>
-		/// The invite link a friend opens (?senderGuid=Base64 guid, hash=FriendRequest hash, type, gameId):
-		/// a valid one is recorded and answered with a short page.
-		/// </summary>
-		private Answer FriendInvite(Request r)
-		{
-			byte[] guidBytes = HelperMethods.Base64DecodeIntoBytes(r.QueryValue("senderGuid"));
-			int.TryParse(r.QueryValue("type"), out int type);
-			var request = new FriendRequest();
-			request.senderGuid = guidBytes == null ? null : HelperMethods.GetStringUtf8(guidBytes);
-			request.friendRequestType = type;
-			request.hash = r.QueryValue("hash");
-			if (request.senderGuid == null || !request.ValidateMessage(0))
-			{
-				throw new Rejected(400, "bad invite");
-			}
-			AppendLine(INVITE_CLICKS_FILE, new Dictionary<string, object> { { "senderGuid", request.senderGuid }, { "type", type }, { "gameId", r.QueryValue("gameId") } });
-			return Answer.Text("You were invited to play by a friend (" + request.senderGuid + ").", "from " + request.senderGuid);
-		}
-		#endregion
-
 		#region files
-		/// <summary>Where to get the game (?platform=).</summary>
-		private Answer StoreLink(Request r)
-		{
-			string platform = r.QueryValue("platform");
-			if (platform != "android")
-			{
-				return Answer.Error(404, "no store link for " + platform);
-			}
-			return Answer.Text(RemoteSaves.ANDROID_STORE_URL, platform);
-		}
-
 		/// <summary>"required,optional" versions; without version.txt the game's own version, so no update is asked.</summary>
 		private Answer VersionFile(Request r)
 		{
@@ -229,8 +117,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A theme or promo bundle by its path (bundles-2/... or promos-2/...): from the data folder's
-		/// bundles/, else from the bundles shipped with the server.
+		/// A theme or promo bundle by its path (bundles-2/... or promos-2/...) from the data folder's
+		/// bundles/ (a bundle file is the JSON stubs/UnityEngine/Networking/AssetBundle.cs reads).
 		/// </summary>
 		private Answer GetBundle(Request r)
 		{
@@ -242,16 +130,13 @@ namespace GameServer
 					throw new Rejected(400, "bad path");
 				}
 			}
-			foreach (string folder in new[] { DataPath(BUNDLES_FOLDER), ShippedBundlesFolder })
+			string path = Path.Combine(DataPath(BUNDLES_FOLDER), relative);
+			if (!File.Exists(path))
 			{
-				string path = Path.Combine(folder, relative);
-				if (File.Exists(path))
-				{
-					byte[] bytes = File.ReadAllBytes(path);
-					return new Answer { Body = bytes, ContentType = "application/octet-stream", Note = bytes.Length + " bytes" };
-				}
+				return Answer.Error(404, "no bundle " + relative);
 			}
-			return Answer.Error(404, "no bundle " + relative);
+			byte[] bytes = File.ReadAllBytes(path);
+			return new Answer { Body = bytes, ContentType = "application/octet-stream", Note = bytes.Length + " bytes" };
 		}
 		#endregion
 	}

@@ -73,13 +73,12 @@ namespace GameServer
 
 	/// <summary>
 	/// The server. Start listens and answers on a thread of its own, one request at a time; Stop ends it.
-	/// Tests start it in their own process the same way Main does.
+	/// Tests run it as its own process (GameServer.dll --port N --data FOLDER), as host/start.sh does.
 	/// </summary>
 	public partial class Server
 	{
-		/// <summary>Where the shipped data files and bundles sit next to the build.</summary>
+		/// <summary>Where the shipped data files sit next to the build.</summary>
 		public static string TemplateDataFolder { get { return Path.Combine(AppContext.BaseDirectory, "server-data"); } }
-		public static string ShippedBundlesFolder { get { return Path.Combine(AppContext.BaseDirectory, "server-bundles"); } }
 
 		private static readonly Random _random = new Random();
 
@@ -87,9 +86,6 @@ namespace GameServer
 		private Thread _thread;
 		private string _data;
 		private Dictionary<string, Func<Request, Answer>> _routes;
-
-		public int Port { get; private set; }
-		public string DataFolder { get { return _data; } }
 
 		/// <summary>
 		/// The server's clock: the machine's UTC time, moved on by the seconds in the data folder's
@@ -119,7 +115,6 @@ namespace GameServer
 			_listener = new HttpListener();
 			_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			_listener.Start();
-			Port = port;
 
 			_thread = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
 			_thread.Start();
@@ -161,22 +156,16 @@ namespace GameServer
 			routes["/leaderboard/PostScore"] = PostScore;
 			routes["/leaderboard/PostProgressiveScore"] = PostProgressiveScore;
 			routes["/leaderboard/PostScoreFinal"] = PostScoreFinal;
-			routes["/leaderboard/PayoutWithKey"] = PayoutWithKey;
 			routes["/leaderboard/Results"] = Results;
 			// Misc.cs
 			routes["/utd/event2"] = TrackEvent;
 			routes["/utd/user"] = TrackUser;
 			routes["/logs/postLog"] = PostLog;
 			routes["/rv/a"] = VerifyReceipt;
-			routes["/winNotification/WinNotifs"] = WinNotifications;
-			routes["/friend/saveFriendInvites"] = SaveFriendInvites;
-			routes["/friend/inviteCount"] = FriendInviteCount;
-			routes["/friendInvite/invite"] = FriendInvite;
-			routes["/store-link"] = StoreLink;
 			return routes;
 		}
 
-		/// <summary>The route for a path: a fixed one, or one of the file routes (version, tuning, bundles).</summary>
+		/// <summary>The route for a path: a fixed one, or one of the file routes (version, bundles).</summary>
 		private Func<Request, Answer> FindRoute(string path)
 		{
 			if (_routes.TryGetValue(path, out Func<Request, Answer> route))
@@ -186,10 +175,6 @@ namespace GameServer
 			if (path.StartsWith("/version-android2-", StringComparison.OrdinalIgnoreCase) && path.EndsWith(".txt", StringComparison.OrdinalIgnoreCase))
 			{
 				return VersionFile;
-			}
-			if (path.StartsWith("/tuning/", StringComparison.OrdinalIgnoreCase) && path.EndsWith(".txt", StringComparison.OrdinalIgnoreCase))
-			{
-				return GetDynamicTuning;
 			}
 			if (path.StartsWith("/bundles-2/", StringComparison.OrdinalIgnoreCase) || path.StartsWith("/promos-2/", StringComparison.OrdinalIgnoreCase))
 			{

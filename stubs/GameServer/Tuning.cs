@@ -1,11 +1,9 @@
 // Stands in for the game's server: the tuning routes. /tuning/data answers the tuning data file that ships
 // with the server (data folder: tuning.json, the TuningData fields), stamped for the asking device with
 // the server time and a new random seed, signed and encrypted the game's way; /tuning/time answers the
-// server's time (the machine's clock moved on by clock.txt, see Server.Now); /tuning/registerGuid registers a guid to the asking device; /tuning/<name>.txt serves
-// a dynamic tuning file (data folder: tuning/<name>.txt), encrypted the way the game decrypts it.
-using System;
+// server's time (the machine's clock moved on by clock.txt, see Server.Now); /tuning/registerGuid registers
+// a guid to the asking device.
 using System.IO;
-using System.Text;
 using JsonFx.Json;
 
 namespace GameServer
@@ -53,28 +51,6 @@ namespace GameServer
 			PostData pd = ReadPostData(r);
 			RegisterDevice(SafeName(pd.guid), pd.deviceId);
 			return Answer.Text("0", pd.guid + " registered to " + pd.deviceId);
-		}
-
-		/// <summary>
-		/// A dynamic tuning text: its UTF-8 bytes XOR the game's key, in Base64, as
-		/// SimpleEncryption.Decrypt(text, true) reads it. The key stream is what SimpleEncryption.EncryptBytes
-		/// makes of zero bytes.
-		/// </summary>
-		private Answer GetDynamicTuning(Request r)
-		{
-			string name = SafeName(Path.GetFileNameWithoutExtension(r.Path));
-			string path = DataPath("tuning", name + ".txt");
-			if (!File.Exists(path))
-			{
-				return Answer.Error(404, "no dynamic tuning " + name);
-			}
-			byte[] bytes = Encoding.UTF8.GetBytes(File.ReadAllText(path));
-			byte[] key = SimpleEncryption.EncryptBytes(new string('\0', (bytes.Length + 1) / 2));
-			for (int i = 0; i < bytes.Length; i++)
-			{
-				bytes[i] ^= key[i];
-			}
-			return Answer.Text(Convert.ToBase64String(bytes), name);
 		}
 	}
 }

@@ -69,13 +69,6 @@ namespace Holoville.HOTween
 			return this;
 		}
 
-		/// <summary>How many times the tween plays (-1: for ever).</summary>
-		public TweenParms Loops(int p_loops)
-		{
-			_loops = p_loops;
-			return this;
-		}
-
 		public TweenParms Loops(int p_loops, LoopType p_loopType)
 		{
 			_loops = p_loops;

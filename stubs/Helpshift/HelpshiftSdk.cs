@@ -1,13 +1,10 @@
-// Stand-in for the customer-support SDK (Helpshift.HelpshiftSdk): keeps the user id it is given; there
+// Stand-in for the customer-support SDK (Helpshift.HelpshiftSdk): takes the user id it is given; there
 // is no support inbox, so no replies wait and the unread count is 0.
 namespace Helpshift
 {
 	public class HelpshiftSdk
 	{
 		static HelpshiftSdk s_instance;
-
-		// The id support requests are filed under, or null before one is set.
-		string _userIdentifier;
 
 		public static HelpshiftSdk getInstance()
 		{
@@ -20,7 +17,6 @@ namespace Helpshift
 
 		public void setUserIdentifier(string identifier)
 		{
-			_userIdentifier = identifier;
 		}
 
 		/// <summary>The unread support replies (none: the stand-in has no inbox). Asked with isAsync,

@@ -1,5 +1,5 @@
 // Stand-in for the NPack library's random generator (NPack.MersenneTwister): a full MT19937 generator
-// behind System.Random's members, so the same seed gives the same sequence.
+// behind System.Random's NextDouble and Next(max) / Next(min, max), so the same seed gives the same sequence.
 using System;
 
 namespace NPack
@@ -76,18 +76,6 @@ namespace NPack
 			return NextDouble();
 		}
 
-		/// <summary>A number in [0, int.MaxValue).</summary>
-		public override int Next()
-		{
-			int r;
-			do
-			{
-				r = (int)(NextUInt32() >> 1);
-			}
-			while (r == int.MaxValue);
-			return r;
-		}
-
 		/// <summary>A number in [0, maxValue); 0 when maxValue is 0.</summary>
 		public override int Next(int maxValue)
 		{
@@ -106,14 +94,6 @@ namespace NPack
 				throw new ArgumentOutOfRangeException("minValue", "minValue must not exceed maxValue");
 			}
 			return (int)(minValue + (long)(NextDouble() * ((long)maxValue - minValue)));
-		}
-
-		public override void NextBytes(byte[] buffer)
-		{
-			for (int i = 0; i < buffer.Length; i++)
-			{
-				buffer[i] = (byte)(NextUInt32() >> 24);
-			}
 		}
 	}
 }

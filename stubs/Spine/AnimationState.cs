@@ -9,7 +9,6 @@ namespace Spine
 	{
 		internal readonly bool _loop;
 		internal readonly float _duration;
-		internal int _completedLoops;
 
 		internal TrackEntry(bool loop, float duration)
 		{
@@ -62,9 +61,8 @@ namespace Spine
 				entry.Time += delta;
 				if (entry._loop || entry.Time < entry._duration)
 					continue;
-				entry._completedLoops++;
 				_tracks[i] = null;
-				Complete?.Invoke(this, i, entry._completedLoops);
+				Complete?.Invoke(this, i, 1);
 			}
 		}
 	}

@@ -11,21 +11,19 @@ namespace UnityEngine
 	{
 		static double s_time, s_levelStart;
 
-		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get { return (float)s_time; } }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_time; } }
 		public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelStart); } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
 		{
 			frameCount++;
 			s_time += dt;
-			deltaTime = dt * timeScale;
+			deltaTime = dt;
 			unscaledDeltaTime = dt;
 		}
 
@@ -36,21 +34,18 @@ namespace UnityEngine
 			s_time = s_levelStart = 0;
 			frameCount = 0;
 			deltaTime = unscaledDeltaTime = 0f;
-			timeScale = 1f;
 		}
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+		None = 0, Escape = 27, Space = 32,
+		A = 97, B = 98, C = 99, E = 101, F = 102, I = 105, J = 106, K = 107, N = 110, P = 112, Q = 113,
+		R = 114, S = 115, T = 116, V = 118, W = 119, X = 120, Z = 122,
+		Delete = 127, F1 = 282, F2 = 283, F3 = 284
 	}
 
-	/// <summary>Keys come from the host: a press is down for one frame and released the next; a hold stays down.</summary>
+	/// <summary>Keys come from the host: a press is down for one frame and released the next.</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
@@ -59,9 +54,7 @@ namespace UnityEngine
 		static readonly List<(KeyCode key, bool down)> s_queue = new List<(KeyCode, bool)>();
 
 		public static int touchCount { get { return 0; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 
@@ -71,9 +64,6 @@ namespace UnityEngine
 			s_queue.Add((key, true));
 			s_queue.Add((key, false));
 		}
-
-		public static void Hold(KeyCode key) { s_queue.Add((key, true)); }
-		public static void Release(KeyCode key) { s_queue.Add((key, false)); }
 
 		internal static void NextFrame()
 		{
@@ -103,9 +93,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
@@ -117,14 +107,10 @@ namespace UnityEngine
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get { return "1.0"; } }
 
 		/// <summary>Set once the game asks to quit; the host stops.</summary>
 		public static bool quitRequested { get; private set; }
@@ -145,8 +131,6 @@ namespace UnityEngine
 		{
 			logMessageReceived?.Invoke(condition, stackTrace, type);
 		}
-
-		internal static void ResetQuit() { quitRequested = false; }
 	}
 
 	public static class SleepTimeout
@@ -158,9 +142,8 @@ namespace UnityEngine
 	/// <summary>A phone held in landscape.</summary>
 	public static class Screen
 	{
-		public static int width { get; set; } = 1920;
-		public static int height { get; set; } = 1080;
-		public static float dpi { get { return 320f; } }
+		public static int width { get { return 1920; } }
+		public static int height { get { return 1080; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
@@ -187,8 +170,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		/// <summary>Where log lines go (standard output unless the host or a test says otherwise).</summary>
-		public static TextWriter Out { get; set; } = Console.Out;
+		/// <summary>Where log lines go: standard output.</summary>
+		static readonly TextWriter Out = Console.Out;
 
 		static void Write(LogType type, string text, string stack)
 		{
@@ -201,9 +184,6 @@ namespace UnityEngine
 		public static void Log(object message) { Write(LogType.Log, Str(message), null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
 		public static void LogError(object message) { Write(LogType.Error, Str(message), Environment.StackTrace); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
 		public static void LogException(Exception e)
 		{

@@ -8,8 +8,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> _components = new List<Component>();
@@ -19,17 +17,10 @@ namespace UnityEngine
 		internal Transform _transform;
 
 		public int layer { get; set; }
-		public string tag { get; set; } = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, true) { }
-
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
 
 		internal GameObject(string name, bool inScene)
 		{
@@ -58,8 +49,6 @@ namespace UnityEngine
 			}
 		}
 
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
 		public void SetActive(bool value)
 		{
 			if (_activeSelf == value)
@@ -79,17 +68,14 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		#region Components
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && t != type && GetComponent(t) == null)
-						AddComponent(t);
+				if (req.m_Type0 != type && GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(type))
 				return ReplaceTransform(type);
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -120,19 +106,11 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return LiveComponents().FirstOrDefault(c => type.IsInstanceOfType(c)); }
 
-		public Component GetComponent(string type) { return LiveComponents().FirstOrDefault(c => c.GetType().Name == type); }
-
 		public T[] GetComponents<T>() { return LiveComponents().OfType<T>().ToArray(); }
-
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-
-		public Component[] GetComponents(Type type) { return LiveComponents().Where(type.IsInstanceOfType).ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -144,41 +122,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return SelfAndDescendants(includeInactive).SelectMany(g => g.LiveComponents()).OfType<T>().ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return SelfAndDescendants(includeInactive).SelectMany(g => g.LiveComponents()).Where(type.IsInstanceOfType).ToArray();
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (!t.gameObject.activeInHierarchy && _inScene)
-					continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null)
-					return c;
-			}
-			return null;
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (Transform t = _transform; t != null; t = t._parent)
-				if (includeInactive || t.gameObject.activeInHierarchy || !_inScene)
-					list.AddRange(t.gameObject.GetComponents<T>());
-			return list.ToArray();
 		}
 
 		internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
@@ -193,24 +136,18 @@ namespace UnityEngine
 		#endregion
 
 		#region Messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		/// <summary>Calls the method on every component that has it; none logs an error, as Unity's default options do.</summary>
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (Component c in LiveComponents().ToArray())
 				received |= Messages.Send(c, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in SelfAndDescendants(false).ToArray())
-				g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
 		#endregion
 
 		#region Find
@@ -236,17 +173,6 @@ namespace UnityEngine
 			return Player.AllSceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return Player.AllSceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Player.AllSceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 		#endregion
 	}
 }

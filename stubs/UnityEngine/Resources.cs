@@ -15,9 +15,6 @@ namespace UnityEngine
 		internal Action _onDone;
 		bool _finished;
 
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-
 		/// <summary>Done from the next frame on, as Unity's loads are (the player finishes it).</summary>
 		public bool isDone { get { return _finished; } }
 
@@ -59,8 +56,6 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
 	}
 
 	public static class Resources
@@ -89,8 +84,6 @@ namespace UnityEngine
 		}
 
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
@@ -130,7 +123,5 @@ namespace UnityEngine
 				?? files.FirstOrDefault(f => string.Equals(Path.GetFileName(f), baseName + ".asset.json", StringComparison.OrdinalIgnoreCase))
 				?? files.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), baseName, StringComparison.OrdinalIgnoreCase));
 		}
-
-		internal static void ClearCache() { s_cache.Clear(); }
 	}
 }

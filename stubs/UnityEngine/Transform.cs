@@ -18,8 +18,6 @@ namespace UnityEngine
 		Quaternion _localRotation = Quaternion.identity;
 		Vector3 _localScale = Vector3.one;
 
-		public bool hasChanged { get; set; }
-
 		/// <summary>Takes the place of another transform of the same object (a Transform swapped for a RectTransform).</summary>
 		internal void CopyFrom(Transform other)
 		{
@@ -97,10 +95,11 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		public void DetachChildren()
+		/// <summary>Puts the child last under this transform while an object tree is built: no scene, position or lifecycle changes.</summary>
+		internal void AttachChild(Transform child)
 		{
-			foreach (Transform c in _children.ToArray())
-				c.SetParent(null, true);
+			child._parent = this;
+			_children.Add(child);
 		}
 
 		public Transform Find(string path)
@@ -117,38 +116,23 @@ namespace UnityEngine
 			return t;
 		}
 
-		[Obsolete] public Transform FindChild(string path) { return Find(path); }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t._parent)
-				if (t == p)
-					return true;
-			return false;
-		}
-
-		List<Transform> Siblings { get { return _parent != null ? _parent._children : Player.RootTransforms(gameObject); } }
-
-		public int GetSiblingIndex() { return Math.Max(0, Siblings.IndexOf(this)); }
+		public int GetSiblingIndex() { return Math.Max(0, _parent != null ? _parent._children.IndexOf(this) : Player.RootIndex(gameObject)); }
 
 		public void SetSiblingIndex(int index)
 		{
-			List<Transform> s = Siblings;
-			if (!s.Remove(this))
-				return;
-			s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+			if (_parent == null)
+				Player.MoveRoot(gameObject, index);
+			else if (_parent._children.Remove(this))
+				_parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 		#endregion
 
 		#region Position, rotation, scale
-		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-		public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 
 		public Vector3 position
 		{
@@ -162,8 +146,7 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } }
 
 		public Vector3 lossyScale
 		{
@@ -172,10 +155,9 @@ namespace UnityEngine
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
@@ -185,10 +167,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
@@ -197,7 +176,6 @@ namespace UnityEngine
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
 		}
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
@@ -219,7 +197,6 @@ namespace UnityEngine
 				rotation = Quaternion.LookRotation(d, worldUp);
 		}
 
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 		#endregion
 	}
 
@@ -230,17 +207,12 @@ namespace UnityEngine
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-
 		/// <summary>Kept as the local x/y, which is what it is when the anchors meet at the pivot.</summary>
 		public Vector2 anchoredPosition
 		{
 			get { return localPosition; }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
-
-		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 
 		public Rect rect
 		{
@@ -263,22 +235,6 @@ namespace UnityEngine
 		{
 			sizeDelta = max - min;
 			anchoredPosition = min + Vector2.Scale(sizeDelta, pivot);
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 s = sizeDelta;
-			s[(int)axis] = size;
-			sizeDelta = s;
-		}
-
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
 		}
 
 		internal override void CopyValues(Transform other)

@@ -1,5 +1,6 @@
 // Part of the HOTween stand-in: reads and writes a target's field or property by name (reflection), and
-// blends, adds and converts the value types the game tweens (float, int, Vector2, Vector3, Quaternion, Color).
+// blends and converts the value types the game tweens (float, Vector3, Quaternion, Color); relative values
+// are Vector3 only.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -53,38 +54,25 @@ namespace Holoville.HOTween.Core
 		/// <summary>Whether values of the type can be tweened.</summary>
 		public static bool CanTween(Type type)
 		{
-			return type == typeof(float) || type == typeof(int) || type == typeof(Vector2) || type == typeof(Vector3)
-				|| type == typeof(Quaternion) || type == typeof(Color);
+			return type == typeof(float) || type == typeof(Vector3) || type == typeof(Quaternion) || type == typeof(Color);
 		}
 
-		/// <summary>The value as the member's type (a number as float or int, a Vector2 as a Vector3 and back), or
-		/// null when it can't be one.</summary>
+		/// <summary>The value as the member's type (a number as float), or null when it can't be one.</summary>
 		public static object Convert(object value, Type type)
 		{
 			if (value == null || type.IsInstanceOfType(value))
 				return value;
-			if (type == typeof(Vector3) && value is Vector2 v2)
-				return (Vector3)v2;
-			if (type == typeof(Vector2) && value is Vector3 v3)
-				return (Vector2)v3;
-			if ((type == typeof(float) || type == typeof(int)) && value is IConvertible)
+			if (type == typeof(float) && value is IConvertible)
 				return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 			return null;
 		}
 
-		/// <summary>start + offset, for relative values.</summary>
+		/// <summary>start + offset, for relative values (Vector3 only).</summary>
 		public static object Add(object start, object offset)
 		{
-			switch (start)
-			{
-				case float f: return f + (float)offset;
-				case int i: return i + (int)offset;
-				case Vector2 v2: return v2 + (Vector2)offset;
-				case Vector3 v3: return v3 + (Vector3)offset;
-				case Color c: return new Color(c.r + ((Color)offset).r, c.g + ((Color)offset).g, c.b + ((Color)offset).b, c.a + ((Color)offset).a);
-				case Quaternion q: return q * (Quaternion)offset;
-				default: throw new ArgumentException("HOTween: can't tween a " + start.GetType().Name);
-			}
+			if (start is Vector3 v3)
+				return v3 + (Vector3)offset;
+			throw new ArgumentException("HOTween: can't tween a " + start.GetType().Name + " by a relative value");
 		}
 
 		/// <summary>The value a fraction t of the way from a to b; t may leave 0..1 (eases that overshoot).</summary>
@@ -93,8 +81,6 @@ namespace Holoville.HOTween.Core
 			switch (a)
 			{
 				case float f: return f + ((float)b - f) * t;
-				case int i: return (int)Math.Round(i + ((int)b - i) * (double)t);
-				case Vector2 v2: return v2 + ((Vector2)b - v2) * t;
 				case Vector3 v3: return v3 + ((Vector3)b - v3) * t;
 				case Color c:
 					Color e = (Color)b;

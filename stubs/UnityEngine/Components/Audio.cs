@@ -1,6 +1,6 @@
 // Stand-in for Unity's audio: AudioClip (a length) and AudioSource. Nothing is heard, but a source plays
 // on the simulated clock: Play starts it, it lasts the clip's length (at its pitch) and then stops unless
-// it loops; Pause holds its place, Stop (or disabling it) rewinds it.
+// it loops; Stop (or disabling it) rewinds it.
 using System;
 
 namespace UnityEngine
@@ -46,12 +46,6 @@ namespace UnityEngine
 			Sync();
 			_position = 0;
 			_playing = m_Clip != null;
-		}
-
-		public void Pause()
-		{
-			Sync();
-			_playing = false;
 		}
 
 		public void Stop()

@@ -45,7 +45,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying { get { Sync(); return _state == State.Playing; } }
 		public int particleCount { get { Sync(); return _births.Count; } }
 
 		public void Play(bool withChildren = true) { ForEach(withChildren, p => p.DoPlay()); }

@@ -11,8 +11,6 @@ namespace UnityEngine
 {
 	public abstract class Collider2D : Behaviour
 	{
-		[SerializeField] protected Vector2 m_Offset = Vector2.zero;
-
 		/// <summary>The world rectangle it covers (centre and size).</summary>
 		internal abstract Rect WorldRect();
 
@@ -28,7 +26,7 @@ namespace UnityEngine
 
 		internal override Rect WorldRect()
 		{
-			Vector3 centre = transform.TransformPoint(new Vector3(m_Offset.x, m_Offset.y, 0f));
+			Vector3 centre = transform.position;
 			Vector3 scale = transform.lossyScale;
 			float w = Math.Abs(m_Size.x * scale.x), h = Math.Abs(m_Size.y * scale.y);
 			return new Rect(centre.x - w / 2f, centre.y - h / 2f, w, h);
@@ -97,7 +95,7 @@ namespace UnityEngine
 			if (self._destroyed || self.gameObject == null || self.gameObject._destroyed)
 				return;
 			foreach (Component c in self.gameObject.LiveComponents().ToArray())
-				if (c is MonoBehaviour && Messages.Has(c, message))
+				if (c is MonoBehaviour)
 					Messages.Send(c, message, other);
 		}
 	}

@@ -10,28 +10,16 @@ namespace UnityEngine.EventSystems
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
 
-	public class EventSystem : MonoBehaviour
-	{
-		public static EventSystem current { get; set; }
-	}
-
-	public class BaseEventData
-	{
-		public BaseEventData(EventSystem eventSystem) { }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-	}
+	public class BaseEventData { }
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0, Right = 1 }
 
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public InputButton button { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
 		public Vector2 delta { get; set; }
-		public GameObject pointerPress { get; set; }
 	}
 
 	public static class ExecuteEvents

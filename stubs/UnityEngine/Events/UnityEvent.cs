@@ -3,7 +3,7 @@
 // time, in the order they were added. Run-time listeners are not serialized (a copy starts with none), as in Unity.
 //
 // A persistent call in a prefab's JSON: {"m_Target": "#path/to/object", "m_MethodName": "Name", and one of
-// "m_ObjectArgument" / "m_StringArgument" / "m_IntArgument" / "m_FloatArgument" / "m_BoolArgument" when the
+// "m_ObjectArgument" / "m_StringArgument" / "m_IntArgument" / "m_BoolArgument" when the
 // method takes one}. The method is looked for on the target, or (for an object) on the scripts it carries.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
 	public class PersistentCall
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
 		public Object m_ObjectArgument;
 		public string m_StringArgument;
 		public int m_IntArgument;
-		public float m_FloatArgument;
 		public bool m_BoolArgument;
 
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -34,7 +32,7 @@ namespace UnityEngine.Events
 		{
 			if (m_Target == null || string.IsNullOrEmpty(m_MethodName))
 				return;
-			GameObject go = m_Target as GameObject ?? (m_Target as Component)?.gameObject;
+			GameObject go = Object.GameObjectOf(m_Target);
 			IEnumerable<object> targets = new object[] { m_Target };
 			if (go != null)
 				targets = targets.Concat(go.GetComponents<Component>());
@@ -64,14 +62,12 @@ namespace UnityEngine.Events
 				arg = m_StringArgument;
 			else if (type == typeof(int))
 				arg = m_IntArgument;
-			else if (type == typeof(float))
-				arg = m_FloatArgument;
 			else if (type == typeof(bool))
 				arg = m_BoolArgument;
 			else if (typeof(Object).IsAssignableFrom(type))
 			{
 				Object o = m_ObjectArgument;
-				GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+				GameObject go = Object.GameObjectOf(o);
 				if (o != null && !type.IsInstanceOfType(o) && go != null)
 					o = type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
 				arg = o;

@@ -11,27 +11,19 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
+		/// <summary>The keys, sorted by time.</summary>
+		[SerializeField]
 		Keyframe[] _keys;
 
 		public AnimationCurve(params Keyframe[] keys)
 		{
-			this.keys = keys;
+			_keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+			Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time));
 		}
 
 		public AnimationCurve()
 		{
 			_keys = new Keyframe[0];
-		}
-
-		/// <summary>A copy of the keys, sorted by time; setting replaces them all.</summary>
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])_keys.Clone(); }
-			set
-			{
-				_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time));
-			}
 		}
 
 		/// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd), built as Unity builds it.</summary>

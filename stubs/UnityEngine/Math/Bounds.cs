@@ -15,16 +15,9 @@ namespace UnityEngine
 			this.size = size;
 		}
 
-		/// <summary>Half the size.</summary>
-		public Vector3 extents
-		{
-			get { return size * 0.5f; }
-			set { size = value * 2f; }
-		}
-
 		public override string ToString()
 		{
-			return "Center: " + center + ", Extents: " + extents;
+			return "Center: " + center + ", Extents: " + size * 0.5f;
 		}
 	}
 }

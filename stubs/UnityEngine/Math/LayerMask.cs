@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	/// <summary>A layer bit mask, plus the project's fixed table of layer names.</summary>
+	/// <summary>The project's fixed table of layer names.</summary>
 	public struct LayerMask
 	{
 		static readonly string[] _names = new string[32];
@@ -23,31 +23,12 @@ namespace UnityEngine
 			_names[13] = "Treasure";
 		}
 
-		int _mask;
-
-		public int value
-		{
-			get { return _mask; }
-			set { _mask = value; }
-		}
-
-		public static implicit operator int(LayerMask mask) { return mask._mask; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { _mask = intVal }; }
-
 		/// <summary>The layer's index, or -1 for an unknown name.</summary>
 		public static int NameToLayer(string layerName)
 		{
 			if (layerName == null)
 				return -1;
 			return Array.IndexOf(_names, layerName);
-		}
-
-		/// <summary>The layer's name, or "" for an unnamed or out-of-range layer.</summary>
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= _names.Length)
-				return "";
-			return _names[layer] ?? "";
 		}
 	}
 }

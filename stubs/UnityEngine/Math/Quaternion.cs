@@ -25,16 +25,6 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
-		{
-			Vector3 n = axis.normalized;
-			if (n.sqrMagnitude == 0f)
-				return identity;
-			double half = angle * Mathf.Deg2Rad * 0.5;
-			float s = (float)Math.Sin(half);
-			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
 		public static Quaternion Euler(float x, float y, float z)
 		{
 			double hx = x * Mathf.Deg2Rad * 0.5, hy = y * Mathf.Deg2Rad * 0.5, hz = z * Mathf.Deg2Rad * 0.5;
@@ -79,10 +69,6 @@ namespace UnityEngine
 					ez = 0.0;
 				}
 				return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
-			}
-			set
-			{
-				this = Euler(value);
 			}
 		}
 
@@ -131,8 +117,6 @@ namespace UnityEngine
 			return FromBasis(r, u, f);
 		}
 
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
 		// Rotation whose matrix has the columns r, u, f.
 		static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
 		{
@@ -170,42 +154,6 @@ namespace UnityEngine
 			if (n < 1E-10f)
 				return identity;
 			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
-		}
-
-		/// <summary>Normalized linear blend along the shorter way; t is clamped to [0, 1].</summary>
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(
-				a.x + (b.x - a.x) * t,
-				a.y + (b.y - a.y) * t,
-				a.z + (b.z - a.z) * t,
-				a.w + (b.w - a.w) * t));
-		}
-
-		/// <summary>Spherical blend along the shorter way; t is clamped to [0, 1].</summary>
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			double cos = Dot(a, b);
-			if (cos < 0.0)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-				cos = -cos;
-			}
-			if (cos > 0.9995)
-				return Lerp(a, b, t);
-			double angle = Math.Acos(cos);
-			double sin = Math.Sin(angle);
-			float wa = (float)(Math.Sin((1.0 - t) * angle) / sin);
-			float wb = (float)(Math.Sin(t * angle) / sin);
-			return Normalize(new Quaternion(
-				a.x * wa + b.x * wb,
-				a.y * wa + b.y * wb,
-				a.z * wa + b.z * wb,
-				a.w * wa + b.w * wb));
 		}
 
 		/// <summary>Rotation rhs followed by rotation lhs.</summary>

@@ -80,12 +80,7 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			string path = _paths.FirstOrDefault(p => Names(p, name));
-			if (path == null)
-				return null;
-			Object asset = Resources.Load(path, type);
-			if (asset != null && !_loaded.Contains(asset))
-				_loaded.Add(asset);
-			return asset;
+			return path == null ? null : Load(path, type);
 		}
 
 		public AssetBundleRequest LoadAssetAsync(string name)

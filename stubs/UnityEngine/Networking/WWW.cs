@@ -3,11 +3,11 @@
 // waits until then). While a request is out, each later frame that asks about it waits up to one frame
 // of real time for the answer, so the simulated clock does not run ahead of the network (a local answer arrives within a frame or two, as in Unity).
 //
-// THE HOST MAP (WWW.HostMap) is the one setting that says where requests go: nothing ever goes to the
-// host the code names. Every host ending in ".example", every IP-address host and "localhost" (the
-// game's own servers and local-server addresses) go to the game-server stand-in on 127.0.0.1:<port>,
-// https becoming http, where <port> is GAME_SERVER_PORT (default 8642). A host with no entry (a link
-// shortener, any outside site) fails at once as if offline. "file://" URLs read the local file.
+// WHERE REQUESTS GO (HostMap, fixed): nothing ever goes to the host the code names. Every host ending
+// in ".example", every IP-address host and "localhost" (the game's own servers and local-server
+// addresses) go to the game-server stand-in on 127.0.0.1:<port>, https becoming http, where <port> is
+// GAME_SERVER_PORT (default 8642). Any other host (a link shortener, any outside site) fails at once as
+// if offline. "file://" URLs read the local file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,19 +23,14 @@ namespace UnityEngine
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
 		/// <summary>Where each host the code names is sent (see the top of this file).</summary>
-		public static class HostMap
+		static class HostMap
 		{
 			/// <summary>The game-server stand-in's port on 127.0.0.1.</summary>
-			public static int Port { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 8642;
+			static readonly int Port = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 8642;
 
-			/// <summary>Exact entries, host name to "address:port"; they come before the default rules.</summary>
-			public static readonly Dictionary<string, string> Entries = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
-			/// <summary>"127.0.0.1:port" for a host the game names as its own, or null for a host with no entry.</summary>
-			public static string Target(string host)
+			/// <summary>"127.0.0.1:port" for a host the game names as its own, or null for any other host.</summary>
+			static string Target(string host)
 			{
-				if (Entries.TryGetValue(host, out string target))
-					return target;
 				if (host.EndsWith(".example", StringComparison.OrdinalIgnoreCase)
 					|| IPAddress.TryParse(host.Trim('[', ']'), out _)
 					|| string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase))

@@ -41,8 +41,6 @@ namespace UnityEngine.StandIn
 			return one ?? c.FirstOrDefault(m => m.GetParameters().Length == 0) ?? c.FirstOrDefault(m => m.GetParameters().Length == 1);
 		}
 
-		public static bool Has(Component c, string name) { return Candidates(c.GetType(), name).Length > 0; }
-
 		/// <summary>Calls the named method on the component, as SendMessage does; an exception is logged, as Unity does.</summary>
 		public static bool Send(Component c, string name, object value)
 		{
@@ -119,19 +117,14 @@ namespace UnityEngine.StandIn
 		{
 			foreach (GameObject g in go.SelfAndDescendants(false).ToList())
 				foreach (Component c in g.LiveComponents().ToArray())
-				{
-					if (!(c is Behaviour b) || !g.activeInHierarchy)
-						continue;
-					Awake(b);
-					if (b._enabled && g.activeInHierarchy && !b._destroyed)
-						Enable(b);
-				}
+					if (g.activeInHierarchy)
+						Added(c);
 		}
 
 		/// <summary>An object (and its subtree) stopped being active: OnDisable, and its coroutines stop.</summary>
 		public static void Deactivated(GameObject go)
 		{
-			foreach (GameObject g in Subtree(go))
+			foreach (GameObject g in go.SelfAndDescendants(true))
 				foreach (Component c in g.LiveComponents().ToArray())
 				{
 					if (c is Behaviour b)
@@ -144,16 +137,8 @@ namespace UnityEngine.StandIn
 		/// <summary>Moves a prefab template's object into the scene or out of it (by parenting).</summary>
 		public static void SetInScene(GameObject go, bool inScene)
 		{
-			foreach (GameObject g in Subtree(go))
+			foreach (GameObject g in go.SelfAndDescendants(true))
 				g._inScene = inScene;
-		}
-
-		public static IEnumerable<GameObject> Subtree(GameObject go)
-		{
-			yield return go;
-			foreach (Transform c in go._transform._children.ToArray())
-				foreach (GameObject g in Subtree(c.gameObject))
-					yield return g;
 		}
 
 		/// <summary>Destroys at once: OnDisable and OnDestroy (for awoken scripts), then detaches it.</summary>

@@ -28,8 +28,6 @@ namespace UnityEngine.StandIn
 		/// <summary>Called when the player is reset, for plug-ins that keep per-frame state.</summary>
 		internal static event Action Resetting;
 
-		public static int LoadedScene { get; private set; } = -1;
-
 		#region Scene registry
 		internal static void AddRoot(GameObject go)
 		{
@@ -41,15 +39,19 @@ namespace UnityEngine.StandIn
 
 		internal static IEnumerable<GameObject> Roots() { return s_roots.Where(g => !g._destroyed).ToArray(); }
 
-		internal static List<Transform> RootTransforms(GameObject _)
+		internal static int RootIndex(GameObject go) { return s_roots.IndexOf(go); }
+
+		/// <summary>SetSiblingIndex on a root: moves it in the scene's root order.</summary>
+		internal static void MoveRoot(GameObject go, int index)
 		{
-			return s_roots.Select(g => g.transform).ToList();
+			if (s_roots.Remove(go))
+				s_roots.Insert(Mathf.Clamp(index, 0, s_roots.Count), go);
 		}
 
 		internal static IEnumerable<GameObject> AllSceneObjects()
 		{
 			foreach (GameObject root in Roots())
-				foreach (GameObject g in Lifecycle.Subtree(root))
+				foreach (GameObject g in root.SelfAndDescendants(true))
 					if (!g._destroyed)
 						yield return g;
 		}
@@ -70,8 +72,6 @@ namespace UnityEngine.StandIn
 		{
 			s_destroyQueue.Add((obj, Time.time + Math.Max(0f, delay)));
 		}
-
-		internal static void DestroyNow(Object obj) { Lifecycle.Destroy(obj); }
 
 		/// <summary>Runs the action on the main thread in the next frame, after Update: how a plug-in's answers arrive.</summary>
 		public static void RunNextFrame(Action action)
@@ -111,7 +111,6 @@ namespace UnityEngine.StandIn
 		{
 			foreach (GameObject root in Roots().Where(g => !g._dontDestroyOnLoad))
 				Lifecycle.Destroy(root);
-			LoadedScene = index;
 			Time.OnSceneLoaded();
 			if (s_scenes.TryGetValue(index, out Action build))
 				build();
@@ -167,13 +166,13 @@ namespace UnityEngine.StandIn
 				}
 			foreach (Behaviour b in s_live.ToArray())
 				if (b._started && b.isActiveAndEnabled && !b._destroyed)
-					Call(b, "Update");
+					Messages.Send(b, "Update", null);
 			AfterUpdate?.Invoke();
 			RunQueued();
 			Scheduler.Resume(false);
 			foreach (Behaviour b in s_live.ToArray())
 				if (b._started && b.isActiveAndEnabled && !b._destroyed)
-					Call(b, "LateUpdate");
+					Messages.Send(b, "LateUpdate", null);
 			Scheduler.Resume(true);
 
 			foreach (var entry in s_destroyQueue.ToArray())
@@ -182,12 +181,6 @@ namespace UnityEngine.StandIn
 					s_destroyQueue.Remove(entry);
 					Lifecycle.Destroy(entry.obj);
 				}
-		}
-
-		static void Call(Behaviour b, string name)
-		{
-			if (Messages.Has(b, name))
-				Messages.Send(b, name, null);
 		}
 
 		/// <summary>Runs frames for that much game time.</summary>
@@ -228,21 +221,16 @@ namespace UnityEngine.StandIn
 		/// <summary>A finger comes down on the object (and stays until PointerUp: a hold).</summary>
 		public static bool PointerDown(GameObject go)
 		{
-			return ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, Pointer(go), (h, d) => h.OnPointerDown((PointerEventData)d)) != null;
+			return ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, new PointerEventData(), (h, d) => h.OnPointerDown((PointerEventData)d)) != null;
 		}
 
 		/// <summary>The finger lifts off the object: pointer up, then the click.</summary>
 		public static bool PointerUp(GameObject go)
 		{
-			PointerEventData data = Pointer(go);
+			var data = new PointerEventData();
 			bool handled = ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp((PointerEventData)d)) != null;
 			handled |= ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick((PointerEventData)d)) != null;
 			return handled;
-		}
-
-		static PointerEventData Pointer(GameObject go)
-		{
-			return new PointerEventData(EventSystem.current) { position = Vector2.zero, pointerPress = go };
 		}
 		#endregion
 
@@ -297,7 +285,6 @@ namespace UnityEngine.StandIn
 			Scheduler.Clear();
 			Time.Reset();
 			Input.Reset();
-			LoadedScene = -1;
 		}
 	}
 

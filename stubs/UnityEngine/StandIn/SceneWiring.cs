@@ -28,7 +28,7 @@ namespace UnityEngine.StandIn
 
 		static void Fill(GameObject root, Stack<Type> wiring)
 		{
-			foreach (GameObject go in Lifecycle.Subtree(root).ToArray())
+			foreach (GameObject go in root.SelfAndDescendants(true).ToArray())
 				foreach (Component c in go._components.ToArray())
 					if (!(c is Transform))
 						FillObject(c, go, wiring);
@@ -114,10 +114,7 @@ namespace UnityEngine.StandIn
 			var child = new GameObject(fieldName, false);
 			// A template stays out of the scene (as a prefab asset does), so nothing in it wakes until it is instantiated.
 			if (!template)
-			{
-				child.transform._parent = owner.transform;
-				owner.transform._children.Add(child.transform);
-			}
+				owner.transform.AttachChild(child.transform);
 			if (typeof(Component).IsAssignableFrom(type) && child.GetComponent(type) == null)
 				child.AddComponent(type);
 			wiring.Push(type);

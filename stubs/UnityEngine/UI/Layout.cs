@@ -10,14 +10,7 @@ namespace UnityEngine.UI
 		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
 	}
 
-	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-	{
-		[SerializeField] protected float m_Spacing;
-
-		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-	}
-
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : LayoutGroup { }
 
 	public class GridLayoutGroup : LayoutGroup
 	{
