@@ -417,12 +417,15 @@ public class SlotTests
 				if (!banner.Contains("BigWinBanner(Clone)") || Text(banner, "Credits") == null)
 					continue;
 				Assert.Matches("\"(BIG|HUGE|MEGA) WIN!\"", banner);
-				double win = Number(Text(banner, "Credits"));
-				Assert.True(win >= 4 * 100);
-				Spin(game, "run 0");
+				// the banner counts its amount up; the spin's whole win shows in LastWin when it is done
+				log += Spin(game, "run 0");
 				game.Do("run 35");
 				if (!log.Contains("FREE Spinning"))
+				{
+					double win = Number(Text(game.Do("screen"), "LastWin"));
+					Assert.True(win >= 4 * 100);
 					Assert.Equal(BalanceAfterBet(log) + win, Coins(game));
+				}
 				return;
 			}
 			Assert.Fail("no big win in 20 spins");
