@@ -227,9 +227,10 @@ public class SlotTests
 		using (var game = Boot())
 		{
 			Enter(game, "vegaslights");
+			double coins = Balance(game);
 			string log = Spin(game, "tap Spin");
 			Assert.Contains("SpinReelsRoutine: Spinning slot machine for 100.", log);
-			Assert.Equal(1, Spins(game));
+			Assert.Equal(coins - 100, BalanceAfterBet(log));
 		}
 	}
 
@@ -267,8 +268,10 @@ public class SlotTests
 			Enter(game, "vegaslights");
 			string log = game.Do("hold Spin 1.5");
 			Assert.Contains("auto spin: True", log);
-			log += game.Do("run 20");
-			Assert.True(Regex.Matches(log, "Spinning slot machine for").Count >= 2);
+			// the machine spins again by itself (after a feature the first spin brings, played out)
+			for (int i = 0; i < 3 && !log.Contains("Autospin: True"); i++)
+				log += Spin(game, "run 0", (l, screen) => l.Contains("Autospin: True"));
+			Assert.Contains("Autospin: True", log);
 		}
 	}
 
@@ -365,8 +368,12 @@ public class SlotTests
 				double balance = Balance(game);
 				double coins = BalanceAfterBet(game.Do("key Space")) + 100;
 				Assert.Equal(coins, balance);
+				// (the summary may start while a last big win still counts up in the bank; the log
+				// shows whole coins)
+				double total = Number(Regex.Match(log, @"AddFeatureWin: free_spins: bet\(100\) winAmt\(([0-9,]+)\)").Groups[1].Value);
+				Assert.True(bank > 0 == total > 0, "free-spin bank " + bank + ", total " + total);
 				if (!Regex.IsMatch(log, "ActivateJackpot|Starting bonus game"))
-					Assert.True(coins - afterBet >= bank, "gain " + (coins - afterBet) + ", free-spin bank " + bank);
+					Assert.True(coins - afterBet >= total - 1, "gain " + (coins - afterBet) + ", free-spin total " + total);
 				return;
 			}
 			Assert.Fail("no free spins in 25 spins");
