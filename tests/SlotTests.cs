@@ -201,7 +201,7 @@ public class SlotTests
 				if (Regex.IsMatch(log, "FREE Spinning|Starting bonus game|ActivateJackpot"))
 				{
 					// (features have their own tests)
-					coins = Coins(game);
+					coins = Balance(game);
 					continue;
 				}
 				// a win's lines keep showing in the info bar: the payout the resolver gave the spin
@@ -447,8 +447,12 @@ public class SlotTests
 			Enter(game, "vegaslights");
 			// level 1 needs four max bets of XP
 			string log = MaxBet(game);
-			Assert.Equal(1, Save(game).GetProperty("xpLevel").GetInt32());
-			Assert.True(Save(game).GetProperty("xpAmount").GetDouble() > 0);
+			// (a spin that brings free spins is saved with the next spin)
+			if (!log.Contains("FREE Spinning"))
+			{
+				Assert.Equal(1, Save(game).GetProperty("xpLevel").GetInt32());
+				Assert.True(Save(game).GetProperty("xpAmount").GetDouble() > 0);
+			}
 			for (int i = 0; i < 5 && !log.Contains("ExpManager.ActivateJackpot: level 1 -> 2"); i++)
 				log += Spin(game, stop: (l, sc) => sc.Contains("Level Up Animation(Clone)"));
 			Assert.Contains("ExpManager.ActivateJackpot: level 1 -> 2", log);
