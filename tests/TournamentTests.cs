@@ -41,30 +41,12 @@ public class TournamentTests
 	}
 
 	/// <summary>
-	/// Spins once and plays the spin out as a player (the level-up chests opened, the bonus game's
-	/// moles hit, as they come) until the machine has saved the spin and is idle again; returns the log.
+	/// Spins once and plays the spin out as a player (the level-up chests, the bonus game, the free
+	/// spins it brings, with their retriggers) until the machine is idle again; returns the log.
 	/// </summary>
 	static string Spin(GameBoot game)
 	{
-		int spins = Save(game).GetProperty("numSpins").GetInt32();
-		string log = game.Do("key Space");
-		for (int i = 0; i < 150; i++)
-		{
-			log += game.Do("run 1");
-			string screen = game.Do("screen");
-			if (screen.Contains("Level Up Animation(Clone)"))
-				log += game.Do("run 2") + game.Do("tap Chest1") + game.Do("run 1") + game.Do("tap Chest2") + game.Do("run 4") + game.Do("tap TapToClose") + game.Do("run 3");
-			else if (log.Contains("Starting bonus game") && !log.Contains("Whack-A-Mole ended"))
-				for (int j = 0; j < 240 && !log.Contains("Whack-A-Mole ended"); j++)
-				{
-					for (int hole = 1; hole <= 6; hole++)
-						log += game.Do("tap Hole" + hole + "/Mole(Clone)");
-					log += game.Do("run 0.5");
-				}
-			else if (Save(game).GetProperty("numSpins").GetInt32() > spins && screen.Contains("SpinText \"SPIN!\""))
-				return log + game.Do("run 1");
-		}
-		return log;
+		return SlotTests.Spin(game, seconds: 400);
 	}
 
 	/// <summary>Spins until a win brings tournament points; returns the log.</summary>
