@@ -215,7 +215,7 @@ public class TournamentTests
 		{
 			string guid = FirstStart(game);
 			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("t-vegaslights-1", 60) }));
-			OtherScores(game, "t-vegaslights-1", 3, 100000, 1000);
+			OtherScores(game, "t-vegaslights-1", 3, 100000000, 1000000);
 			Start(game);
 			game.Do("tap vegaslights");
 			game.Do("run 5");
