@@ -293,6 +293,9 @@ public class SlotTests
 			string log = MaxBet(game);
 			Assert.Contains("Spinning slot machine for 2,000.", log);
 			Assert.Contains("SlotMachine \"2,000\"", game.Do("screen"));
+			// (a spin that brings free spins is saved with the next spin)
+			if (log.Contains("FREE Spinning"))
+				Spin(game);
 			// the bet index of the theme is kept in the log save
 			game.Do("run 1");
 			JsonElement bets = SaveLog(game).GetProperty("betAmounts");
@@ -398,7 +401,9 @@ public class SlotTests
 				Assert.Contains("Showing bonus game done", log);
 				if (log.Contains("ActivateJackpot") || log.Contains("FREE Spinning"))
 					return;
-				// the spin's line win (LastWin, or the bonus alone when the lines paid nothing) and the bonus
+				// the spin's line win (LastWin, once counted up, or the bonus alone when the lines paid
+				// nothing) and the bonus
+				game.Do("run 30");
 				string screen = game.Do("screen");
 				double lastWin = Number(Text(screen, "LastWin"));
 				double gain = Coins(game) - BalanceAfterBet(log);
