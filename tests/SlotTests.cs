@@ -268,10 +268,15 @@ public class SlotTests
 			Enter(game, "vegaslights");
 			string log = game.Do("hold Spin 1.5");
 			Assert.Contains("auto spin: True", log);
-			// the machine spins again by itself (after a feature the first spin brings, played out)
-			for (int i = 0; i < 3 && !log.Contains("Autospin: True"); i++)
-				log += Spin(game, "run 0", (l, screen) => l.Contains("Autospin: True"));
-			Assert.Contains("Autospin: True", log);
+			// the machine spins again by itself, after a feature the first spin brings; free spins
+			// take the auto-spin over and end it, and the player holds again
+			string played = "";
+			for (int i = 0; i < 3 && !played.Contains("Autospin: True"); i++)
+			{
+				log = Spin(game, log.Contains("FREE Spinning") ? "hold Spin 1.5" : "run 0", (l, screen) => l.Contains("Autospin: True"));
+				played += log;
+			}
+			Assert.Contains("Autospin: True", played);
 		}
 	}
 
