@@ -2,7 +2,7 @@
 // runs frames on the simulated clock and reads the player's commands from standard input, one a line:
 //   run <seconds>   runs frames for that much game time
 //   key <KeyCode>   presses and releases a key
-//   tap <object>    taps an active object, by name or path
+//   tap <object>    taps an active object, by name or path; <object>#<n> is the n-th of that name
 //   hold <object> <seconds>  holds a finger on it for that much game time, then lifts it
 //   screen          prints the active objects and the texts they show
 //   quit            leaves the game (it is paused first, as a phone's app is when left)
@@ -20,6 +20,18 @@ public static class Program
 		for (int i = 0; i + 1 < args.Length; i++)
 			if (args[i] == "--data")
 				data = Path.GetFullPath(args[i + 1]);
+		Start(data);
+
+		string line;
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null && Command(line))
+		{
+		}
+		return 0;
+	}
+
+	/// <summary>Starts the game with its files in the data folder: loads the build's first scene.</summary>
+	public static void Start(string data)
+	{
 		Directory.CreateDirectory(data);
 		Application.persistentDataPath = data;
 		// The game's hash texts are written with the current culture; the server writes them invariant.
@@ -28,70 +40,70 @@ public static class Program
 
 		Scenes.Register();
 		Player.LoadScene(0);
+	}
 
-		string line;
-		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+	/// <summary>Runs one of the player's command lines; false once the player has left the game.</summary>
+	public static bool Command(string line)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0)
+			return true;
+		string arg = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (parts[0])
 		{
-			string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-			if (parts.Length == 0)
-				continue;
-			string arg = parts.Length > 1 ? parts[1].Trim() : "";
-			switch (parts[0])
-			{
-				case "run":
-					if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
-						Player.Run(seconds);
-					else
-						Console.WriteLine("usage: run <seconds>");
-					break;
-				case "key":
-					if (Enum.TryParse(arg, true, out KeyCode key))
-					{
-						Input.Press(key);
-						Player.Run(2 * Player.FrameTime);
-					}
-					else
-						Console.WriteLine("unknown key: " + arg);
-					break;
-				case "tap":
-					GameObject go = Player.FindActive(arg);
-					if (go == null)
-						Console.WriteLine("no active object: " + arg);
-					else
-					{
-						if (!Player.Tap(go))
-							Console.WriteLine("nothing on " + arg + " takes a tap");
-						Player.Frame();
-					}
-					break;
-				case "hold":
-					string[] holdArgs = arg.Split(' ');
-					GameObject held = holdArgs.Length >= 2 ? Player.FindActive(string.Join(" ", holdArgs, 0, holdArgs.Length - 1)) : null;
-					if (held == null || !float.TryParse(holdArgs[holdArgs.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float holdTime))
-						Console.WriteLine("usage: hold <object> <seconds> (an active object)");
-					else
-					{
-						Player.PointerDown(held);
-						Player.Run(holdTime);
-						Player.PointerUp(held);
-						Player.Frame();
-					}
-					break;
-				case "screen":
-					Console.Write(Player.DescribeScreen());
-					break;
-				case "quit":
-					// The player leaves the app: on a phone it goes to the background first.
-					Player.Pause(true);
-					return 0;
-				default:
-					Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object> | hold <object> <seconds> | screen | quit");
-					break;
-			}
-			// The prompt: the command is done (scripts and tests wait for it).
-			Console.WriteLine(">");
-			Console.Out.Flush();
+			case "run":
+				if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+					Player.Run(seconds);
+				else
+					Console.WriteLine("usage: run <seconds>");
+				break;
+			case "key":
+				if (Enum.TryParse(arg, true, out KeyCode key))
+				{
+					Input.Press(key);
+					Player.Run(2 * Player.FrameTime);
+				}
+				else
+					Console.WriteLine("unknown key: " + arg);
+				break;
+			case "tap":
+				GameObject go = Player.FindActive(arg);
+				if (go == null)
+					Console.WriteLine("no active object: " + arg);
+				else
+				{
+					if (!Player.Tap(go))
+						Console.WriteLine("nothing on " + arg + " takes a tap");
+					Player.Frame();
+				}
+				break;
+			case "hold":
+				string[] holdArgs = arg.Split(' ');
+				GameObject held = holdArgs.Length >= 2 ? Player.FindActive(string.Join(" ", holdArgs, 0, holdArgs.Length - 1)) : null;
+				if (held == null || !float.TryParse(holdArgs[holdArgs.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float holdTime))
+					Console.WriteLine("usage: hold <object> <seconds> (an active object)");
+				else
+				{
+					Player.PointerDown(held);
+					Player.Run(holdTime);
+					Player.PointerUp(held);
+					Player.Frame();
+				}
+				break;
+			case "screen":
+				Console.Write(Player.DescribeScreen());
+				break;
+			case "quit":
+				// The player leaves the app: on a phone it goes to the background first.
+				Player.Pause(true);
+				return false;
+			default:
+				Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object>[#n] | hold <object> <seconds> | screen | quit");
+				break;
 		}
-		return 0;
+		// The prompt: the command is done (scripts and tests wait for it).
+		Console.WriteLine(">");
+		Console.Out.Flush();
+		return true;
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,7 +17,8 @@ using Xunit;
 /// <summary>
 /// The game as the player starts it: the game-server stand-in and the host, each in its own process
 /// (as host/start.sh starts them), with their own data folders. A test types the player's commands
-/// (run, key, tap, screen) and reads what the host prints: the game's log and the screen.
+/// (run, key, tap, screen) and reads what the host prints: the game's log and the screen. A test that
+/// sets a stand-in's switch itself runs the host's part in its own process instead (StartHere).
 /// </summary>
 sealed class GameBoot : IDisposable
 {
@@ -25,14 +27,17 @@ sealed class GameBoot : IDisposable
 	readonly int _port;
 	readonly List<string> _lines = new List<string>();
 	public readonly string Folder;
+	// The host's part runs in this process (StartHere) until the player quits.
+	bool _here;
 
-	public GameBoot(bool withServer = true)
+	public GameBoot(bool withServer = true, bool withHost = true)
 	{
 		Folder = Path.Combine(Path.GetTempPath(), "game-boot-" + Guid.NewGuid().ToString("N"));
 		_port = FreePort();
 		if (withServer)
 			_server = Start("GameServer.dll", $"--port {_port} --data \"{Path.Combine(Folder, "server")}\"");
-		StartHost();
+		if (withHost)
+			StartHost();
 	}
 
 	public string Data { get { return Path.Combine(Folder, "data"); } }
@@ -45,13 +50,63 @@ sealed class GameBoot : IDisposable
 		Do("run 5");
 	}
 
+	/// <summary>
+	/// Starts the game in this process, through the host's own start and commands, on the same save
+	/// folder and server; the game's log is read as Unity hands it to a listener.
+	/// </summary>
+	public void StartHere()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", _port.ToString());
+		UnityEngine.Application.logMessageReceived += OnLog;
+		UnityEngine.StandIn.Player.Reset();
+		Program.Start(Data);
+		_here = true;
+		Do("run 5");
+	}
+
+	void OnLog(string line, string stack, UnityEngine.LogType type)
+	{
+		lock (_lines)
+			_lines.Add(line);
+	}
+
+	/// <summary>Runs a command with the host's own code in this process; what it prints joins the log.</summary>
+	void DoHere(string command)
+	{
+		TextWriter console = Console.Out;
+		var printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			if (!Program.Command(command))
+				EndHere();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		lock (_lines)
+			_lines.AddRange(printed.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')));
+	}
+
+	/// <summary>The game in this process is over: every object goes, as when the app closes.</summary>
+	void EndHere()
+	{
+		_here = false;
+		UnityEngine.StandIn.Player.Reset();
+		UnityEngine.Application.logMessageReceived -= OnLog;
+	}
+
 	/// <summary>Types a command and returns what the host printed until it was done.</summary>
 	public string Do(string command)
 	{
 		int from;
 		lock (_lines)
 			from = _lines.Count;
-		_host.StandardInput.WriteLine(command);
+		if (_here)
+			DoHere(command);
+		else
+			_host.StandardInput.WriteLine(command);
 		var watch = Stopwatch.StartNew();
 		while (watch.Elapsed < TimeSpan.FromSeconds(60))
 		{
@@ -82,6 +137,11 @@ sealed class GameBoot : IDisposable
 	/// <summary>Leaves the game, as the player does.</summary>
 	public void Quit()
 	{
+		if (_here)
+		{
+			DoHere("quit");
+			return;
+		}
 		_host.StandardInput.WriteLine("quit");
 		_host.WaitForExit(30000);
 	}
@@ -231,6 +291,8 @@ sealed class GameBoot : IDisposable
 
 	public void Dispose()
 	{
+		if (_here)
+			EndHere();
 		foreach (Process p in new[] { _host, _server })
 			if (p != null && !p.HasExited)
 				p.Kill();

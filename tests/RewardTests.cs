@@ -143,13 +143,13 @@ public class RewardTests
 			screen = game.Do("screen");
 			Assert.DoesNotContain("DailyBonus(Clone)", screen);
 			Assert.Equal("105,000", Coins(screen));
-			// the next gift at the next day (the server's day)
-			TimeSpan toMidnight = DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow;
+			// the next gift at the next day (the server's day, in the game's local time)
+			TimeSpan toMidnight = DateTime.Now.Date.AddDays(1) - DateTime.Now;
 			Assert.InRange((Countdown(Shown(screen, "TopBar/DailyGift/Text")) - toMidnight).TotalSeconds, -5, 5);
 			game.Quit();
 			JsonElement save = Save(game);
 			Assert.Equal(105000, save.GetProperty("numCoins").GetDouble());
-			Assert.Equal(DateTime.UtcNow.Date, save.GetProperty("lastDayPlayed").GetDateTime().Date);
+			Assert.Equal(DateTime.Now.Date, save.GetProperty("lastDayPlayed").GetDateTime().Date);
 
 			// the same day again: no window, and the button refuses
 			Restart(game);

@@ -285,53 +285,26 @@ public class WindowTests
 }
 
 /// <summary>
-/// A purchase the store stand-in pays for: GAME_TEST_PURCHASE_SUCCEEDS=1 in the started game's
-/// environment (the tests run one at a time, so no other test's game starts with that setting).
+/// A purchase the store stand-in pays for: the test runs the game in its own process and sets the
+/// store's switch itself; the next start is the player's own, as a process.
 /// </summary>
 public class PaidStoreWindowTests
 {
 	[Fact]
 	public void APaidPackIsVerifiedThenPaysCoinsAndVipPointsAndRaisesTheVipTier()
 	{
-		GameBoot game;
-		Environment.SetEnvironmentVariable("GAME_TEST_PURCHASE_SUCCEEDS", "1");
-		try
+		using (var game = new GameBoot(withHost: false))
 		{
-			game = new GameBoot();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_TEST_PURCHASE_SUCCEEDS", null);
-		}
-		using (game)
-		{
-			PassAgeGate(game);
-			game.Do("tap AddCredits");
-			game.Do("run 2");
-			string log = game.Do("tap Buy") + game.Do("run 3");
-			Assert.Contains("IAP: receipt validation success: coins_tier_6", log);
-			Assert.Contains("IAPScreen.PurchaseComplete: Adding unverified sku and giving credits: coins_tier_6", log);
-
-			string screen = game.Do("screen");
-			Assert.Contains("_textBox \"3,600,000\"", screen);
-			Assert.DoesNotContain("CoinStore(Clone)", screen);
-			Assert.Contains("You've reached a new VIP level!", screen);
-			Assert.Contains("BoxText \"Gold\"", screen);
-			Assert.Contains("SubText \"You've won 5 free keys!\"", screen);
-
-			// Closing the pop-up flies the keys in; the lobby's VIP badge shows the new tier and opens the window.
-			game.Do("tap VipPopUpClose");
-			game.Do("run 5");
-			screen = game.Do("screen");
-			Assert.Contains("Tier \"GOLD\"", screen);
-			Assert.Contains("VipProgress \"8%\"", screen);
-			game.Do("tap VipBadge");
-			game.Do("run 2");
-			screen = game.Do("screen");
-			Assert.Contains("LevelName \"<#FFFFFFDC>GOLD</color>\"", screen);
-			Assert.Contains("Points \"1,000 VIP POINTS\"", screen);
-
-			game.Quit();
+			Prime31.GoogleIAB.TestPurchaseSucceeds = true;
+			try
+			{
+				game.StartHere();
+				Buy(game);
+			}
+			finally
+			{
+				Prime31.GoogleIAB.TestPurchaseSucceeds = false;
+			}
 			JsonElement save = WindowTests.Save(game);
 			Assert.Equal(3600000, save.GetProperty("numCoins").GetDouble());
 			Assert.Equal(1000, save.GetProperty("vipPoints").GetDouble());
@@ -348,9 +321,41 @@ public class PaidStoreWindowTests
 			}
 			game.Do("tap VipPopUpClose");
 			game.Do("run 2");
-			log = game.Do("tap TopBar/DailyGift/Collect") + game.Do("run 4");
+			string log = game.Do("tap TopBar/DailyGift/Collect") + game.Do("run 4");
 			Assert.Contains("GetGift - opening chest!", log);
 			Assert.Contains("_textBox \"3,615,000\"", game.Do("screen"));
 		}
+	}
+
+	/// <summary>The first pack bought, its receipt checked, the coins and the VIP tier it brings; then the player quits.</summary>
+	static void Buy(GameBoot game)
+	{
+		PassAgeGate(game);
+		game.Do("tap AddCredits");
+		game.Do("run 2");
+		string log = game.Do("tap Buy") + game.Do("run 3");
+		Assert.Contains("IAP: receipt validation success: coins_tier_6", log);
+		Assert.Contains("IAPScreen.PurchaseComplete: Adding unverified sku and giving credits: coins_tier_6", log);
+
+		string screen = game.Do("screen");
+		Assert.Contains("_textBox \"3,600,000\"", screen);
+		Assert.DoesNotContain("CoinStore(Clone)", screen);
+		Assert.Contains("You've reached a new VIP level!", screen);
+		Assert.Contains("BoxText \"Gold\"", screen);
+		Assert.Contains("SubText \"You've won 5 free keys!\"", screen);
+
+		// Closing the pop-up flies the keys in; the lobby's VIP badge shows the new tier and opens the window.
+		game.Do("tap VipPopUpClose");
+		game.Do("run 5");
+		screen = game.Do("screen");
+		Assert.Contains("Tier \"GOLD\"", screen);
+		Assert.Contains("VipProgress \"8%\"", screen);
+		game.Do("tap VipBadge");
+		game.Do("run 2");
+		screen = game.Do("screen");
+		Assert.Contains("LevelName \"<#FFFFFFDC>GOLD</color>\"", screen);
+		Assert.Contains("Points \"1,000 VIP POINTS\"", screen);
+
+		game.Quit();
 	}
 }

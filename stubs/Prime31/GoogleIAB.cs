@@ -1,8 +1,8 @@
 // Stand-in for the store billing plug-in (Prime31.GoogleIAB): a store that takes no payment. Billing is
 // reported supported; an inventory query answers with the products asked about and the purchases
-// still owned; a purchase fails as not paid, unless a test sets TestPurchaseSucceeds (in the game's own
-// process, or for a started game through the environment variable GAME_TEST_PURCHASE_SUCCEEDS=1). Every
-// answer comes through GoogleIABManager's events one frame later.
+// still owned; a purchase fails as not paid, unless a test's own call sets TestPurchaseSucceeds (the
+// test runs the game in its own process); no setting or start sets it. Every answer comes through
+// GoogleIABManager's events one frame later.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,11 +20,10 @@ namespace Prime31
 		const int ResponseItemAlreadyOwned = 7;
 
 		/// <summary>
-		/// Test switch: false (the default) makes every purchase fail as not paid. Only a test sets it
-		/// to true, and then a purchase succeeds and is owned until consumed. Tests set it back. A test
-		/// that starts the game as a process sets GAME_TEST_PURCHASE_SUCCEEDS=1 in its environment.
+		/// Test switch: false (the default) makes every purchase fail as not paid. Only a test's own call
+		/// sets it to true, and then a purchase succeeds and is owned until consumed. Tests set it back.
 		/// </summary>
-		public static bool TestPurchaseSucceeds = Environment.GetEnvironmentVariable("GAME_TEST_PURCHASE_SUCCEEDS") == "1";
+		public static bool TestPurchaseSucceeds;
 
 		// Bought and not yet consumed, by product id.
 		static readonly Dictionary<string, GooglePurchase> s_owned = new Dictionary<string, GooglePurchase>();

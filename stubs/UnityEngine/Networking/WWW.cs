@@ -26,7 +26,10 @@ namespace UnityEngine
 		static class HostMap
 		{
 			/// <summary>The game-server stand-in's port on 127.0.0.1.</summary>
-			static readonly int Port = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 8642;
+			static int Port
+			{
+				get { return int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 8642; }
+			}
 
 			/// <summary>"127.0.0.1:port" for a host the game names as its own, or null for any other host.</summary>
 			static string Target(string host)

@@ -200,9 +200,15 @@ namespace UnityEngine.StandIn
 		#endregion
 
 		#region Input
-		/// <summary>Finds an active object by name or path (as the host's commands name it).</summary>
+		/// <summary>Finds an active object by name or path (as the host's commands name it); "name#n" is the n-th of them, in screen order.</summary>
 		public static GameObject FindActive(string nameOrPath)
 		{
+			int mark = nameOrPath.LastIndexOf('#');
+			if (mark > 0 && int.TryParse(nameOrPath.Substring(mark + 1), out int n) && n > 0)
+			{
+				string path = nameOrPath.Substring(0, mark);
+				return AllSceneObjects().Where(g => g.activeInHierarchy && (PathOf(g) == path || PathOf(g).EndsWith("/" + path))).Skip(n - 1).FirstOrDefault();
+			}
 			GameObject go = GameObject.Find(nameOrPath);
 			if (go != null)
 				return go;
