@@ -429,15 +429,17 @@ public class SlotTests
 			for (int i = 0; i < 20; i++)
 			{
 				string banner = null;
-				// (the banner also carries the free-spins messages, without an amount)
-				string log = Spin(game, stop: (l, sc) => (banner = sc).Contains("BigWinBanner(Clone)") && Text(sc, "Credits") != null);
-				if (!banner.Contains("BigWinBanner(Clone)") || Text(banner, "Credits") == null)
+				// (the banner also carries the free-spins messages and their summary, "FREE SPINS WIN!")
+				Func<string, string, bool> bigWin = (l, sc) => Regex.IsMatch(banner = sc, "\"(BIG|HUGE|MEGA) WIN!\"") && Text(sc, "Credits") != null;
+				string log = Spin(game, stop: bigWin);
+				if (!bigWin(log, banner))
 					continue;
-				Assert.Matches("\"(BIG|HUGE|MEGA) WIN!\"", banner);
+				Assert.Contains("BigWinBanner(Clone)", banner);
 				// the banner counts its amount up; the spin's whole win shows in LastWin when it is done
+				// (a level-up's chest prize, a bonus game or free spins add their own coins)
 				log += Spin(game, "run 0");
 				game.Do("run 35");
-				if (!log.Contains("FREE Spinning"))
+				if (!Regex.IsMatch(log, "FREE Spinning|Starting bonus game|ActivateJackpot"))
 				{
 					double win = Number(Text(game.Do("screen"), "LastWin"));
 					Assert.True(win >= 4 * 100);
