@@ -203,10 +203,12 @@ public class LobbyTopBar : MonoBehaviour {
 
 	public void SetupForSlots(bool immediately = true) {
 		_backButton.Show(false, 0);
+		_paytableButton.gameObject.SetActive(true);
 		MoveCreditBalanceToGamePos(immediately);
 	}
 	public void SetupForLobby(bool immediately = true) {
 		_backButton.Show(false, 0);
+		_paytableButton.gameObject.SetActive(false);
 		// The credit balance always snaps to the lobby position here, whatever immediately is.
 		MoveCreditBalanceToLobbyPos(true);
 	}
