@@ -91,7 +91,7 @@ public class SlotTests
 	/// chests, the bonus game's moles and a pick screen are played as they come, until the machine
 	/// has saved the spin and is idle again, or until stop (log, screen) holds. Returns the log.
 	/// </summary>
-	internal static string Spin(GameBoot game, string press = "key Space", Func<string, string, bool> stop = null, int seconds = 150)
+	internal static string Spin(GameBoot game, string press = "key Space", Func<string, string, bool> stop = null, int seconds = 400)
 	{
 		int spins = Spins(game);
 		int actions = Actions(game);

@@ -160,11 +160,10 @@ public class WindowTests
 			log += game.Do("tap PaytableClose") + game.Do("run 2");
 			Assert.DoesNotContain("Paytable(Clone)", game.Do("screen"));
 
-			// Back in the lobby (where the daily gift may come up first) the top bar's paytable shows the
-			// last machine's pages.
+			// Back in the lobby the top bar offers no paytable: it is a machine's.
 			game.Do("key Escape");
 			game.Do("run 3");
-			Assert.Matches("Line1 \"5: \\d+\"", Open(game, "Paytable", "Paytable(Clone)"));
+			Assert.Contains("no active object: Paytable", game.Do("tap Paytable"));
 			Assert.DoesNotContain("Exception", log);
 		}
 	}
