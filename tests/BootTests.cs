@@ -22,11 +22,22 @@ public class BootTests
 	}
 
 	[Fact]
-	public void WithoutTheServerTheNoConnectionDialogShows()
+	public void WithoutTheServerTheNoConnectionDialogShowsAndRetries()
 	{
 		using (var game = new GameBoot(withServer: false))
 		{
-			Assert.Contains("Internet Connection Required", game.Do("screen"));
+			string screen = game.Do("screen");
+			Assert.Contains("Internet Connection Required", screen);
+			Assert.DoesNotContain("Retry", screen);
+			// its buttons come once the wait is over; Retry waits again
+			game.Do("run 31");
+			screen = game.Do("screen");
+			Assert.Contains("GetHelp \"Get Help\"", screen);
+			Assert.Contains("Retry \"Retry\"", screen);
+			game.Do("tap Retry");
+			screen = game.Do("screen");
+			Assert.Contains("ProgressBar", screen);
+			Assert.DoesNotContain("Retry", screen);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 using static GameBoot;
 
@@ -173,12 +174,22 @@ public class WindowTests
 	const string LockedThemeOneKey = "luckyclover";
 	const string LockedThemeTooDear = "goldrush";
 
+	/// <summary>A lobby tile's lines on the screen: its own and its children's.</summary>
+	static string Tile(string screen, string theme)
+	{
+		return Regex.Match(screen, "^      " + theme + "\n(        .*\n)*", RegexOptions.Multiline).Value;
+	}
+
 	[Fact]
 	public void KeysUnlockALockedMachineOrShowWhatItRequires()
 	{
 		using (var game = new GameBoot())
 		{
 			PassAgeGate(game);
+			// the locked tiles' tags: what each needs
+			string lobby = game.Do("screen");
+			Assert.Contains("NeedsMoreKeysTag(Clone)", Tile(lobby, LockedThemeTooDear));
+			Assert.Contains("UnlockNowTag(Clone)", Tile(lobby, LockedThemeOneKey));
 			game.Do("tap " + LockedThemeTooDear);
 			game.Do("run 2");
 			string screen = game.Do("screen");
@@ -193,7 +204,9 @@ public class WindowTests
 			Assert.Contains("Price \"1 key\"", game.Do("screen"));
 			string log = game.Do("tap UnlockWithKeys") + game.Do("run 5");
 			Assert.Contains("KeyManagerUI: theme was unlocked, so triggering download: " + LockedThemeOneKey, log);
-			Assert.DoesNotContain("KeyManagerWindow(Clone)", game.Do("screen"));
+			screen = game.Do("screen");
+			Assert.DoesNotContain("KeyManagerWindow(Clone)", screen);
+			Assert.DoesNotContain("Tag(Clone)", Tile(screen, LockedThemeOneKey));
 			// The unlocked machine now opens from its tile.
 			Assert.Contains("newTheme=" + LockedThemeOneKey, game.Do("tap " + LockedThemeOneKey) + game.Do("run 3"));
 			game.Quit();
