@@ -40,21 +40,12 @@ public class TournamentTests
 		}
 	}
 
-	/// <summary>
-	/// Spins once and plays the spin out as a player (the level-up chests, the bonus game, the free
-	/// spins it brings, with their retriggers) until the machine is idle again; returns the log.
-	/// </summary>
-	static string Spin(GameBoot game)
-	{
-		return SlotTests.Spin(game, seconds: 400);
-	}
-
 	/// <summary>Spins until a win brings tournament points; returns the log.</summary>
 	static string SpinToAWin(GameBoot game)
 	{
 		string log = "";
 		for (int i = 0; i < 10 && !log.Contains("TDM.AddPointsToView"); i++)
-			log += Spin(game);
+			log += SlotTests.Spin(game);
 		Assert.Contains("TDM.AddPointsToView", log);
 		return log;
 	}
@@ -170,7 +161,7 @@ public class TournamentTests
 			string log = game.Do("tap vegaslights") + game.Do("run 5");
 			Assert.Contains("TV2: Joining tournament: t-vegaslights-1", log);
 
-			log = Spin(game);
+			log = SlotTests.Spin(game);
 			log = UntilLogged(game, "PostScoreAPI returned!", log);
 			Assert.Contains("TV2: AddingBet: 100", log);
 			Assert.Matches(@"PostScoreAPI: Post tournament score leaderboard score: key\(t-vegaslights-1\) score\([\d,]+\) guid\(" + guid + @"\) bet\(100\)", log);
@@ -248,7 +239,7 @@ public class TournamentTests
 			Start(game);
 			game.Do("tap vegaslights");
 			game.Do("run 5");
-			Spin(game);
+			SlotTests.Spin(game);
 
 			// the strip counts down; at zero the final score goes out and the results screen waits for it
 			string log = UntilLogged(game, "POSTING THE FINAL SCORE", "", 90);
@@ -328,10 +319,10 @@ public class TournamentTests
 
 			// the first spin's bet wins it on the server; the results of that spin (or of the next one
 			// played at a bet, not a free spin, when the answer comes later) pay it
-			string log = Spin(game);
+			string log = SlotTests.Spin(game);
 			Assert.Contains("bet(100) Progressive? True", log);
 			for (int i = 0; i < 8 && !log.Contains("ClaimFreeGift: server claimed: pj-vegaslights-1-win-1"); i++)
-				log += Spin(game);
+				log += SlotTests.Spin(game);
 			Assert.Contains("ClaimFreeGift: server claimed: pj-vegaslights-1-win-1", log);
 			Assert.Matches(@"FreeGiftManager.ClaimFreeGift: playerGuid\(" + guid + @"\) giftGuid\(pj-vegaslights-1-win-1\) prize\(50001 x", log);
 			screen = UntilShown(game, "JackpotWinner(Clone)");
