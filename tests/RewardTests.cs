@@ -50,7 +50,7 @@ public class RewardTests
 
 	static string Coins(string screen)
 	{
-		return Shown(screen, "TopBar/_creditBalance/_textBox");
+		return Shown(screen, "TopBar/slot-credit_balance-lobby/_creditBalance/_textBox");
 	}
 
 	static TimeSpan Countdown(string text)
@@ -249,7 +249,7 @@ public class RewardTests
 			Assert.Equal("67%", Shown(screen, "TopBar/VipManagerView/VipProgress"));
 			Assert.Equal("106,000", Coins(screen));
 			// the XP is kept; the level it makes comes with the next spin in a machine
-			Assert.Equal("1", Shown(screen, "TopBar/ExpManager/Level"));
+			Assert.Equal("1", Shown(screen, "TopBar/slot-exp_manager-lobby/ExpManager/Level"));
 			game.Quit();
 			JsonElement save = Save(game);
 			Assert.Equal(3, save.GetProperty("keyCount").GetDouble());
