@@ -37,6 +37,7 @@ public class SymbolAnimationDarkWhileSpinning : MonoBehaviour
 			_darkened.Add(new KeyValuePair<SpriteRenderer, Color>(sr, sr.color));
 			Color c = sr.color;
 			sr.color = new Color(c.r * _darkColor.r, c.g * _darkColor.g, c.b * _darkColor.b, c.a * _darkColor.a);
+			FC.Debug.Log("SymbolAnimationDarkWhileSpinning: " + sr.name + " on " + transform.parent.name + " darkened to " + sr.color);
 		}
 	}
 
@@ -47,6 +48,7 @@ public class SymbolAnimationDarkWhileSpinning : MonoBehaviour
 			if (kv.Key != null)
 			{
 				kv.Key.color = kv.Value;
+				FC.Debug.Log("SymbolAnimationDarkWhileSpinning: " + kv.Key.name + " restored to " + kv.Value);
 			}
 		}
 		_darkened.Clear();

@@ -684,4 +684,42 @@ public class SlotTests
 			Assert.Equal(4, Regex.Matches(game.Do("screen"), "^      symbol [0-9]+$", RegexOptions.Multiline).Count / 5 - 2);
 		}
 	}
+
+	[Fact]
+	public void TheLayoutHidesVipAndMovesTheTopBarIntoTheMachineAndBack()
+	{
+		using (var game = Boot())
+		{
+			// the credit balance, the XP bar and the options button sit in the slots of the screen shown
+			Action<string, string> inSlots = (root, screen) =>
+			{
+				foreach (string slot in new[] { "credit_balance-{0}/_creditBalance/_textBox", "exp_manager-{0}/ExpManager/Level", "options-{0}/Options" })
+					Line(screen.Split('\n'), root + "/slot-" + string.Format(slot, root == "TopBar" ? "lobby" : "slotmachine"));
+			};
+			inSlots("TopBar", game.Do("screen"));
+			Enter(game, "vegaslights");
+			string machine = game.Do("screen");
+			Assert.DoesNotMatch("(?m)^  Vip$", machine);
+			inSlots("SlotMachine/UI", machine);
+			game.Do("tap Back");
+			game.Do("run 3");
+			string lobby = game.Do("screen");
+			Assert.Matches("(?m)^  Vip$", lobby);
+			inSlots("TopBar", lobby);
+		}
+	}
+
+	[Fact]
+	public void AfterAVegasLightsWinTheSymbolsDarkenUntilTheNextSpin()
+	{
+		using (var game = Boot())
+		{
+			string dark = "darkened to RGBA(0.400, 0.400, 0.400, 1.000)";
+			string log = Enter(game, "vegaslights");
+			for (int i = 0; i < 10 && !log.Contains(dark); i++)
+				log += Spin(game);
+			log += Spin(game);
+			Assert.Matches(Regex.Escape(dark) + "[\\s\\S]*restored to RGBA\\(1.000, 1.000, 1.000, 1.000\\)[\\s\\S]*Spinning slot machine", log);
+		}
+	}
 }
