@@ -59,7 +59,7 @@ public class PromoManager : MonoBehaviour
         }
     }
 
-    private List<PromoInfo> _fullPromoList;
+    private List<PromoInfo> _fullPromoList = new List<PromoInfo>();
     private List<PromoInfo> _forcePromoList = new List<PromoInfo>();
     private Dictionary<string, List<PromoInfo>> _segmentedPromoList = new Dictionary<string, List<PromoInfo>>();
     private List<PromoInfo> _promosToDisplay = new List<PromoInfo>();

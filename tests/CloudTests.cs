@@ -331,6 +331,9 @@ public class CloudTests
 
 			// a required argument missing
 			Assert.Contains("Warning: promo showpromo - error, requires 1 or more argument", Console(game, port, "promo showpromo"));
+			// no promos from the server yet: the commands say so and go on
+			Assert.Contains("Could not find promo on the client! ID: nosuch", Console(game, port, "promo showpromo nosuch"));
+			Assert.DoesNotContain("Exception", Console(game, port, "promo reset"));
 			// a promo the server has for this player
 			ServerFile(game, "promos.json", "[{\"_id\":\"console-promo\",\"_segmentName\":\"everyone\",\"_url\":\"promos-2/1/console-promo/console-promo.2x.android.0.unity3d\","
 				+ "\"_triggerTime\":60,\"_retriggerTime\":1440,\"_showTime\":5,\"_priority\":1,\"_vipLevel\":\"All\",\"_coinAmount\":1000}]");
