@@ -78,7 +78,7 @@ public class TreasurePrize : FCMonoBehaviour
 	private static void GiveVIPPointsModel(Brain brain, double quantity)
 	{
 		// Unlike the instance path, the quantity is passed unmultiplied here.
-		brain._vipManagerModel.AddPointsNoMult((float) quantity, TrackingEventSub2.level_up, DateTime.MinValue);
+		brain._vipManagerModel.AddPointsNoMult((float) quantity, TrackingEventSub2.level_up, ServerTimeManager.instance.GetServerTimeUtcNow(false));
 	}
 
 	private static void GiveMaxBetModel(Brain brain, double quantity)

@@ -352,4 +352,32 @@ public class RewardTests
 			Assert.DoesNotContain("goldrush", Save(game).GetProperty("unlockedMachines").EnumerateArray().Select(e => e.GetString()));
 		}
 	}
+
+	[Fact]
+	public void GiftedVipPointsThatRaiseTheTierUnlockAllMachinesAlsoAfterARestart()
+	{
+		using (var game = new GameBoot())
+		{
+			FirstStart(game);
+			game.Quit();
+			ServerFile(game, "gifts/" + Guid(game) + ".json", "[{\"prizeId\":4,\"quantity\":200}]");
+
+			game.StartHost();
+			UntilShown(game, "DailyBonus(Clone)");
+			game.Do("tap DailyBonus(Clone)/Collect");
+			game.Do("run 4");
+			game.Do("tap TopBar/GiftBox");
+			UntilShown(game, "200 VIP Points");
+			game.Do("tap GiftBox(Clone)/Gifts/Gift(Clone)");
+			UntilShown(game, "All machines unlocked for 24 hours!");
+			game.Quit();
+			Assert.True(Save(game).GetProperty("vipAllThemesUnlockStart").GetDateTime().ToUniversalTime() > DateTime.UtcNow.AddMinutes(-5));
+
+			// the next start keeps them unlocked: no tile shows what it needs
+			Restart(game);
+			string screen = game.Do("screen");
+			Assert.Contains("goldrush", screen);
+			Assert.DoesNotContain("Tag(Clone)", screen);
+		}
+	}
 }
