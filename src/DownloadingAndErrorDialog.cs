@@ -356,10 +356,8 @@ public void OnPress1Button()
 {
 if (_onOneButtonPressed != null)
 {
-// Cleared before the call: the callback may hide this dialog, and Hide runs a pending callback.
-Action onOneButtonPressed = _onOneButtonPressed;
+_onOneButtonPressed();
 _onOneButtonPressed = null;
-onOneButtonPressed();
 }
 
 _readyToClose = true;
@@ -436,9 +434,9 @@ HideImmediately();
 
 public override void Hide(bool overrideAdvance = false, bool runPendingActions = true)
 {
-// A pending OK callback fires on any hide, so closing by another path still reports the dialog as
-// done.
-if (_onOneButtonPressed != null)
+// A pending OK callback fires on any hide that runs pending actions, so closing by another path
+// still reports the dialog as done.
+if (runPendingActions && _onOneButtonPressed != null)
 {
 _onOneButtonPressed();
 _onOneButtonPressed = null;

@@ -30,4 +30,30 @@ public class SaveTests
 		Assert.Equal("", DataPersister.instance._data.guid);
 		Assert.Equal(GameSettings.instance.startCoins, DataPersister.instance._data.numCoins);
 	}
+
+	[Fact]
+	public void ARetryOnTheSaveErrorDialogSavesOnce()
+	{
+		using (var game = new GameBoot())
+		{
+			GameBoot.PassAgeGate(game);
+			game.Quit();
+			game.StartHost();
+			// the save files can no longer be written (each is a folder now)
+			for (int i = 0; i < 5; i++)
+			{
+				string file = Path.Combine(game.Data, "Save_" + i + ".exe");
+				File.Delete(file);
+				Directory.CreateDirectory(file);
+			}
+			GameBoot.UntilShown(game, "DailyBonus(Clone)");
+			game.Do("tap DailyBonus(Clone)/Collect");
+			GameBoot.UntilShown(game, "OneButton \"Retry\"");
+			int actions = GameBoot.SaveLog(game).GetProperty("numActions").GetInt32();
+
+			string log = game.Do("tap OneButton");
+			Assert.Single(log.Split('\n'), l => l.StartsWith("ShowDownloadingAndErrorDialog: GenericError"));
+			Assert.Equal(actions + 1, GameBoot.SaveLog(game).GetProperty("numActions").GetInt32());
+		}
+	}
 }
