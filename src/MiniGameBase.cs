@@ -5,7 +5,8 @@ using UnityEngine;
 /// Base of the bonus mini-games the slot machine instantiates from its theme. The game grows in
 /// over _showTime, then AfterShow starts play. Winnings go into _totalCoinsCreditBalance as they
 /// are won; EndGame pays that total into the player's credits and into the machine's bonus
-/// winnings, shrinks the game away and destroys it, which is what the machine waits for.
+/// winnings, counts the bonus game played, shrinks the game away and destroys it, which is what
+/// the machine waits for.
 /// </summary>
 public abstract class MiniGameBase : MonoBehaviour
 {
@@ -62,6 +63,8 @@ public abstract class MiniGameBase : MonoBehaviour
 		{
 			Brain.instance._credits.AddCredits(total, true);
 		}
+		Brain.instance._pd.bonusGamesPlayed++;
+		Brain.instance._slotMachineModel.OnBonusGamePlayed(Brain.instance._pd.bonusGamesPlayed);
 		if (slotMachine.OnEndMinigame != null)
 		{
 			slotMachine.OnEndMinigame(this, null);

@@ -404,6 +404,8 @@ public class SlotTests
 				double bonus = Number(won.Groups[1].Value);
 				Assert.True(bonus > 0);
 				Assert.Contains("Showing bonus game done", log);
+				// counted: the forced-bonus rule has its first bonus game
+				Assert.Contains("GotForcedWinObjective: Bonus x 1", log);
 				if (log.Contains("ActivateJackpot") || log.Contains("FREE Spinning"))
 					return;
 				// the spin's line win (LastWin, once counted up, or the bonus alone when the lines paid
