@@ -6,6 +6,7 @@
 //   hold <object> <seconds>  holds a finger on it for that much game time, then lifts it
 //   screen          prints the active objects and the texts they show
 //   quit            leaves the game (it is paused first, as a phone's app is when left)
+// The game's own quit (Application.Quit) pauses it the same way and ends the host once that command is done.
 // After each command it prints a line ">". Options: --data <folder> (the game's files; default ./run/data).
 using System;
 using System.IO;
@@ -101,9 +102,12 @@ public static class Program
 				Console.WriteLine("commands: run <seconds> | key <KeyCode> | tap <object>[#n] | hold <object> <seconds> | screen | quit");
 				break;
 		}
+		// The game quit itself (Application.Quit): on a phone the app is paused before it ends.
+		if (Application.quitRequested)
+			Player.Pause(true);
 		// The prompt: the command is done (scripts and tests wait for it).
 		Console.WriteLine(">");
 		Console.Out.Flush();
-		return true;
+		return !Application.quitRequested;
 	}
 }

@@ -291,7 +291,11 @@ public class WindowTests
 
 			game.Do("key Escape");
 			game.Do("run 2");
-			Assert.Contains("Application.Quit", game.Do("tap DialogYes"));
+			string log = game.Do("tap DialogYes");
+			Assert.Contains("Application.Quit", log);
+			// the app is paused before it ends: the first session's save is written
+			Assert.Contains("BrainForPausing: paused", log);
+			Assert.True(SaveLog(game).GetProperty("seenAgeGateScreen").GetBoolean());
 		}
 	}
 }
