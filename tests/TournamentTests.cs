@@ -162,11 +162,15 @@ public class TournamentTests
 			Assert.Contains("TV2: Joining tournament: t-vegaslights-1", log);
 
 			log = SlotTests.Spin(game);
-			log = UntilLogged(game, "PostScoreAPI returned!", log);
-			Assert.Contains("TV2: AddingBet: 100", log);
-			Assert.Matches(@"PostScoreAPI: Post tournament score leaderboard score: key\(t-vegaslights-1\) score\([\d,]+\) guid\(" + guid + @"\) bet\(100\)", log);
+			// free spins the spin brings count their bets too; the last post sends the total
+			int bets = 100 * Regex.Matches(log, "TV2: AddingBet: 100 ").Count;
+			Assert.NotEqual(0, bets);
+			string total = "guid(" + guid + ") bet(" + bets.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + ")";
+			log = UntilLogged(game, total, log);
+			UntilLogged(game, "PostScoreAPI returned!", log.Substring(log.LastIndexOf(total)));
+			Assert.Matches(@"PostScoreAPI: Post tournament score leaderboard score: key\(t-vegaslights-1\) score\([\d,]+\) " + Regex.Escape(total), log);
 			JsonElement player = JsonDocument.Parse(ServerText(game, "scores.json")).RootElement.GetProperty("t-vegaslights-1").GetProperty(guid);
-			Assert.Equal(100, player.GetProperty("b").GetDouble());
+			Assert.Equal(bets, player.GetProperty("b").GetDouble());
 		}
 	}
 
