@@ -99,6 +99,11 @@ public class GameLoadingManager : MonoBehaviour
 		uiManager.gameObject.SetActive(true);
 
 		LoadView(footprint.tiledLobby);
+
+		// The machine a frame later: the UI manager's Start shows the lobby at once (the save is
+		// loaded), which would turn off a machine whose own Start (its setup, then turning itself
+		// off) had not run yet.
+		yield return null;
 		LoadView(Pick(footprint.phone, footprint.tablet));
 
 		// The prize definitions come with the views; the level-up and jackpot prizes read them.

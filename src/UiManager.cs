@@ -193,9 +193,6 @@ public class UiManager : MonoBehaviour
 	private IEnumerator WaitForLoaded()
 	{
 		SetUiButtonStatus(false);
-		// The views loaded with this manager (the machine) have their first frame before the lobby
-		// turns the machine off.
-		yield return null;
 		ShowLobby(true);
 		// Each loop pass yields two frames before checking again.
 		while (!Brain.FullyLoaded) {
