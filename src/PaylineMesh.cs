@@ -88,10 +88,9 @@ public class PaylineMesh : PaylineController {
   }
 
   protected override void ShowInARowMatchPayline(PaylineSymbolPositions payline, bool firstLoop, int index) {
-    if (_isPaylineShown && _mesh.vertices.Length == _verts[payline._string].Length) {
+    if (_isPaylineShown) {
       // When a line is already on screen, the vertices are lerped from the current shape to the
-      // new one in Update rather than snapped (a line through another number of reels, as ways
-      // games show, is snapped).
+      // new one in Update rather than snapped.
       _animatingVertChange = true;
       _totalTime = _PAYLINE_CHANGE_ANIMATION_TIME;
       _runTime = 0f;
@@ -101,7 +100,6 @@ public class PaylineMesh : PaylineController {
     } else {
       // On first show, the triangles must be assigned after the vertices, because Unity rejects
       // indices past the current vertex count.
-      _animatingVertChange = false;
       _mesh.vertices = _verts[payline._string];
       _mesh.triangles = _tris;
       // The color setter sizes its array from the vertex count, so it has to run after the
