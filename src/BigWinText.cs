@@ -115,8 +115,8 @@ public class BigWinText : MonoBehaviour, IPointerClickHandler
 			return;
 		}
 
-		// Only one banner at a time: a new one replaces the one on screen.
-		HideBigWinMessage(false);
+		// Only one banner at a time: a new one replaces the one on screen (or waiting).
+		TakeDown();
 
 		_currentBigWin = bigWin;
 		_isBlockingFlow = true;
@@ -237,10 +237,22 @@ public class BigWinText : MonoBehaviour, IPointerClickHandler
 	#region Hiding
 
 	/// <summary>
-	/// Takes the banner down: it is removed at once and the flow is released. animated is not used:
-	/// every caller passes false.
+	/// Takes the banner down: it is removed at once and the flow is released. A free-spins start
+	/// message still waiting for its delay stays: the free spins open their own windows (the pick)
+	/// in the frame it is queued. animated is not used: every caller passes false.
 	/// </summary>
 	public void HideBigWinMessage(bool animated)
+	{
+		if (_currentBigWin != null && _currentBigWin._banner == null && _currentBigWin._message != null
+			&& _currentBigWin._message._source == CustomBigWin.Message.Source.FreeSpinsStart)
+		{
+			return;
+		}
+
+		TakeDown();
+	}
+
+	private void TakeDown()
 	{
 		if (_currentBigWin == null)
 		{
