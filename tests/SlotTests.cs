@@ -580,7 +580,7 @@ public class SlotTests
 			string log = Enter(game, "GoldenDragons");
 			foreach (string m in new[] { "CustomSymbolReplacement order=0", "ExpandingSymbols order=1", "CustomSymbolFreeSpins order=2", "FreeSpinsWithMultipliers order=3" })
 				Assert.Contains("Found custom mechanics: " + m, log);
-			bool picked = false, badge = false;
+			bool picked = false, banner = false, badge = false;
 			Func<string, string, bool> watch = (l, sc) =>
 			{
 				// free spins start with the pick of a multiplier set (CustomFreeSpinsStartScreen)
@@ -590,6 +590,8 @@ public class SlotTests
 					Assert.Contains("Title \"PICK A DRAGON FOR YOUR WILD MULTIPLIERS\"", sc);
 					picked = true;
 				}
+				// and their start banner, queued as the pick opens (CustomFreeSpinsBanner)
+				banner |= Regex.IsMatch(sc, "BannerMessage \"[0-9]+ FREE SPINS WON!\"");
 				// wilds in those free spins draw a multiplier of the set (WinMultiplierAnimation)
 				Match x = Regex.Match(sc, "MultiplierBadge\\(Clone\\) \"x([0-9]+)\"");
 				if (x.Success)
@@ -599,14 +601,16 @@ public class SlotTests
 				}
 				return false;
 			};
-			for (int i = 0; i < 60 && !(picked && badge); i++)
+			for (int i = 0; i < 60 && !(picked && banner && badge); i++)
 			{
 				log += Spin(game, stop: watch, seconds: 400);
 				Assert.DoesNotContain("Exception", log);
 			}
 			Assert.True(picked, "pick screen");
+			Assert.True(banner, "free spins start banner");
 			Assert.Contains("FreeSpinsWithMultipliers: option x3x5x8", log);
-			Assert.Contains("SymbolAnimationSkinOverrides: Hi_Wild uses skin red", log);
+			// the wilds on the reels wear the picked colour's skin (SymbolAnimationSkinOverrides)
+			Assert.Matches("SymbolAnimationSkinOverrides: Hi_Wild on reel [1-5] wears skin red", log);
 			Assert.True(badge, "multiplier badge");
 		}
 	}

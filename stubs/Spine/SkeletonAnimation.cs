@@ -1,6 +1,6 @@
 // Stand-in for the Spine runtime's SkeletonAnimation component: plays its named animation (AnimationName,
 // looping or not) on track 0 when it is enabled, moved on each frame by the simulated clock times timeScale.
-// It keeps its tint and draws nothing.
+// Its skeleton starts in initialSkinName. It keeps its tint and skin and draws nothing.
 using Spine;
 using UnityEngine;
 
@@ -20,14 +20,23 @@ public class SkeletonAnimation : MonoBehaviour
 
 	public Color vertexColor = Color.white;
 
+	/// <summary>The skin the skeleton wears from the start (none when empty).</summary>
+	public string initialSkinName;
+
 	[System.NonSerialized] AnimationState _state;
+	[System.NonSerialized] Skeleton _skeleton;
 
 	/// <summary>The animation state (made in Awake).</summary>
 	public AnimationState state { get { return _state; } }
 
+	/// <summary>The skeleton (made in Awake).</summary>
+	public Skeleton skeleton { get { return _skeleton; } }
+
 	void Awake()
 	{
 		_state = new AnimationState();
+		_skeleton = new Skeleton();
+		_skeleton.SetSkin(initialSkinName);
 	}
 
 	void OnEnable()
