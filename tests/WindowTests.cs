@@ -111,7 +111,8 @@ public class WindowTests
 
 			string log = game.Do("tap Music") + game.Do("tap Sound") + game.Do("tap Notifications") + game.Do("run 1");
 			log += game.Do("tap Faq") + game.Do("run 1");
-			Assert.Contains("FCHelpshift: FAQ from OptionsScreen/Button", log);
+			Assert.Contains("Helpshift.showFAQs: ", log);
+			Assert.Contains("info1=OptionsScreen info2=Button", log);
 				Assert.DoesNotContain("Exception", log);
 			game.Quit();
 			Assert.False(Save(game).GetProperty("music").GetBoolean());
@@ -292,6 +293,24 @@ public class WindowTests
 			game.Do("key Escape");
 			game.Do("run 2");
 			Assert.Contains("Application.Quit", game.Do("tap DialogYes"));
+		}
+	}
+
+	[Fact]
+	public void TroubleUpgradingAsksSupportWithTheVersionsAndThePlayersIds()
+	{
+		using (var game = new GameBoot())
+		{
+			PassAgeGate(game);
+			File.WriteAllText(ServerPath(game, "version.txt"), "99,99");
+			game.Quit();
+			game.StartHost();
+			game.Do("tap UpgradeTrouble");
+			game.Do("run 1");
+			string log = game.Do("tap UpgradeFeedback") + game.Do("run 1");
+			Assert.Contains("Helpshift.showConversation: ", log);
+			Assert.Contains("guid=" + Save(game).GetProperty("guid").GetString(), log);
+			Assert.Contains("info2=Upgrade Dialog: req 99 vs 59, opt 99", log);
 		}
 	}
 }
