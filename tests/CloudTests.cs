@@ -408,4 +408,25 @@ public class CloudTests
 			Assert.Equal(0, Save(game).GetProperty("xpAmount").GetDouble());
 		}
 	}
+
+	[Fact]
+	public void AnAdminsForcedCloudSyncLoadsTheSaveTheServerHolds()
+	{
+		using (GameBoot game = AdminGame())
+		{
+			string guid = Save(game).GetProperty("guid").GetString();
+			OpenOptions(game);
+			string log = game.Do("tap ForceCloudSync") + game.Do("run 3");
+			int held = JsonDocument.Parse(File.ReadAllText(ServerPath(game, "saves/" + guid + ".json"))).RootElement.GetProperty("versionNumber").GetInt32();
+			Assert.Contains("ForceCloudSync: http://admin.server.example/admin/forceCloudSync?guid=" + guid + ", " + held + ", ", log);
+			// the upload after it is answered that the server has a newer save; the download waits for the lobby
+			Assert.Contains("Save fail. server has newer saved game.", log);
+			game.Do("tap OptionsClose");
+			UntilShown(game, "We found your existing game on our servers.");
+			game.Do("tap OneButton");
+			Assert.True(game.RunUntil("loaded ##remote## save successfully", 8));
+			game.Quit();
+			Assert.Equal(held, Save(game).GetProperty("versionNumber").GetInt32());
+		}
+	}
 }

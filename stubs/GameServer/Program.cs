@@ -1,6 +1,7 @@
 // Stand-in for the game's own HTTP server: a small program on http://127.0.0.1:<port>/ that answers the
 // routes the game calls (saves, guids, tuning data, server time, gifts, tracking, receipts, promos,
-// leaderboards, the version file, theme and promo downloads) by doing the plain work on what it receives.
+// leaderboards, the version file, theme and promo downloads, an admin's forced cloud sync) by doing the
+// plain work on what it receives.
 // Its signed answers are made with the game's own message classes (ValidatingMessage.SetHash,
 // SimpleEncryption) and JSON (JsonFx), so the game's checks pass. It keeps its state as plain JSON files
 // in a data folder, which starts from the files shipped in data/. It never calls another host.
@@ -142,6 +143,7 @@ namespace GameServer
 			routes["/saves/get"] = GetSave;
 			routes["/saves/put"] = PutSave;
 			routes["/saves/addSnId"] = AddSocialNetworkId;
+			routes["/admin/forceCloudSync"] = ForceCloudSync;
 			// Tuning.cs
 			routes["/tuning/data"] = GetTuningData;
 			routes["/tuning/time"] = GetServerTime;

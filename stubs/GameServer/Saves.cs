@@ -2,7 +2,8 @@
 // the asking device, /saves/get hands back the stored save, /saves/put stores a save by its guid with a
 // new version number, /saves/addSnId links a social network id to a guid. Data folder: saves/<guid>.json
 // (the stored save), devices.json (guid -> the device it is registered to), socialIds.json
-// ("<snType>:<snId>" -> guid).
+// ("<snType>:<snId>" -> guid). /admin/forceCloudSync?guid= marks a guid whose next upload is answered
+// "-2", so that device takes the stored save (a cloud sync); forcedSyncs.json: the guids marked so.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,7 @@ namespace GameServer
 		private const string DEVICES_FILE = "devices.json";
 		private const string SOCIAL_IDS_FILE = "socialIds.json";
 		private const string SAVES_FOLDER = "saves";
+		private const string FORCED_SYNCS_FILE = "forcedSyncs.json";
 
 		/// <summary>The answer codes of /saves/put besides a version number.</summary>
 		private const string SAVE_NEWER_ON_SERVER = "-2";
@@ -120,8 +122,8 @@ namespace GameServer
 		/// The body is the save's JSON (signed by its own hash). It is stored under its guid as sent, and the
 		/// answer is the version number the next upload carries: one more than the sent one. So a device whose
 		/// answer got lost sends the stored number again, which is taken. "-2" when the server holds a newer
-		/// version than the one sent (another device uploaded since), "-101" when the guid is registered to
-		/// another device, "-3" when the save is not a valid signed save.
+		/// version than the one sent (another device uploaded since) or an admin forced a cloud sync, "-101" when
+		/// the guid is registered to another device, "-3" when the save is not a valid signed save.
 		/// </summary>
 		private Answer PutSave(Request r)
 		{
@@ -143,6 +145,13 @@ namespace GameServer
 				RegisterDevice(save.guid, save.deviceId);
 			}
 
+			List<string> forced = Load(FORCED_SYNCS_FILE, () => new List<string>());
+			if (forced.Remove(save.guid))
+			{
+				Save(FORCED_SYNCS_FILE, forced);
+				return Answer.Text(SAVE_NEWER_ON_SERVER, "cloud sync forced for " + save.guid);
+			}
+
 			PersistedData stored = LoadSave(save.guid);
 			int held = stored != null ? stored.versionNumber : 0;
 			if (stored != null && save.versionNumber < held)
@@ -154,6 +163,28 @@ namespace GameServer
 			Save(Path.Combine(SAVES_FOLDER, SafeName(save.guid) + ".json"), save);
 			int next = save.versionNumber + 1;
 			return Answer.Text(next.ToString(), "guid " + save.guid + " version " + save.versionNumber + ", next " + next);
+		}
+
+		/// <summary>
+		/// An admin's forced cloud sync (?guid): the guid's next upload is answered "-2", so its device downloads
+		/// the stored save and loads it in place of its own. Answers the stored save's version number; 404 when
+		/// there is no stored save to take.
+		/// </summary>
+		private Answer ForceCloudSync(Request r)
+		{
+			string guid = SafeName(r.QueryValue("guid"));
+			PersistedData save = LoadSave(guid);
+			if (save == null)
+			{
+				throw new Rejected(404, "no save for " + guid);
+			}
+			List<string> forced = Load(FORCED_SYNCS_FILE, () => new List<string>());
+			if (!forced.Contains(guid))
+			{
+				forced.Add(guid);
+				Save(FORCED_SYNCS_FILE, forced);
+			}
+			return Answer.Text(save.versionNumber.ToString(), "cloud sync forced for " + guid + ", version " + save.versionNumber);
 		}
 
 		/// <summary>
