@@ -337,4 +337,33 @@ public class TournamentTests
 			Assert.True(Save(game).GetProperty("numCoins").GetDouble() > 150000);
 		}
 	}
+
+	[Fact]
+	public void AJackpotWonJustBeforeAQuitIsPaidFromTheGiftsAtTheNextStart()
+	{
+		using (var game = new GameBoot())
+		{
+			FirstStart(game);
+			ServerFile(game, "tournaments.json", JsonSerializer.Serialize(new[] { Tournament("pj-vegaslights-1", 1200, 50000, 50001) }));
+			Start(game);
+			game.Do("tap vegaslights");
+			UntilShown(game, "SlotsJackpotCounter(Clone)");
+
+			// the spin's bet wins the jackpot on the server; the player leaves as soon as the answer is in
+			string log = game.Do("key Space");
+			for (int i = 0; i < 200 && !Regex.IsMatch(log, @"Progressive\? True[\s\S]*PostScoreAPI returned!"); i++)
+				log += game.Do("run 0.05");
+			game.Quit();
+			Assert.DoesNotContain("ClaimFreeGift", log);
+
+			// the next start lists it with the gifts, and the gift box pays it
+			game.StartHost();
+			game.Do("tap TopBar/GiftBox");
+			string screen = UntilShown(game, "Gift(Clone) \"Vegas Cup: 50,001 Coins\"");
+			double coins = double.Parse(Shown(screen, "TopBar/_creditBalance/_textBox").Replace(",", ""));
+			UntilLogged(game, "ClaimFreeGift: server claimed: pj-vegaslights-1-win-1", game.Do("tap GiftBox(Clone)/Gifts/Gift(Clone)"));
+			game.Quit();
+			Assert.Equal(coins + 50001, Save(game).GetProperty("numCoins").GetDouble());
+		}
+	}
 }

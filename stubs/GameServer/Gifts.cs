@@ -2,7 +2,8 @@
 // (and the results of ended tournaments the player won a prize in), /gifts/claimGift records a claim, so a
 // claimed gift is not answered again. Data folder: gifts/<guid>.json, a JSON list of gifts (FreeGifts
 // fields) that a test or an admin drops in (giftGuid, prizeId 0 = coins / 1 = XP, quantity, ...; a missing
-// guid, giftGuid or createdDate is filled in and written back); claims.json (guid -> claimed giftGuids).
+// guid, giftGuid or createdDate is filled in and written back), where a progressive jackpot won on a spin
+// is kept too (Leaderboards.cs); claims.json (guid -> claimed giftGuids).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,8 +7,9 @@
 // tournaments.json: a JSON list of tournaments (see TournamentEntry); a tournament without startTime /
 // endTime gets them from startInSeconds (from when the server first reads it) and durationMinutes, and
 // they are written back. scores.json: key -> guid -> the player's score, total bet and when it was
-// reached; progressive.json: key -> the progressive jackpot's state. Ranks are 0-based; payout ranks
-// 1-based, as TournamentPayoutLevel says.
+// reached; progressive.json: key -> the progressive jackpot's state; a jackpot won goes into the winner's
+// gifts/<guid>.json too, where it waits until claimed. Ranks are 0-based; payout ranks 1-based, as
+// TournamentPayoutLevel says.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -406,7 +407,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Records the score and feeds the jackpot with a share of the bet added since the last post; when
-		/// the pool reaches mustHitBy, this player wins it (a progressive gift) and it starts again.
+		/// the pool reaches mustHitBy, this player wins it (a progressive gift, also kept with the player's
+		/// gifts until claimed) and it starts again.
 		/// </summary>
 		private Answer PostProgressiveScore(Request r)
 		{
@@ -444,7 +446,12 @@ namespace GameServer
 				gift.giftDescription = t.displayName;
 				gift.isProgressive = true;
 				gift.giftSource = "progressive";
+				gift.createdDate = now;
 				response.g = gift;
+				// kept in the player's gifts until claimed, so a win the game has not paid yet is listed with them
+				List<FreeGifts> gifts = LoadGifts(score.g);
+				gifts.Add(gift);
+				Save(GiftFile(score.g), gifts);
 				response.s = PROGRESSIVE_GIFT_SECONDS;
 				state.pool = 0;
 				note += ", won by " + score.g;
