@@ -208,11 +208,12 @@ namespace GameServer
 
 		private void Handle(HttpListenerContext context)
 		{
-			Request request = new Request(context.Request);
+			Request request = null;
 			Answer answer;
-			Func<Request, Answer> route = FindRoute(request.Path);
 			try
 			{
+				request = new Request(context.Request);
+				Func<Request, Answer> route = FindRoute(request.Path);
 				answer = route != null ? route(request) : Answer.Error(404, "no route " + request.Path);
 			}
 			catch (Rejected e)
@@ -224,7 +225,7 @@ namespace GameServer
 				answer = Answer.Error(500, e.GetType().Name + ": " + e.Message);
 			}
 
-			Console.WriteLine(string.Format("GameServer: {0} {1} -> {2}{3}", request.Method, request.RawPath, answer.Status,
+			Console.WriteLine(string.Format("GameServer: {0} {1} -> {2}{3}", context.Request.HttpMethod, request != null ? request.RawPath : context.Request.RawUrl, answer.Status,
 				string.IsNullOrEmpty(answer.Note) ? "" : " " + answer.Note));
 			try
 			{
@@ -235,9 +236,10 @@ namespace GameServer
 				response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
 				response.Close();
 			}
-			catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException)
+			catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
 			{
-				// The client went away before the answer; nothing to do.
+				// The client went away before the answer, or the listener has already answered it (a request
+				// it could not read); nothing to do.
 			}
 		}
 		#endregion
