@@ -1,6 +1,7 @@
 // Stand-in for the game's own HTTP server: a small program on http://127.0.0.1:<port>/ that answers the
 // routes the game calls (saves, guids, tuning data, server time, gifts, tracking, receipts, promos,
-// leaderboards, the version file, theme and promo downloads) by doing the plain work on what it receives.
+// leaderboards, the version file, theme and promo downloads, an admin's forced cloud sync) by doing the
+// plain work on what it receives.
 // Its signed answers are made with the game's own message classes (ValidatingMessage.SetHash,
 // SimpleEncryption) and JSON (JsonFx), so the game's checks pass. It keeps its state as plain JSON files
 // in a data folder, which starts from the files shipped in data/. It never calls another host.
@@ -142,6 +143,7 @@ namespace GameServer
 			routes["/saves/get"] = GetSave;
 			routes["/saves/put"] = PutSave;
 			routes["/saves/addSnId"] = AddSocialNetworkId;
+			routes["/admin/forceCloudSync"] = ForceCloudSync;
 			// Tuning.cs
 			routes["/tuning/data"] = GetTuningData;
 			routes["/tuning/time"] = GetServerTime;
@@ -206,11 +208,12 @@ namespace GameServer
 
 		private void Handle(HttpListenerContext context)
 		{
-			Request request = new Request(context.Request);
+			Request request = null;
 			Answer answer;
-			Func<Request, Answer> route = FindRoute(request.Path);
 			try
 			{
+				request = new Request(context.Request);
+				Func<Request, Answer> route = FindRoute(request.Path);
 				answer = route != null ? route(request) : Answer.Error(404, "no route " + request.Path);
 			}
 			catch (Rejected e)
@@ -222,7 +225,7 @@ namespace GameServer
 				answer = Answer.Error(500, e.GetType().Name + ": " + e.Message);
 			}
 
-			Console.WriteLine(string.Format("GameServer: {0} {1} -> {2}{3}", request.Method, request.RawPath, answer.Status,
+			Console.WriteLine(string.Format("GameServer: {0} {1} -> {2}{3}", context.Request.HttpMethod, request != null ? request.RawPath : context.Request.RawUrl, answer.Status,
 				string.IsNullOrEmpty(answer.Note) ? "" : " " + answer.Note));
 			try
 			{
@@ -233,9 +236,10 @@ namespace GameServer
 				response.OutputStream.Write(answer.Body, 0, answer.Body.Length);
 				response.Close();
 			}
-			catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException)
+			catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
 			{
-				// The client went away before the answer; nothing to do.
+				// The client went away before the answer, or the listener has already answered it (a request
+				// it could not read); nothing to do.
 			}
 		}
 		#endregion
