@@ -48,7 +48,7 @@ public class RewardTests
 		return JsonDocument.Parse(File.ReadAllText(file)).RootElement;
 	}
 
-	static string Coins(string screen)
+	internal static string Coins(string screen)
 	{
 		return Shown(screen, "TopBar/slot-credit_balance-lobby/_creditBalance/_textBox");
 	}

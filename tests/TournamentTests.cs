@@ -364,7 +364,7 @@ public class TournamentTests
 			game.StartHost();
 			game.Do("tap TopBar/GiftBox");
 			string screen = UntilShown(game, "Gift(Clone) \"Vegas Cup: 50,001 Coins\"");
-			double coins = double.Parse(Shown(screen, "TopBar/_creditBalance/_textBox").Replace(",", ""));
+			double coins = double.Parse(RewardTests.Coins(screen).Replace(",", ""));
 			UntilLogged(game, "ClaimFreeGift: server claimed: pj-vegaslights-1-win-1", game.Do("tap GiftBox(Clone)/Gifts/Gift(Clone)"));
 			game.Quit();
 			Assert.Equal(coins + 50001, Save(game).GetProperty("numCoins").GetDouble());
