@@ -185,6 +185,7 @@ public class SlotTests
 			Enter(game, "vegaslights");
 			// the tuning forces a win within 3 spins
 			double coins = Balance(game);
+			bool feature = false;
 			for (int i = 0; i < 8; i++)
 			{
 				int spins = Spins(game);
@@ -202,6 +203,7 @@ public class SlotTests
 				{
 					// (features have their own tests)
 					coins = Balance(game);
+					feature = true;
 					continue;
 				}
 				// a win's lines keep showing in the info bar: the payout the resolver gave the spin
@@ -209,7 +211,12 @@ public class SlotTests
 				double win = shown.Success ? Number(shown.Groups[1].Value) : 0;
 				Assert.Equal(coins - 100 + win, Balance(game));
 				Assert.Equal(coins - 100 + win, Coins(game));
-				Assert.Equal(spins + 1, Spins(game));
+				// free spins save their count with the next spin
+				if (feature)
+					Assert.True(Spins(game) > spins);
+				else
+					Assert.Equal(spins + 1, Spins(game));
+				feature = false;
 				coins = Coins(game);
 				if (win > 0)
 				{
