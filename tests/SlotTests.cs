@@ -713,13 +713,49 @@ public class SlotTests
 			Enter(game, "vegaslights");
 			string machine = game.Do("screen");
 			Assert.DoesNotMatch("(?m)^  Vip$", machine);
-			inSlots("SlotMachine/UI", machine);
+			inSlots("SlotMachine", machine);
 			game.Do("tap Back");
 			game.Do("run 3");
 			string lobby = game.Do("screen");
 			Assert.Matches("(?m)^  Vip$", lobby);
 			inSlots("TopBar", lobby);
 		}
+	}
+
+	[Fact]
+	public void BackTakenWhileAWinCountsUpLeavesTheTopBarCounting()
+	{
+		// a start whose count ends before Back is taken proves nothing: the game starts again
+		for (int start = 0; start < 5; start++)
+		{
+			using (var game = new GameBoot(withHost: false))
+			{
+				// the served tuning forces a big win on the first spin
+				ServerFile(game, "tuning.json", File.ReadAllText(ServerPath(game, "tuning.json")).Replace("2 1 15", "2 1 1"));
+				game.StartHost();
+				PassAgeGate(game);
+				Enter(game, "vegaslights");
+				game.Do("key Space");
+				Until(game, () => Spins(game) > 0);
+				bool midCount = false;
+				string log = "";
+				for (int i = 0; i < 30 && !log.Contains("UiManager.ShowLobby: lobbyState=SlotMachine"); i++)
+				{
+					midCount = Balance(game) < Coins(game);
+					log = game.Do("tap Back") + game.Do("run 1");
+				}
+				if (!midCount)
+					continue;
+				// a coin add in the lobby counts up on the top bar: the daily gift, once a machine was played
+				game.Do("run 3");
+				Assert.Contains("GetGift - opening chest!", game.Do("tap TopBar/DailyGift/Collect") + game.Do("run 12"));
+				double shown = Balance(game);
+				game.Quit();
+				Assert.Equal(Coins(game), shown);
+				return;
+			}
+		}
+		Assert.Fail("every count ended before Back was taken");
 	}
 
 	[Fact]
