@@ -726,7 +726,7 @@ public class SlotTests
 	public void BackTakenWhileAWinCountsUpLeavesTheTopBarCounting()
 	{
 		// a start whose count ends before Back is taken proves nothing: the game starts again
-		for (int start = 0; start < 5; start++)
+		for (int start = 0; start < 20; start++)
 		{
 			using (var game = new GameBoot(withHost: false))
 			{
