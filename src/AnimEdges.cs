@@ -62,7 +62,7 @@ public class AnimEdges : MonoBehaviour {
 
         // Counts passes over frame endAnim. In play mode the object is destroyed on the third
         // pass; outside play mode the count and timer restart instead.
-        if (index == endAnim) {
+        if (index == endAnim % (uvAnimationTileX * uvAnimationTileY)) {
             cycles++;
             if (cycles >= 3) {
                 if (Application.isPlaying) {
