@@ -105,14 +105,15 @@ public class AsynchronousBundleLoadingManager : MonoBehaviour {
 		
 		if (request._assetBundleRequest.asset != null) 
 		{
-			if(request._callback != null)
-			{
-				request._callback((GameObject) request._assetBundleRequest.asset);		
-			}
-
+			GameObject resultObj = (GameObject) request._assetBundleRequest.asset;
 			if (request._instantiateOnCompletion)
 			{
-				Instantiate(request._assetBundleRequest.asset);
+				resultObj = (GameObject) Instantiate(request._assetBundleRequest.asset);
+			}
+
+			if(request._callback != null)
+			{
+				request._callback(resultObj);		
 			}
 		}
 	}
