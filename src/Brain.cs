@@ -682,7 +682,7 @@ public class Brain : MonoBehaviour
 			{
 				return;
 			}
-			else if (SlotMachine.instance.IsSpinningOrEndOfSpin)
+			else if (SlotMachine.instance != null && SlotMachine.instance.IsSpinningOrEndOfSpin)
 			{
 				// spinning
 				return;
