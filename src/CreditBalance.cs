@@ -96,6 +96,20 @@ Reset();
 }
 }
 
+private void OnDisable()
+{
+if (_uiIsUpdating)
+{
+// The count coroutine stops with the object, so end on the actual value.
+_displayedCredits = _actualCredits;
+_pendingCredits = 0;
+_animStartCredits = 0;
+_uiUpdateForceStop = false;
+_uiIsUpdating = false;
+UpdateUiText();
+}
+}
+
 private IEnumerator WaitForDataPersisterCor()
 {
 while (DataPersister.instance == null)
@@ -384,6 +398,11 @@ public static float AnimationTimeForWinAmountSpew(double winAmount, double overr
 if (GameSettings.instance._isClassic)
 {
 double betAmount = overrideBetAmount > 0 ? overrideBetAmount : SlotMachine.instance._model._lastBetAmount;
+if (betAmount <= 0)
+{
+// can be 0 if starting a bonus round at the start of a new session
+return 2f;
+}
 float coinsToCount = (float)(winAmount / betAmount);
 
 //formula: coins count * sound duration
