@@ -317,8 +317,8 @@ else
 _dialogStartedTime = Time.time;
 _nextCheckTime = Time.time + 5.0f;
 
-// Passes the current main text as oneButtonText, so the layout is rebuilt with the same callbacks.
-SetDialogState(_dialogState, _internalError, _onOneButtonPressed, _mainText == null ? string.Empty : _mainText.text);
+// Passes the current texts and callbacks, so the layout is rebuilt with the same callbacks.
+SetDialogState(_dialogState, _internalError, _onOneButtonPressed, _oneButtonText.text, _mainText == null ? string.Empty : _mainText.text, _title.text, _stillShowTopBar, _twoButtonText1.text, _twoButtonText2.text, _onTwoButtonPressed1, _onTwoButtonPressed2);
 }
 }
 
