@@ -70,9 +70,8 @@ public class JackpotCounterManager : MonoBehaviour {
 			_counterList[key].ResetCounter(prizePool);
 			_winAmount = -1;
 		} else {
-			// .Seconds is only the seconds part of the interval (0-59), not its total length; zero
-			// skips the velocity update.
-			_counterList[key].SetPrizePool(prizePool, (updateTime - _lastSync).Seconds);
+			// The full length of the interval in seconds; zero skips the velocity update.
+			_counterList[key].SetPrizePool(prizePool, (float)(updateTime - _lastSync).TotalSeconds);
 			if(_counterList[key]._animCor == null) {
 				_counterList[key]._animCor = StartCoroutine(_counterList[key].UpdateAnimation());
 			}
@@ -90,6 +89,7 @@ public class JackpotCounterManager : MonoBehaviour {
 			CounterContainer container = new CounterContainer();
 			if(prizePool > 0) {
 				container.ResetCounter(prizePool);
+				container.SetPrizePool(prizePool, 0f);
 			}
 			_counterList.Add(key, container);
 		}
