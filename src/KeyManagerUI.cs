@@ -78,8 +78,7 @@ public class KeyManagerUI : MonoBehaviour {
 			FC.Debug.LogError("Key manager not created.");
 		}
 
-		// Set once here, so tracked seconds count from this component's Awake, not from when the
-		// window opens.
+		// Set here as a starting value; each window resets it when it opens.
 		_showTime = Time.time;
 	}
 
@@ -165,6 +164,7 @@ public class KeyManagerUI : MonoBehaviour {
 		// Cleared for each window so the close event is tracked unless this window's buy
 		// succeeded.
 		_themeWasUnlocked = false;
+		_showTime = Time.time;
 		_keyManagerWindow = Instantiate(_keyManagerWindowPrefab);
 		if (_keyManagerWindow == null) {
 			FC.Debug.LogError("Key manager window is null.");
