@@ -314,10 +314,9 @@ public class LevelUpAnimationNew : MonoBehaviour
         _userClicked = false;
         _userInputListener.SetActive(true);
 
-        // Waits for both a tap and two finished awards. The count is fixed at 2 whatever
-        // _numOfPrizesToPick is, because ShowAndGivePrize bumps _prizesAwarded only after its 1.1
-        // s delays. With one pick to make, this loop only ends once a second award completes.
-        while (!_userClicked || _prizesAwarded < 2)
+        // Waits for both a tap and one finished award per pick. ShowAndGivePrize bumps
+        // _prizesAwarded only after its 1.1 s delays.
+        while (!_userClicked || _prizesAwarded < _model._numOfPrizesToPick)
             yield return 1;
 
         _userInputListener.SetActive(false);
@@ -435,7 +434,7 @@ public class LevelUpAnimationNew : MonoBehaviour
         // force pick chests
         foreach (TreasureChestButton chest in _chests)
         {
-            if (!chest._wasPicked)
+            if (!chest._wasPicked && _numChestsPicked < _model._numOfPrizesToPick)
             {
                 ChestButtonClicked(chest);
             }
