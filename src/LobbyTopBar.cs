@@ -222,8 +222,8 @@ public class LobbyTopBar : MonoBehaviour {
 	}
 	public void EndTournamentMode() {
 		HOTween.To(_creditBalance.transform, 0.2f, new TweenParms().Prop("localScale", new Vector3(1, 1, 1)).Ease(EaseType.Linear));
-		if(_infoButton != null) {
-			_infoButton.gameObject.SetActive(false);
+		if(_collectionButton != null) {
+			_collectionButton.gameObject.SetActive(true);
 		}
 	}
 
