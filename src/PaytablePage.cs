@@ -488,7 +488,7 @@ public class PaytablePage : MonoBehaviour {
                 rt1.SetParent(_rootNormal, false);
                 rt1.localScale    = Vector3.one;
                 rt1.localPosition = Vector3.zero;
-                rt.sizeDelta      = Vector2.zero;
+                rt1.sizeDelta     = Vector2.zero;
 
             pt1.LoadSymbol(symbol, false, false, showPayouts, true);
 
