@@ -343,7 +343,10 @@ public class PromoManager : MonoBehaviour
             log.seenPromoLog.Remove(promoId);
         }
 
-        _forcePromoList.Add(promo);
+        if (promo != null)
+        {
+            _forcePromoList.Add(promo);
+        }
         CheckForActivePromos();
     }
 
