@@ -2181,15 +2181,15 @@ public class RemoteSaves : UnityEngine.MonoBehaviour
 			}
 			// After a failure, a queued newer score wins over retrying the failed one.
 			if (_queuedScore != null && _queuedCallback != null) {
-				StartCoroutine(PostTournamentScoreCorWhenReady(_queuedCallback, _queuedScore));
+				StartCoroutine(PostTournamentScoreCorWhenReady(_queuedCallback, _queuedScore, progressiveCb));
 			} 
 			else if (!emergencyTimeout) {
-				StartCoroutine(PostTournamentScoreCorWhenReady(cb, score));
+				StartCoroutine(PostTournamentScoreCorWhenReady(cb, score, progressiveCb));
 			} else {
 				_postingScore = false;
 			}
 		} else if (_queuedScore != null && _queuedCallback != null) {
-			StartCoroutine(PostTournamentScoreCorWhenReady(_queuedCallback, _queuedScore));
+			StartCoroutine(PostTournamentScoreCorWhenReady(_queuedCallback, _queuedScore, progressiveCb));
 		} else {
 			_postingScore = false;
 		}
