@@ -57,9 +57,9 @@ public class ReviewScreen: FullScreenWindow
         // again.
         if (!log.alreadySeenThisVersionReviewScreen && persistedData.lastReviewAppVersion < 59) {
             // The time is saved as UTC and converted to local time before comparing with
-            // DateTime.Now. The interval is added as minutes, so an interval of 7 means 7 minutes
+            // DateTime.Now. The interval is added as days, so an interval of 7 means 7 days
             // after the last choice.
-            DateTime nextReviewTime = log.lastReviewAppTime.ToLocalTime().AddMinutes((double)log.currentReviewAppInterval);
+            DateTime nextReviewTime = log.lastReviewAppTime.ToLocalTime().AddDays((double)log.currentReviewAppInterval);
             // MinValue means no choice has been recorded yet, so the screen is due at once.
             if (log.lastReviewAppTime == DateTime.MinValue || nextReviewTime < DateTime.Now) {
                 return true;
