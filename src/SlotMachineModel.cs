@@ -296,9 +296,9 @@ public class SlotMachineModel
 	/// <param name="reelConfigId">Reel configuration identifier (e.g. 3x5, 23432, 3x3).</param>
 	internal void SetupReelsForConfig(SlotReelModel.ReelConfigId reelConfigId)
 	{
-		// The lookup uses the theme's config, not the reelConfigId argument; a config missing from
+		// The lookup uses the reelConfigId argument; a config missing from
 		// the dictionary throws.
-		var vlist = _symbolsPerReelConfig[_reelConfigId];
+		var vlist = _symbolsPerReelConfig[reelConfigId];
 		
 		_numReels = vlist.Length;		// setup required amount of reel models
 		// The rest of the reel models in the pool should be ignored and not set up as the model loops over _numReels.
