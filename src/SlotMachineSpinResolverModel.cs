@@ -1115,13 +1115,13 @@ public class SlotMachineSpinResolverModel {
         var hasIncludes = false;
         var validPaylinesCount = true;
         // When the config includes the shared file, only lines named with this reel config and
-        // inside each listed range are taken. That path clears the list again on every range
-        // match, so only the last range's lines remain.
+        // inside each listed range are taken. The lines of every range match are kept together.
         if (input.Contains("include \"Paylines.inc\"")) {
             var spinType = "_" + config + "_";
             var expr = @"payline line" + spinType + @"(?<start_range>\d+)\.\.line" + spinType + @"(?<end_range>\d+)";
             var regex = new Regex(expr);
             var matches = regex.Matches(input);
+            payLines.Clear();
             foreach (Match match in matches) {
                 var startStr = match.Groups["start_range"].Value;
                 var endStr = match.Groups["end_range"].Value;
@@ -1129,7 +1129,9 @@ public class SlotMachineSpinResolverModel {
                 int endRange = int.Parse(endStr);
                 hasIncludes = true;
                 validPaylinesCount = false;
-                ParsePaylinesInput(GetGlobalPaylinesStr(), ref payLines, use1024Paylines, spinType, startRange, endRange);
+                var rangeLines = new List<int[]>();
+                ParsePaylinesInput(GetGlobalPaylinesStr(), ref rangeLines, use1024Paylines, spinType, startRange, endRange);
+                payLines.AddRange(rangeLines);
             }
         }
 
