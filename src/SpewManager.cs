@@ -367,7 +367,7 @@ public class SpewManager : MonoBehaviour, iWindow
             {
                 yield break;
             }
-            if (nextCoinLaunchTime <= Time.time)
+            if (nextCoinLaunchTime <= Time.time && _coinQueue.Count > 0)
             {
                 nextCoinLaunchTime = Time.time + COIN_LAUNCH_INTERVAL;
                 // The pool is taken from the tail and returned at the head, so coins are reused in
