@@ -214,7 +214,9 @@ public class SpinTracking
       TrackingEngine.UploadEvent(trackingEvent, true);
     }
 
-    // reset data
+    // reset data, keeping the bet per spin so the next batch does not report a bet change
+    float betPerSpin = _betPerSpin;
     Reset();
+    _betPerSpin = betPerSpin;
   }
 }
