@@ -76,9 +76,9 @@ public class SpringPanel : MonoBehaviour
 		// Unscaled time keeps the spring moving while the game is paused or time scale is zero.
 		float delta = Time.unscaledDeltaTime;
 		bool trigger = false;
-		// Axes not driven by moveType stay zero here but are also never written back to the scroll
+		// Axes not driven by moveType start at the target here but are never written back to the scroll
 		// rect.
-		Vector3 currentPos = Vector2.zero;
+		Vector3 currentPos = target;
 
 		// Calculate the distance to the target
 		float factor = UIMath.SpringLerp(strength, delta);
