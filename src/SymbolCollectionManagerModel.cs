@@ -246,8 +246,11 @@ public class SymbolCollectionManagerModel
 
     private bool AddForcedWins(int currentObjectiveCount, ForcedWinType forcedWinType)
     {
-        // The indexer throws when the tuning data has no line for this type, so each of the four
-        // types must appear at least once.
+        // A type with no line in the tuning data has nothing to force.
+        if (!_forcedWins.ContainsKey(forcedWinType))
+        {
+            return false;
+        }
         var forcesWinsForType = _forcedWins[forcedWinType];
         // Entries whose objective count the player has already reached are removed; entries must
         // be in ascending objective order, because only the front one is checked.
@@ -514,9 +517,8 @@ public class SymbolCollectionManagerModel
                         }
                         break;
                     case ForcedWinType.AllSymbolsOnReelAre:
-                        // Max with 1 makes idx at least 1, so the all-reels branch below is never
-                        // taken and reel 0 can never be chosen.
-                        int idx = Mathf.Max(forcedWin._argInt, 1);
+                        // An argument of -1 checks every reel; any other value names one reel.
+                        int idx = forcedWin._argInt;
                         SymbolValue sv = forcedWin._argSymbolValue;
                         if (idx != -1)
                         {
