@@ -62,7 +62,7 @@ public class ThemeSelectorCardRotator : MonoBehaviour
         float beginingStaticEnd = beginingMoving + time * (_total - _index - 1);
         
 		// Off-screen cards stay static, and the cycle restarts when they return to view.
-		if (tile.IsTileOffScreen()) {             
+		if (tile != null && tile.IsTileOffScreen()) {             
             _time = 0f;
             _isStatic = true;
 		}
