@@ -78,6 +78,11 @@ public class TournamentSlotUi : MonoBehaviour
             }
             autoDownload.DownloadAndReplaceExternalTextureCacheToMemory(TournamentGameUiFCE.GetFacebookPicFilename(data.f, false));
         }
+        else
+        {
+            _fbPicture.gameObject.SetActive(false);
+            _playerPicture.gameObject.SetActive(true);
+        }
     }
 
     public Transform GetPointsHitTransform()
