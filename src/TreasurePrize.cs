@@ -271,14 +271,14 @@ public class TreasurePrize : FCMonoBehaviour
 	{
 		if ((syncType & SyncType.Model) != 0)
 		{
-			GiveVIPPointsModel(_brain, _quantity);
+			GiveVIPPointsModel(_brain, _quantity * _brain._vipManagerModel.GetCurrentVipPointMultiplier());
 		}
 
 		if ((syncType & SyncType.View) != 0)
 		{
 			if (_view != null)
 			{
-				// Shows the multiplied amount while the model receives the raw quantity.
+				// Shows the multiplied amount, matching what the model receives.
 				_view.ShowText(_quantity * _brain._vipManagerModel.GetCurrentVipPointMultiplier());
 			}
 
