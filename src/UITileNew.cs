@@ -95,9 +95,8 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 		{
 			_lobbyCard.SetProgressive(TournamentDataManager.instance.TryGetProgressiveTournament(_theme._id));
 		}
-		// The handler removes itself after the first update, so later tournament changes no longer
-		// reach this tile.
-		TournamentDataManager.instance.TournamentsUpdated -= TournamentsUpdated;
+		// The handler stays subscribed so later tournament changes reach this tile; OnDestroy
+		// removes it.
 	}
 
 	public void SetTileInitial(SlotMachineLobbyConfig theme, int order)
@@ -331,6 +330,10 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 	void OnDestroy()
 	{
 		_lobby.OnPromoTileAdded -= OnPromoTileAdded;
+		if (TournamentDataManager.instance != null)
+		{
+			TournamentDataManager.instance.TournamentsUpdated -= TournamentsUpdated;
+		}
 	}
 
 	public void HidePlaceholder()
