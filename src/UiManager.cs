@@ -1776,6 +1776,7 @@ public class UiManager : MonoBehaviour
 		} else {
 
 			_black.GetComponent<UnityEngine.UI.Button>().interactable = status;
+			_black.enabled = status;
 			_black.gameObject.SetActive(status);
 			_black.color = color;
 		}
@@ -1788,8 +1789,8 @@ public class UiManager : MonoBehaviour
 		}
 
 		// HOTween.From animates from opaque white to the image's current color. It targets the
-		// color value passed here, not the Image component itself.
-		HOTween.From(_white.color, time, new TweenParms()
+		// color property of the Image component itself.
+		HOTween.From(_white, time, new TweenParms()
 			.Prop("color", new Color(1f, 1f, 1f, 1f))
 			.Delay(delay)
 			.OnStart((TweenEvent data) => { FC.Debug.Log("on start"); _white.gameObject.SetActive(true); })
@@ -2122,6 +2123,7 @@ public class UiManager : MonoBehaviour
 					newData = JsonFx.Json.JsonReader.Deserialize<PersistedData>(json);
 				} catch (Exception e) {
 					newData = null;
+					_getNewestSave = false;
 					FC.Debug.LogError("LoadNewData fail! failed parsing json: JsonFx exception: " + e.Message + ", " + json);
 				}
 
