@@ -207,6 +207,8 @@ public class UiManagerSlotMachine : MonoBehaviour
     {
         SlotMachine.instance.OnStartFreeSpins -= OnStartFreeSpins;
         SlotMachine.instance.OnReelsStopped -= OnReelsStopped;
+        SlotMachine.instance.OnLoad -= OnMachineLoad;
+        SlotMachine.instance.OnBeforeDisable -= OnBeforeDisable;
     }
 
     void OnStartFreeSpins(int obj)
