@@ -14,6 +14,19 @@ public class VipLevelBadge : MonoBehaviour
         StartCoroutine(WaitForLoaded());
     }
 
+    private void OnDestroy()
+    {
+        if (Brain.instance != null)
+        {
+            Brain.instance._vipManagerModel._onVipLevelUp -= OnVipLevelUp;
+        }
+    }
+
+    private void OnVipLevelUp(int diff)
+    {
+        SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
+    }
+
     /// <summary>
     /// Polls once per frame until the view singleton exists, because the badge sprite comes from it
     /// and would throw before then.
@@ -27,12 +40,9 @@ public class VipLevelBadge : MonoBehaviour
         {
             SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
             
-            // The handler is never removed, so it keeps this badge referenced after it is
-            // destroyed and fires once per level-up for every badge that subscribed.
-            Brain.instance._vipManagerModel._onVipLevelUp += (int diff) =>
-            {
-                SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
-            };
+            // The handler is removed in OnDestroy, so it fires once per level-up for every
+            // live badge that subscribed.
+            Brain.instance._vipManagerModel._onVipLevelUp += OnVipLevelUp;
         }
     }
 
