@@ -183,8 +183,9 @@ public class VipPopUpWindow : FullScreenWindow
                         _subText.fontSize = 28f;
                         _subText.text = string.Format("You've won {0} free keys!", keys);
 
-                        // Only 10 key images exist in the layout, so the count is capped here;
-                        // keys to give are then capped too.
+                        // Only 10 key images exist in the layout, so the shown count is capped here;
+                        // the full count is still given.
+                        int totalKeys = keys;
                         if (keys > 10)
                         {
                             Debug.LogError("THIS WINDOW IS WIDE ENOUGH FOR 10 KEYS!");
@@ -195,7 +196,7 @@ public class VipPopUpWindow : FullScreenWindow
                             _keyImages[i].gameObject.SetActive(true);
                         }
                         _givingKeys = true;
-                        _keysToGive = keys;
+                        _keysToGive = totalKeys;
                     }
                     // The panel grows 180 units to fit the key row, even when no keys are won.
                     _panelMain.sizeDelta = new Vector2(_panelMain.sizeDelta.x, _panelMain.sizeDelta.y + 180f);
