@@ -390,7 +390,7 @@ public class WhackAMoleGame : MiniGameBase
 			string[] values = line.Split(new[] { " ", "," }, StringSplitOptions.RemoveEmptyEntries);
 			if (values.Length == 2) {
 				int hitNum = Int32.Parse(values[0]);
-				float payout = float.Parse(values[1]);
+				float payout = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
 
 				if (_payoutTable.ContainsKey(hitNum)) {
 					_payoutTable[hitNum] = payout;
