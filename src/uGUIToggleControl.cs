@@ -32,9 +32,8 @@ public class uGUIToggleControl : MonoBehaviour
     private void Start()
     {
         GetComponent<Button>().onClick.AddListener(()=> OnClick());
-        // Start calls OnClick once, so a control beginning at true ends at false and fires
-        // OnStateChanged before any user input.
-        OnClick();
+        // Start shows the mark for the configured state without raising OnStateChanged.
+        _mark.SetActive(_on);
     }
 
     private void OnClick()
