@@ -339,6 +339,10 @@ public class CloudTests
 				+ "\"_triggerTime\":60,\"_retriggerTime\":1440,\"_showTime\":5,\"_priority\":1,\"_vipLevel\":\"All\",\"_coinAmount\":1000}]");
 			Assert.Contains("Grabbing new promos from the server", Console(game, port, "promo refresh"));
 			game.Do("run 3");
+			// an id the server does not have, once its promos are here: said, and the game goes on
+			answer = Console(game, port, "promo showpromo nosuch");
+			Assert.Contains("Could not find promo on the client! ID: nosuch", answer);
+			Assert.DoesNotContain("Exception", answer);
 			Assert.Contains("Found promo with id console-promo on the client", Console(game, port, "promo showpromo console-promo"));
 			answer = Console(game, port, "promo reset");
 			Assert.Contains("Removing all active and inactive promos", answer);

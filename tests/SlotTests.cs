@@ -483,8 +483,8 @@ public class SlotTests
 			Assert.Contains("Label \"Open!\"", screen);
 			game.Do("tap Chest1");
 			game.Do("run 1");
-			game.Do("tap Chest3");
-			game.Do("run 4");
+			// the accept button opens the second pick, and no chest past it
+			Assert.DoesNotContain("Exception", game.Do("tap Accept") + game.Do("run 4"));
 			screen = game.Do("screen");
 			Assert.Contains("Label \"Play on!\"", screen);
 			// level 2's pick (tuning jackpotPrizesPick2): 10,000 coins and a key
