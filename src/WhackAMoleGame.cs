@@ -232,7 +232,7 @@ public class WhackAMoleGame : MiniGameBase
 	
 	private float TargetShowTime(bool canBeHit)
 	{
-		float showTime = canBeHit ? UnityEngine.Random.Range(_minShowTimeNoHit, _maxShowTimeNoHit) : UnityEngine.Random.Range(_minShowTimeHit, _maxShowTimeHit);
+		float showTime = canBeHit ? UnityEngine.Random.Range(_minShowTimeHit, _maxShowTimeHit) : UnityEngine.Random.Range(_minShowTimeNoHit, _maxShowTimeNoHit);
 		return showTime;
 	}
 	
